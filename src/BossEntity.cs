@@ -428,7 +428,7 @@ public class BossEntity : EnemyEntity
 
         switch (p.damageAnimType)
         {
-            case eDamageAnimType.none:
+            case eDamageAnimType.no_damageanim:
                 return true;
             case eDamageAnimType.alone:
                 if (HasDOT(eDamageType.ice) && !HasBuff(eBuffType.invulnerability))

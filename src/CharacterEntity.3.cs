@@ -346,7 +346,7 @@ public abstract partial class CharacterEntity : DamageableEntity
 
 		// Random.Range with int arguments excludes the upper bound, so this picks roll_1 or
 		// roll_2.
-		SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.character, "roll_" + Random.Range(1, 3), play: true, loop: true, checkIfAlreadyPlaying: false);
+		SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.character, "roll_" + Random.Range(1, 3), true, true, false);
 
 		Enter_roll_OnAnimStateEnter();
 
@@ -960,16 +960,16 @@ public abstract partial class CharacterEntity : DamageableEntity
 		switch (InventoryItemInHandEntity._ItemType)
 		{
 			default:
-				SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "pick_up_item", play: true, loop: true, checkIfAlreadyPlaying: false);
+				SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "pick_up_item", true, true, false);
 				break;
 			case ItemEntity.eItemType.cloth:
-				SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "pick_up_cloth", play: true, loop: true, checkIfAlreadyPlaying: false);
+				SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "pick_up_cloth", true, true, false);
 				break;
 			case ItemEntity.eItemType.blueprint_item:
-				SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "pick_up_blueprint", play: true, loop: true, checkIfAlreadyPlaying: false);
+				SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "pick_up_blueprint", true, true, false);
 				break;
 			case ItemEntity.eItemType.pet_item:
-				SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "pick_up_item", play: true, loop: true, checkIfAlreadyPlaying: false);
+				SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "pick_up_item", true, true, false);
 				break;
 		}
 	}
@@ -1067,11 +1067,11 @@ public abstract partial class CharacterEntity : DamageableEntity
 
 		SetWeaponItemInHand();
 
-		SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "pick_up_item", play: true, loop: true, checkIfAlreadyPlaying: false);
+		SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "pick_up_item", true, true, false);
 		switch (WeaponItemInHandEntity._ItemType)
 		{
 			case ItemEntity.eItemType.chainsaw:
-				SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.character, "chainsaw_pre_idle", play: true, loop: true, checkIfAlreadyPlaying: false);
+				SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.character, "chainsaw_pre_idle", true, true, false);
 				break;
 		}
 
@@ -1170,13 +1170,13 @@ public abstract partial class CharacterEntity : DamageableEntity
 		if (!WeaponItemInHandEntity.IsRangedWeapon())
 		{
 			SetEnemyWillBeDamaged(
-				useCharacterFacingDirection: false,
-				distance: WeaponItemInHandEntity.AttackDistance + 0.3f,
-				distanceXDiffMax: 0f,
-				checkIsBlockOrHigh: true,
-				distanceXMatch: Constants.DistanceXMatch,
-				distanceXMatchWhenBlock: Constants.DistanceXMatch,
-				distanceXMatchFromSideMove: false
+				onlyCharacterEntities: false,
+				maxDistanceXAttack: WeaponItemInHandEntity.AttackDistance + 0.3f,
+				minDistanceXAttack: 0f,
+				matchTarget: true,
+				distanceXBeforeMatch: Constants.DistanceXMatch,
+				distanceXAfterMatch: Constants.DistanceXMatch,
+				airAttack: false
 			);
 		}
 

@@ -575,7 +575,7 @@ public abstract partial class CharacterEntity : DamageableEntity
 
 
 
-	protected bool	DamageEnemies(float maxRangeDistanceX, float minRangeDistanceX, bool animationSlowEnabled, bool enemyAnimationSlowEnabled, float animationSlowSpeed, float animationSlowDurationInSec, bool back, bool onlyDamageEnemiesOnGround)
+	protected bool	DamageEnemies(float maxRangeDistanceX, float minRangeDistanceX, bool animationSlowEnabled, bool enemyAnimationSlowEnabled = false, float animationSlowSpeed = 0.4f, float animationSlowDurationInSec = 0.33f, bool back = false, bool onlyDamageEnemiesOnGround = false)
 	{
 		DamageEnemies_numEnemyDamaged = 0;
 		DamageEnemies_numSmashableEnemyDamaged = 0;
@@ -752,7 +752,7 @@ public abstract partial class CharacterEntity : DamageableEntity
 	// 이래야 동시다발적으로 닿아서 버튼을 마구 터보모드 처럼 뽑아내는 것이 방지된다.
 	public void	DoHitEffectAndAnimFromCode(DamageableEntity.eDamageAnimType damageAnimType, DamageableEntity entityWhoAttack, bool enableMatchTarget)
 	{
-		if(damageAnimType == DamageableEntity.eDamageAnimType.idle || damageAnimType == DamageableEntity.eDamageAnimType.alone)
+		if(damageAnimType == DamageableEntity.eDamageAnimType.no_damageanim || damageAnimType == DamageableEntity.eDamageAnimType.alone)
 		{
 			return;
 		}

@@ -199,8 +199,8 @@ public abstract partial class CharacterEntity : DamageableEntity
         if (ShadowPrefab)
         {
             // The shadow is placed at the ground position computed just above, and it is parented
-            // under the player or non-player entity group to match this character.
-            GameObject newObj = GameManager._Instance.CreateGameObject(ShadowPrefab, GroundPos, Quaternion.identity, this is PlayerEntity ? GameManager.eParentType.Entities_Player : GameManager.eParentType.Entities_Nonplayer, MapData);
+            // under the map data, or for a player left unparented until PlayerEntity moves it under PlayerStuff.
+            GameObject newObj = GameManager._Instance.CreateGameObject(ShadowPrefab, GroundPos, Quaternion.identity, this is PlayerEntity ? GameManager.eParentType.nothing : GameManager.eParentType.mapdata, MapData);
             Shadow = newObj.GetComponent<Entity>();
             Shadow.Initialize();
             foreach (Renderer render in Shadow._Renders)

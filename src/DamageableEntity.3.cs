@@ -57,8 +57,8 @@ public partial class DamageableEntity : Entity
             }
             if (damageableEntity.GetTrait(Entity.eTrait.bruiser))
             {
-                // eItemType.NUM here stands for an unarmed attack with no item.
-                if (itemType == ItemEntity.eItemType.NUM || ItemEntity.IsMelee(itemType))
+                // eItemType.unarmed here stands for an unarmed attack with no item.
+                if (itemType == ItemEntity.eItemType.unarmed || ItemEntity.IsMelee(itemType))
                 {
                     damage *= Constants.eTrait_bruiser_damage_multiplier;
                 }
@@ -86,7 +86,7 @@ public partial class DamageableEntity : Entity
                 {
                     damage *= Constants.eTrait_firearm_firearms_damage_multiplier;
                 }
-                else if (itemType == ItemEntity.eItemType.NUM)
+                else if (itemType == ItemEntity.eItemType.unarmed)
                 {
                     damage *= Constants.eTrait_firearm_unarmed_damage_multiplier;
                 }
@@ -105,7 +105,7 @@ public partial class DamageableEntity : Entity
             }
             if (damageableEntity.GetTrait(Entity.eTrait.optimistic))
             {
-                if (itemType == ItemEntity.eItemType.NUM)
+                if (itemType == ItemEntity.eItemType.unarmed)
                 {
                     if (damageableEntity.GetCurrentHPInPercent() <= 30f)
                     {
@@ -117,7 +117,7 @@ public partial class DamageableEntity : Entity
             // buff
             if (damageableEntity.HasBuff(DamageableEntity.eBuffType.steroid))
             {
-                if (itemType == ItemEntity.eItemType.NUM)
+                if (itemType == ItemEntity.eItemType.unarmed)
                 {
                     damage *= 3.0f;
                 }
@@ -130,14 +130,14 @@ public partial class DamageableEntity : Entity
                 {
                     damage *= Constants.eTrait_pyromaniac_firebased_damage_multiplier;
                 }
-                else if (itemType == ItemEntity.eItemType.NUM || ItemEntity.IsMelee(itemType))
+                else if (itemType == ItemEntity.eItemType.unarmed || ItemEntity.IsMelee(itemType))
                 {
                     damage *= Constants.eTrait_pyromaniac_unarmed_and_melee_damage_multiplier;
                 }
             }
             if (damageableEntity.GetTrait(Entity.eTrait.iron_fist))
             {
-                if (itemType == ItemEntity.eItemType.NUM)
+                if (itemType == ItemEntity.eItemType.unarmed)
                 {
                     damage *= Constants.eTrait_iron_fist_unarmed_damage_multiplier;
                 }
@@ -159,14 +159,14 @@ public partial class DamageableEntity : Entity
             }
             if (damageableEntity.GetTrait(Entity.eTrait.flower_lover))
             {
-                if (itemType == ItemEntity.eItemType.NUM)
+                if (itemType == ItemEntity.eItemType.unarmed)
                 {
                     damage *= Constants.eTrait_flower_lover_unarmed_damage_multiplier;
                 }
             }
             if (damageableEntity.GetTrait(Entity.eTrait.shaman))
             {
-                if (itemType == ItemEntity.eItemType.NUM)
+                if (itemType == ItemEntity.eItemType.unarmed)
                 {
                     damage *= Constants.eTrait_shaman_unarmed_damage_multiplier;
                 }
@@ -229,7 +229,7 @@ public partial class DamageableEntity : Entity
             }
             if (damageableEntity.HasPassiveItem(ItemEntity.ePassiveType.golden_fist))
             {
-                if (itemType == ItemEntity.eItemType.NUM)
+                if (itemType == ItemEntity.eItemType.unarmed)
                 {
                     // Money is capped at 500, so the bonus runs from 0 to +50 percent. Example:
                     // 200 money gives 0.01 × (100 + 20) = x1.2.
@@ -772,7 +772,7 @@ public partial class DamageableEntity : Entity
     /// Returns false without doing anything when this entity is not damageable. Subclasses can
     /// override this to add their own handling around DoDamageBase.
     /// </summary>
-    public virtual bool DoDamage(DoDamageParameters p, bool attackedFromBack)
+    public virtual bool DoDamage(DoDamageParameters p, bool attackedFromBack = false)
     {
         if (this.IsDamageable(p.entityWhoAttack) == false)
         {
@@ -906,7 +906,7 @@ public partial class DamageableEntity : Entity
 
         if (GetTrait(Entity.eTrait.bruiser))
         {
-            if (itemType == ItemEntity.eItemType.NUM || ItemEntity.IsMelee(itemType))
+            if (itemType == ItemEntity.eItemType.unarmed || ItemEntity.IsMelee(itemType))
             {
                 criticalPercent -= 50f;
             }
@@ -931,7 +931,7 @@ public partial class DamageableEntity : Entity
         }
         if (GetTrait(Entity.eTrait.ninja))
         {
-            if (itemType == ItemEntity.eItemType.NUM)
+            if (itemType == ItemEntity.eItemType.unarmed)
             {
                 criticalPercent += 50f;
             }

@@ -192,7 +192,7 @@ public partial class DamageableEntity : Entity
     /// Spawns a damaging projectile at a transform. A local y rotation within 90 degrees of 180
     /// means the spawn point is mirrored, so both the throw side and the sprite flip are inverted.
     /// </summary>
-    protected void CreateProjectile( Transform projectileTransform, Vector3 deltaPosition, GameObject projectilePrefab, float force, float directionZ, bool useOwnerPositionZ, float deltaZWhenUseOwnerPositionZ = 0.02f )
+    protected void CreateProjectile( Transform projectileTransform, Vector3 deltaPosition, GameObject projectilePrefab, float force, float directionZ, bool useOwnerPositionZ = true, float deltaZWhenUseOwnerPositionZ = 0.02f )
     {
         bool localRotationAngle = ( Mathf.Abs( Mathf.DeltaAngle( projectileTransform.localRotation.eulerAngles.y, 180.0f ) ) < 90 );
         // A zero deltaPosition means the projectile spawns exactly at the transform.
@@ -338,7 +338,7 @@ public partial class DamageableEntity : Entity
     /// running tint is stopped first, since two coroutines would fight over the same fields. With
     /// defineColoringBase the target also becomes the color that ColoringClear returns to.
     /// </summary>
-    public void Coloring( float transitionTime, Color targetColor, bool defineColoringBase )
+    public void Coloring( float transitionTime, Color targetColor, bool defineColoringBase = true )
     {
         _ColoringTime = transitionTime;
         _ColoringFromColor = _ColoringCurrentColor;
@@ -486,7 +486,7 @@ public partial class DamageableEntity : Entity
         return transform.position.x;
     }
 
-    public virtual void ReactForAttackFromBack( bool hpZero, bool forceFlip )
+    public virtual void ReactForAttackFromBack( bool hpZero, bool forceFlip = false )
     {
     }
 
@@ -518,7 +518,7 @@ public partial class DamageableEntity : Entity
     /// collisionWithEntitiesEnabled is false, entity collision stays off for 1 second so the item
     /// isn't stopped by its dropper.
     /// </summary>
-    public void CreateItemAndDrop( GameObject prefab, float forceMultiplier, bool collisionWithEntitiesEnabled = true )
+    public void CreateItemAndDrop( GameObject prefab, float forceMultiplier = 1f, bool collisionWithEntitiesEnabled = true )
     {
         if ( prefab == null ) return;
 

@@ -1,8 +1,5 @@
 using UnityEngine;
-using InsaneScatterbrain.ScriptableObjects; 
-using UnityEngine.Assertions;
 
-using eDamageType = ItemEntity.eDamageType;
 using eItemType = ItemEntity.eItemType;
 
 public partial class DamageableEntity : Entity

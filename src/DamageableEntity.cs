@@ -3,20 +3,6 @@ using UnityEngine;
 
 public partial class DamageableEntity : Entity
 {
-	[HideInInspector]
-	public enum eDamageAnimType
-	{
-		alone,
-		hit,
-		swing,
-		stab,
-		throweither,
-		thrown,
-		punch,
-		kill,
-		kicked
-	}
-
 	public enum eKnockType
 	{
 		invalid,
@@ -25,30 +11,6 @@ public partial class DamageableEntity : Entity
 		stun,
 
 		max
-	};
-
-	public enum eBuffType
-	{
-		invalid = -1,
-		enraged,
-		dance,
-		gadget_retaliation,
-		electric_aura,
-		barbed_wire,
-		shield,
-		invulnerability,
-		invulnerability_boss,
-		slow_healing_small,
-		slow_healing_medium,
-		slow_healing_large,
-		drunk,
-		uglyface,
-		shithead,
-		curse_of_chief,
-		weak,
-		vulnerable,
-		magnet_of_betrayal
-
 	};
 
 	[HideInInspector]
@@ -431,7 +393,7 @@ public partial class DamageableEntity : Entity
 					{
 					}
 					PlayEffect("uglyface", GetFacingRight(), true);
-					GameManager._Instance.DoCameraAnimation(this, CameraScript.eCameraAnimationPriority.knocked, "explosion", v3_zero);
+					GameManager._Instance.DoCameraAnimation(this, CameraScript.eCameraAnimationPriority.knocked, "explosion", Vector3.zero);
 					SoundManager._Instance.PlaySfx(gameObject, SoundManager.eSfxCategory.other, "explosion_" + Random.Range(1, 3), true, true, false);
 					break;
 				case eBuffType.shithead:
@@ -990,7 +952,7 @@ public partial class DamageableEntity : Entity
 				PlayEffect("buff_uglyface", GetFacingRight(), false);
 				if (this is PlayerEntity)
 				{
-					(this as PlayerEntity).ChangeHeadByIdx(PlayerEntity.eCharacterHeadIndices.uglyface);
+					(this as PlayerEntity).ChangeHeadByIdx((int)PlayerEntity.eCharacterHeadIndices.uglyface);
 				}
 			}
 			break;
@@ -1000,7 +962,7 @@ public partial class DamageableEntity : Entity
 				PlayEffect("buff_shithead", GetFacingRight(), false);
 				if (this is PlayerEntity)
 				{
-					(this as PlayerEntity).ChangeHeadByIdx(PlayerEntity.eCharacterHeadIndices.shithead);
+					(this as PlayerEntity).ChangeHeadByIdx((int)PlayerEntity.eCharacterHeadIndices.shithead);
 				}
 			}
 			break;

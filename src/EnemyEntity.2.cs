@@ -2,16 +2,6 @@ using UnityEngine;
 
 public partial class EnemyEntity : CharacterEntity 
 {
-	enum eAIRunAttackPhase
-	{
-		nothing,
-		attack,
-		run,
-		prepare_to_run,
-		run_after_attack,
-		pushed
-	}
-
 	protected bool Update_move_AI_move_to_weapon(out float horizMoving, out float vertMoving)
 	{
 		horizMoving = 0f;

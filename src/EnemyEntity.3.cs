@@ -3,46 +3,6 @@ using System;
 
 public partial class EnemyEntity : CharacterEntity
 {
-    #region AI_STUFF
-    public enum eEnemyCategory
-    {
-        not_enemy,
-        tutorial,
-        ally,
-        army_human,
-        infected_animal,
-        elite,
-        boss,
-    };
-
-    public enum eAIUnarmedAttack
-    {
-        retreat,
-        run_attack,
-        create_spell,
-        hang_attack,
-        drone_control,
-        deploy_weapon,
-        throw_unique_item,
-        teleport,
-        jump,
-        jump_attack,
-        none,
-    };
-
-    public enum eAIArmedAttack
-    {
-        retreat,
-        create_spell,
-        hang_attack,
-        throw_unique_item,
-        teleport,
-        jump,
-        jump_attack,
-        none
-    }
-    #endregion
-
     #region ANIM/AI_METHODS
     private void Enter_AI_comeback_attack()
     {

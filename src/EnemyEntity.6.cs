@@ -102,7 +102,7 @@ public partial class EnemyEntity : CharacterEntity {
 
         // These early returns decide priority. State-specific reactions (frozen, drone, special
         // weapon, bear trap, block) win over the generic knock and hit handling below.
-        if (p.damageAnimType == eDamageAnimType.none) {
+        if (p.damageAnimType == eDamageAnimType.no_damageanim) {
             return true;
         } else if (p.damageAnimType == eDamageAnimType.alone) {
             if (HasDOT(eDamageType.ice) && !HasBuff(eBuffType.invulnerability)) {
@@ -200,7 +200,7 @@ public partial class EnemyEntity : CharacterEntity {
                                 DamageableEntity execTargetEntity = null;
                                 float minSqrMagnitude = float.PositiveInfinity;
                                 Vector3 position = transform.position;
-                                for (int i = 0; i < MapData._Players.Length; ++i) {
+                                for (int i = 0; i < MapData._Players.Count; ++i) {
                                     PlayerEntity entity = MapData._Players[i];
                                     if (!entity.IsDamageable(this)) {
                                         continue;
@@ -365,7 +365,7 @@ public partial class EnemyEntity : CharacterEntity {
     protected virtual bool AI_AttackAnyOpponentsInAttackRange() {
 
         if (AI_PlayerIsMyEnemy) {
-            for (int i = 0; i < MapData._Players.Length; ++i) {
+            for (int i = 0; i < MapData._Players.Count; ++i) {
                 PlayerEntity entity = MapData._Players[i];
 
                 if (AreWeInSameTeam(entity)) {
@@ -490,7 +490,7 @@ public partial class EnemyEntity : CharacterEntity {
                     // category, and at least 3 seconds after the last one. Otherwise a light
                     // attack is used.
                     if ((opponent as EnemyEntity) ||
-                        _SpecialAttackCategory == eSpecialAttackCategory.normal ||
+                        _SpecialAttackCategory == eSpecialAttackCategory.nothing ||
                         Time.time - _SpecialAttackLastTime < 3f) {
 
                         AttackAnimState = eAnimState.attack_light;

@@ -595,7 +595,7 @@ public partial class EnemyEntity : CharacterEntity {
     /// Enemies of these categories never look for weapons to pick up. The other categories fall
     /// through to the base search.
     /// </summary>
-    protected override ItemEntity FindWeaponItemNearby(float range, bool allItem)
+    protected override ItemEntity FindWeaponItemNearby(float range, bool allItem = false)
     {
         switch (_EnemyCategory) {
         case eEnemyCategory.npc:

@@ -57,42 +57,18 @@ public partial class EnemyEntity : CharacterEntity
     // AI Update Random Target Weight
     [Header("AI Update Random Target Weight (nothing, pos, opponent)")]
     public float[] AI_UpdateRandomTargetWeight = new float[3] { 20.0f, 20.0f, 40.0f };
+    protected enum ai_update_random_target
+    {
+        nothing = 0,
+        pos,
+        opponent
+    }
     [Header("AI Find Item Nearby")]
     public float AI_FindItemNearbyRangeMove = 4.0f;
     public float AI_FindItemNearbyRangeAttack = 2.0f;
 
     // AI Category
-    public enum eEnemyCategory
-    {
-        player = 0,
-        infected_player,
-        infected_animal,
-        infected_human,
-        infected_explodable,
-        military,
-        army_human,
-        elite,
-        boss,
-        ally
-    }
     public eEnemyCategory _EnemyCategory;
-
-    // AI Unarmed Attack Enum
-    public enum eAIUnarmedAttack
-    {
-        light_or_heavy_attack = 0,
-        light_attack,
-        heavy_attack,
-        special_attack,
-        run_attack,
-        back_attack,
-        charge_attack,
-        spin_attack,
-        throw_item,
-        computer_attack,
-        way_back,
-        retreat
-    };
 
     [Header("AI Unarmed Attack Variations")]
     public eAIUnarmedAttack[] AI_UnarmedAttackVariations = new eAIUnarmedAttack[4] { eAIUnarmedAttack.light_or_heavy_attack, eAIUnarmedAttack.light_attack, eAIUnarmedAttack.heavy_attack, eAIUnarmedAttack.retreat };
@@ -105,52 +81,21 @@ public partial class EnemyEntity : CharacterEntity
     private bool AIUnarmedAttackCombinationProgress = false;
     protected float[] AI_Unarmed_light_or_heavy_attack_Weight = new float[2] { 20.0f, 20.0f };
 
-    // AI Armed Attack Enum
-    public enum eAIArmedAttack
-    {
-        weapon = 0,
-        weapon_or_last,
-        retreat
-    };
-
     [Header("AI Armed Attack Variations")]
     public eAIArmedAttack[] AI_ArmedAttackVariations = new eAIArmedAttack[6] { eAIArmedAttack.weapon, eAIArmedAttack.weapon, eAIArmedAttack.weapon_or_last, eAIArmedAttack.weapon_or_last, eAIArmedAttack.weapon_or_last, eAIArmedAttack.retreat };
     private int AIArmedAttackIdx = 0;
 
     // Execution Type
-    public enum eLightAttackCategory
-    {
-        eSwordee = 0,
-        eHardee,
-        eSwordee2,
-    };
-    public eLightAttackCategory _LightAttackCategory = eLightAttackCategory.eSwordee;
+    public eLightAttackCategory _LightAttackCategory = eLightAttackCategory.unarmed;
 
     // Category of the heavy attack that should be used when executing
-    public enum eHeavyAttackCategory
-    {
-        same_as_light_attack = 0,
-        chainsaw,
-        sword,
-        heavy_B
-    };
-    public eHeavyAttackCategory _HeavyAttackCategory = eHeavyAttackCategory.same_as_light_attack;
+    public eHeavyAttackCategory _HeavyAttackCategory = eHeavyAttackCategory.unarmed;
 
     // Types of special attacks
-    public enum eSpecialAttackCategory
-    {
-        same_type_as_heavy_attack = 0,
-        special_A
-    };
-    public eSpecialAttackCategory _SpecialAttackCategory = eSpecialAttackCategory.same_type_as_heavy_attack;
+    public eSpecialAttackCategory _SpecialAttackCategory = eSpecialAttackCategory.nothing;
 
     // Category of the heavy attack that should be used when executing from the back
-    public enum eBackAttackCategory
-    {
-        same_as_heavy_attack = 0,
-        sword_back_A
-    };
-    public eBackAttackCategory _BackAttackCategory = eBackAttackCategory.same_as_heavy_attack;
+    public eBackAttackCategory _BackAttackCategory = eBackAttackCategory.nothing;
 
     // AI keep_distance EndTimes
     [Header("AI keep_distance EndTimes")]
@@ -195,12 +140,7 @@ public partial class EnemyEntity : CharacterEntity
     protected bool ChooseAITargetPosFurther = false;
     protected Vector3 LastPosForAIMovement = new Vector3(Constants.GroundPosInvalid, Constants.GroundPosInvalid, Constants.GroundPosInvalid);
 
-    private enum eAIRunAttackPhase
-    {
-        phase1,
-        phase2
-    }
-    private eAIRunAttackPhase AIRunAttackPhase = eAIRunAttackPhase.phase1;
+    private eAIRunAttackPhase AIRunAttackPhase = eAIRunAttackPhase.nothing;
     private float AIRunAttackEndTime = 0.0f;
     private float AIRunAttackHorizontalMoving = 0.0f;
 

@@ -243,6 +243,7 @@ public class Entity : MonoBehaviour
 
     protected virtual void Awake()
     {
+        this._Transform = base.transform;
         this._Animator = base.GetComponent<Animator>();
         this._Renders = base.GetComponentsInChildren<Renderer>(true);
         Transform[] componentsInChildren = base.GetComponentsInChildren<Transform>(true);
@@ -631,7 +632,7 @@ public class Entity : MonoBehaviour
         }
     }
 
-    public void FadeIn(float fadeTime, bool fromZeroAlpha)
+    public void FadeIn(float fadeTime = 1f, bool fromZeroAlpha = true)
     {
         this._FadeTime = fadeTime;
         this._FadeFromAlpha = 0f;
@@ -693,7 +694,7 @@ public class Entity : MonoBehaviour
         yield break;
     }
 
-    public void SetVisible(bool visible)
+    public void SetVisible(bool v)
     {
         foreach (Renderer renderer in this._Renders)
         {
@@ -701,7 +702,7 @@ public class Entity : MonoBehaviour
             color.r = renderer.material.color.r;
             color.g = renderer.material.color.g;
             color.b = renderer.material.color.b;
-            if (visible)
+            if (v)
             {
                 // Showing restores the current fade alpha rather than full opacity, so a fade is
                 // not undone.
@@ -715,7 +716,7 @@ public class Entity : MonoBehaviour
         }
     }
 
-    public void FadeOutAndDestroy(float startTimeInSec)
+    public void FadeOutAndDestroy(float startTimeInSec = 3f)
     {
         // Destroying is shared with FlashOutAndDestroy, so whichever starts first wins and later
         // calls of either do nothing.
@@ -822,7 +823,7 @@ public class Entity : MonoBehaviour
         this.FacingRight = value;
     }
 
-    public void UseGravity(bool value)
+    public void UseGravity(bool value = true)
     {
         this.GravityUsed = value;
         // The start time feeds the fall-speed formula; turning gravity off zeroes it.
@@ -917,7 +918,7 @@ public class Entity : MonoBehaviour
         return false;
     }
 
-    public void MatchTargetEntity(Entity targetEntity, Vector3 deltaPos, float time, bool checkBlockMap, bool groundUnit, bool sortingOrderEnabled)
+    public void MatchTargetEntity(Entity targetEntity, Vector3 deltaPos, float time, bool checkBlockMap, bool groundUnit, bool sortingOrderEnabled = true)
     {
         this.MatchEntity = targetEntity;
         this.MatchEntityDeltaPos = deltaPos;
@@ -926,7 +927,7 @@ public class Entity : MonoBehaviour
         this.MatchTarget(this.MatchEntity.transform.position + this.MatchEntityDeltaPos, time, checkBlockMap, groundUnit, sortingOrderEnabled);
     }
 
-    public void MatchTarget(Vector3 targetPos, float time, bool checkBlockMap, bool groundUnit, bool sortingOrderEnabled)
+    public void MatchTarget(Vector3 targetPos, float time, bool checkBlockMap, bool groundUnit, bool sortingOrderEnabled = true)
     {
         // Only one match runs at a time; a new call cancels the previous one.
         if (this._MatchTargetCoroutine != null)
@@ -1162,15 +1163,15 @@ public class Entity : MonoBehaviour
         Utils.SetControllerGlyphPlayerControllerID(base.gameObject, playerControllerID);
     }
 
-    public void AnimatorPlay(int stateNameHash, int layer, float normalizedTime)
+    public void AnimatorPlay(int stateNameHash, int animationLayer = 0, float normalizedTime = 0f)
     {
-        this._Animator.Play(stateNameHash, layer, normalizedTime);
+        this._Animator.Play(stateNameHash, animationLayer, normalizedTime);
         this._AnimatorPlayHash = stateNameHash;
     }
 
-    public void AnimatorPlay(string stateNameString, int layer, float normalizedTime)
+    public void AnimatorPlay(string stateNameString, int animationLayer = 0, float normalizedTime = 0f)
     {
-        this._Animator.Play(stateNameString, layer, normalizedTime);
+        this._Animator.Play(stateNameString, animationLayer, normalizedTime);
         // The hash is kept so that IsCurrentAnimatorNameHashValid can compare it with the state
         // actually playing.
         this._AnimatorPlayHash = Animator.StringToHash(stateNameString);
@@ -1191,6 +1192,9 @@ public class Entity : MonoBehaviour
     protected bool _Initialized;
 
     protected MapData MapData;
+
+    [HideInInspector]
+    public Transform _Transform;
 
     [HideInInspector]
     public Animator _Animator;

@@ -457,7 +457,7 @@ public class FlyingEnemyEntity : EnemyEntity
             return true;
         }
 
-        if (p.damageAnimType == eDamageAnimType.none)
+        if (p.damageAnimType == eDamageAnimType.no_damageanim)
         {   // special case, do nothing
             return true;
         }

@@ -4,11 +4,7 @@ using Rewired;
 using UnityEngine.SceneManagement;
 using System;
 using System.Security.Cryptography;
-using WelreVan;
 using UnityEngine.UI;
-using WelreVan.MapEditor;
-using static BreastController;
-using UnityEngine.Rendering.PostProcessing;
 
 public partial class GameManager : MonoBehaviour
 {
@@ -234,7 +230,7 @@ public partial class GameManager : MonoBehaviour
 
 
     public void PlayEffectInAreaRandomIdx(MapData mapData, string effectID, int randomIdxMin, int randomIdxMax,
-                        Vector3 worldPos, float effectAreaRadius, int numInstances)
+                        Vector3 worldPos, float effectAreaRadius = 0f, int numInstances = 1)
     {
         float tolY = 0.6f;
 
@@ -344,12 +340,12 @@ public partial class GameManager : MonoBehaviour
     }
 
     //return y value
-    public float GetGroundY(Vector3 pos, float rayCastMaxDistance = 40)
+    public float GetGroundY(Vector3 pos, float addedRaycastDistance = 40)
     {
         // RaycastAll hits in no set order, so the highest hit on the collision layer is chosen
         // explicitly.
         RaycastHit[] hits = Physics.RaycastAll(pos, -Vector3.up,
-                            rayCastMaxDistance);
+                            addedRaycastDistance);
 
         float allHitMaxY = Constants.GroundPosInvalid;
         for (int i = 0; i < hits.Length; ++i)
@@ -368,7 +364,7 @@ public partial class GameManager : MonoBehaviour
 
     //returns true when target
     public bool DoAreaDamage(DamageableEntity.DoDamageParameters p,
-                        Entity entityWhichDoDamage, float damageAreaRadius, float deltaCenterX)
+                        Entity entityWhichDoDamage, float damageAreaRadius, float deltaCenterX = 0f)
     {
         bool hitOnTarget = false;
         for (int i = 0; i < entityWhichDoDamage.GetMapData().GetDamageableEntities().Count; i++)

@@ -530,7 +530,7 @@ public partial class GameManager : MonoBehaviour {
 
 	/// <summary>
 	/// This has the same rarity weighting as default items. A cloth is eligible only when its
-	/// blueprint has reached permanently_unlocked, unless AllBluePrintUnlockedTest is on. After
+	/// blueprint has reached unlocked, unless AllBluePrintUnlockedTest is on. After
 	/// that, each cloth can drop up to once per player in a run.
 	/// </summary>
 	private GameObject GetRandomClothPrefabInternal(float luckPercent, ClothTypeProperty[] clothes) {
@@ -564,7 +564,7 @@ public partial class GameManager : MonoBehaviour {
 			}
 
 			// test to make sure all the blueprints are unlocked
-			if (!AllBluePrintUnlockedTest && GetBluePrintPhaseHighest(ItemEntity.eBluePrintCategory.clothes, clothes[i].BluePrintType) < BluePrintProperty.eBluePrintPhase.permanently_unlocked) {
+			if (!AllBluePrintUnlockedTest && GetBluePrintPhaseHighest(ItemEntity.eBluePrintCategory.clothes, clothes[i].BluePrintType) < BluePrintProperty.eBluePrintPhase.unlocked) {
 				probabilities[i] = 0;
 
 			}
@@ -657,7 +657,7 @@ public partial class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only blueprints whose lowest phase is still undiscovered can be picked. Marking the chosen
+	/// Only blueprints whose lowest phase is still not_known can be picked. Marking the chosen
 	/// one dropped_in_this_run removes it from later picks. This path does not apply the
 	/// fewer-than-3 coin flip.
 	/// </summary>
@@ -691,7 +691,7 @@ public partial class GameManager : MonoBehaviour {
 					break;
 			}
 
-			if (GetBluePrintPhaseLowest(ItemEntity.eBluePrintCategory.clothes, blueprints[i].BluePrintType) != BluePrintProperty.eBluePrintPhase.undiscovered) {
+			if (GetBluePrintPhaseLowest(ItemEntity.eBluePrintCategory.clothes, blueprints[i].BluePrintType) != BluePrintProperty.eBluePrintPhase.not_known) {
 				probabilities[i] = 0;
 			}
 		}
@@ -808,7 +808,7 @@ public partial class GameManager : MonoBehaviour {
 			}
 
 			// test to make sure all the blueprints are unlocked
-			if (!AllBluePrintUnlockedTest && GetBluePrintPhaseHighest(ItemEntity.eBluePrintCategory.spells, spells[i].BluePrintType) < BluePrintProperty.eBluePrintPhase.permanently_unlocked) {
+			if (!AllBluePrintUnlockedTest && GetBluePrintPhaseHighest(ItemEntity.eBluePrintCategory.spells, spells[i].BluePrintType) < BluePrintProperty.eBluePrintPhase.unlocked) {
 				probabilities[i] = 0;
 
 			}
@@ -967,7 +967,7 @@ public partial class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// This has the same rules as cloth blueprints but in the spells category. Only undiscovered
+	/// This has the same rules as cloth blueprints but in the spells category. Only not_known
 	/// blueprints qualify, and the pick is marked dropped_in_this_run.
 	/// </summary>
 	private GameObject GetRandomSpellBluePrintPrefabInternal(float luckPercent, SpellTypeProperty[] blueprints) {
@@ -1000,7 +1000,7 @@ public partial class GameManager : MonoBehaviour {
 					break;
 			}
 
-			if (GetBluePrintPhaseLowest(ItemEntity.eBluePrintCategory.spells, blueprints[i].BluePrintType) != BluePrintProperty.eBluePrintPhase.undiscovered) {
+			if (GetBluePrintPhaseLowest(ItemEntity.eBluePrintCategory.spells, blueprints[i].BluePrintType) != BluePrintProperty.eBluePrintPhase.not_known) {
 				probabilities[i] = 0;
 			}
 		}

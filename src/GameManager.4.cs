@@ -265,7 +265,7 @@ public partial class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Same weighting as the weapon draw, but only blueprints still in the idle phase in every
+    /// Same weighting as the weapon draw, but only blueprints still in the not_known phase in every
     /// record qualify. The chosen one is marked dropped_in_this_run, so it cannot be drawn again
     /// this run. The method returns the blueprint pickup, not the weapon itself.
     /// </summary>
@@ -289,7 +289,7 @@ public partial class GameManager : MonoBehaviour
                 case eItemRarity.epic: w[i] = epicChance; break;
                 case eItemRarity.legendary: w[i] = legendaryChance; break;
             }
-            if (GetBluePrintPhaseLowest(ItemEntity.eBluePrintCategory.weapons, blueprints[i].BluePrintType) != BluePrintProperty.eBluePrintPhase.idle)
+            if (GetBluePrintPhaseLowest(ItemEntity.eBluePrintCategory.weapons, blueprints[i].BluePrintType) != BluePrintProperty.eBluePrintPhase.not_known)
             {
                 w[i] = 0;
             }
@@ -508,7 +508,7 @@ public partial class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Every ability has an equal weight of 100, and luck has no effect. Only idle abilities
+    /// Every ability has an equal weight of 100, and luck has no effect. Only not_known abilities
     /// qualify, plus those in condition_not_met whose condition is now satisfied. The winner is
     /// marked dropped_in_this_run.
     /// </summary>
@@ -520,16 +520,16 @@ public partial class GameManager : MonoBehaviour
             w[i] = 100;
 
             BluePrintProperty.eBluePrintPhase phase = GetBluePrintPhaseLowest(ItemEntity.eBluePrintCategory.abilities, _BluePrintCatalogueAbilities[i].Type);
-            if (phase != BluePrintProperty.eBluePrintPhase.idle)
+            if (phase != BluePrintProperty.eBluePrintPhase.not_known)
             {
                 float w_save = w[i];
                 w[i] = 0;
 
-                // The weight is restored only for condition_not_met. Any other non-idle phase
+                // The weight is restored only for condition_not_met. Any other phase than not_known
                 // stays at 0.
                 if (phase == BluePrintProperty.eBluePrintPhase.condition_not_met)
                 {
-                    if (_BluePrintCatalogueAbilities[i].ConditionBluePrint != ItemEntity.eBluePrintType.None)
+                    if (_BluePrintCatalogueAbilities[i].ConditionBluePrint != ItemEntity.eBluePrintType.invalid)
                     {
                         BluePrintProperty.eBluePrintPhase conditionPhase = GetBluePrintPhaseLowest(ItemEntity.eBluePrintCategory.abilities, _BluePrintCatalogueAbilities[i].ConditionBluePrint);
                         // The phases are compared by order, so any phase at or beyond unlocked
@@ -719,7 +719,7 @@ public partial class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Relic blueprints are drawn from the same relic array. Only those still idle in every record
+    /// Relic blueprints are drawn from the same relic array. Only those still not_known in every record
     /// can drop.
     /// </summary>
     public GameObject GetRandomRelicBluePrintPrefab(float luckPercent)
@@ -744,7 +744,7 @@ public partial class GameManager : MonoBehaviour
                 case eItemRarity.epic: w[i] = epicChance; break;
                 case eItemRarity.legendary: w[i] = legendaryChance; break;
             }
-            if (GetBluePrintPhaseLowest(ItemEntity.eBluePrintCategory.relics, blueprints[i].BluePrintType) != BluePrintProperty.eBluePrintPhase.idle)
+            if (GetBluePrintPhaseLowest(ItemEntity.eBluePrintCategory.relics, blueprints[i].BluePrintType) != BluePrintProperty.eBluePrintPhase.not_known)
             {
                 w[i] = 0;
             }
@@ -1017,7 +1017,7 @@ public partial class GameManager : MonoBehaviour
         return spellProperty;
     }
 
-    public void DoCameraAnimation(Entity entity, CameraScript.eCameraAnimationPriority priority, string animationID, Vector3 zoomPos)
+    public void DoCameraAnimation(Entity entity, CameraScript.eCameraAnimationPriority priority, string animationID, Vector3 zoomPos = default(Vector3))
     {
         // Entities on a map other than the active one trigger no camera animation.
         if (entity.GetMapData() != ActiveMapData)

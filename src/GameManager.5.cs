@@ -49,7 +49,7 @@ public partial class GameManager : MonoBehaviour
 
 		// Weather is only chosen while the outside weather is invalid, so it carries over to later
 		// missions. Inside weather keeps its previous value when the template lists none.
-		if (GlobalOutsideWeather == eWeatherID.invalid)
+		if (GlobalOutsideWeather == eWeatherID.not_set)
 		{
 			SetRandomGlobalOutsideWeather();
 			if (_MissionTemplates[ActiveMissionIdx].InsideWeathers.Length > 0)
@@ -143,7 +143,7 @@ public partial class GameManager : MonoBehaviour
 			{
 				continue;
 			}
-			if(biomeType != eBiomeType.no_biome)
+			if(biomeType != eBiomeType.not_defined)
 			{
 				if (_RoomCatalogue[i].Biome != biomeType)
 				{

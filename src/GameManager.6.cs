@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.Rendering;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Rewired; // Import the Rewired namespace
@@ -85,11 +84,11 @@ public partial class GameManager : MonoBehaviour
 
                 // If the global weather is still undefined, the map's own default weather stays in
                 // place.
-                if (GlobalOutsideWeather != eWeatherID.undefined) ActiveMapData.CurrentWeather = GlobalOutsideWeather;
+                if (GlobalOutsideWeather != eWeatherID.not_set) ActiveMapData.CurrentWeather = GlobalOutsideWeather;
             }
             else if (ActiveMapData.GlobalInsideWeatherEnabled)
             {
-                if (GlobalInsideWeather != eWeatherID.undefined) ActiveMapData.CurrentWeather = GlobalInsideWeather;
+                if (GlobalInsideWeather != eWeatherID.not_set) ActiveMapData.CurrentWeather = GlobalInsideWeather;
             }
         }
 

@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using Rewired;
 using UnityEngine.UI;
 using System;
-using UnityEngine.Rendering;
 using AmplifyColor;
 
 public partial class GameManager : MonoBehaviour

@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 public partial class GameManager : MonoBehaviour
 {
     //singleton, it will be later overwritten in the awake function with a reference to itself
-    public static GameManager _Instance;
 
     // ------------------------------------------------ PUBLIC ATTRIBUTES ------------------------------------------------------
 
@@ -323,7 +322,7 @@ public partial class GameManager : MonoBehaviour
         }
         else if (!MissionGenerated)
         {
-            if (ActiveMissionType == GameManager.eMissionType.nothing)
+            if (ActiveMissionType == GameManager.eMissionType.invalid)
             {
                 ActiveMissionType = GameManager.eMissionType.mission_1;
             }

@@ -26,6 +26,16 @@ public class GlobalManager : MonoBehaviour {
         nintendo_switch_joycon_right = 6
     };
 
+    public enum eDisplayMode
+    {
+        fullscreen = 0,
+        window_1920x1080 = 1,
+        window_1600x900 = 2,
+        window_1280x720 = 3,
+        window_960x540 = 4,
+        window_640x360 = 5
+    };
+
     public static GlobalManager _Instance = null;
     public HardwareJoystickMap Joystick_MicrosoftXbox360;
     public HardwareJoystickMap Joystick_SonyDualShock4;

@@ -1384,7 +1384,7 @@ public class ItemEntity : Entity
         }
     }
 
-    public override void DestroyEntity(float time)
+    public override void DestroyEntity(float time = 0f)
     {
         if (Destroyed)
             return;
@@ -1468,7 +1468,7 @@ public class ItemEntity : Entity
         }
     }
 
-    public override void ModifyAnimNodeRotation(float x, float y, float z)
+    public override void ModifyAnimNodeRotation(float x = 0f, float y = 0f, float z = 0f)
     {
         base.ModifyAnimNodeRotation(x, y, z);
         if (Shadow)
@@ -4481,7 +4481,7 @@ public class ItemEntity : Entity
                 }
             }
         }
-        _DoDamageParameters.damageAnimType = _DoDamageParameters.damage1.Damage >= 20 ? DamageableEntity.eDamageAnimType.knock_down : DamageableEntity.eDamageAnimType.knock;
+        _DoDamageParameters.damageAnimType = _DoDamageParameters.damage1.Damage >= 20 ? DamageableEntity.eDamageAnimType.knock : DamageableEntity.eDamageAnimType.knock;
         _DoDamageParameters.itemType = _ItemTypeWhenThrown;
     }
 
@@ -5346,7 +5346,7 @@ public class ItemEntity : Entity
         }
     }
 
-    public void StartWeaponAttackAnim(float time)
+    public void StartWeaponAttackAnim(float time = 0f)
     {
         if (_Animator.HasState(0, _Hash_attack))
         {

@@ -558,7 +558,7 @@ public class PetEntity : DamageableEntity
 			return true;
 		}
 
-		if( p.damageAnimType == eDamageAnimType.invalid || p.damageAnimType == eDamageAnimType.alone )
+		if( p.damageAnimType == eDamageAnimType.no_damageanim || p.damageAnimType == eDamageAnimType.alone )
 			return true;
 
 		if( IsUnstoppable() )

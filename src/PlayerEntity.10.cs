@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using SmartLocalization;
-
 using Rewired;
 
 public partial class PlayerEntity : CharacterEntity

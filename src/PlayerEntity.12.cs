@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Rewired;
 
-public class PlayerEntity : CharacterEntity
+public partial class PlayerEntity : CharacterEntity
 {
 
 	/// <summary>

@@ -530,9 +530,9 @@ public partial class PlayerEntity : CharacterEntity
 		if( GameManager._Instance.AllBluePrintUnlockedTest ) return true;
 
 		PlayerProgress		progress = GameManager._Instance.GetPlayerProgress( _PlayerId );
-		// Counts as unlocked once the blueprint reaches the popup_shown phase or any later one.
+		// Counts as unlocked once the blueprint reaches the unlocked phase (written once the unlock pop-up is shown) or any later one.
 		// With no progress record it is locked.
-		if( progress != null && progress.GetBluePrintPhase( ItemEntity.eBluePrintCategory.abilities, id ) >= (int)GameManager.BluePrintProperty.eBluePrintPhase.popup_shown )	return true;
+		if( progress != null && progress.GetBluePrintPhase( ItemEntity.eBluePrintCategory.abilities, id ) >= GameManager.BluePrintProperty.eBluePrintPhase.unlocked )	return true;
 		
 		return false;
 	}

@@ -9,7 +9,7 @@ public partial class PlayerEntity : CharacterEntity
 
         // UD
         {
-            StatisticsID[idx] = Entity.GetIDString(Entity.ePrimaryStatistic.unarmed_damage);
+            StatisticsID[idx] = GetIDString(Entity.ePrimaryStatistic.unarmed_damage);
             StatisticsColor[idx] = Constants.Color_PrimaryStatisticsModifiers;
 
             float valueModified = GetModifiedUnarmedBaseDamage();
@@ -36,7 +36,7 @@ public partial class PlayerEntity : CharacterEntity
 
         // CRIT
         {
-            StatisticsID[idx] = Entity.GetIDString(Entity.ePrimaryStatistic.critical);
+            StatisticsID[idx] = GetIDString(Entity.ePrimaryStatistic.critical);
             StatisticsColor[idx] = Constants.Color_PrimaryStatisticsModifiers;
 
             float valueModified = GetModifiedPrimaryStatistic(Entity.ePrimaryStatistic.critical, _CriticalDamagePercent);
@@ -63,7 +63,7 @@ public partial class PlayerEntity : CharacterEntity
 
         // RECH
         {
-            StatisticsID[idx] = Entity.GetIDString(Entity.ePrimaryStatistic.recharge);
+            StatisticsID[idx] = GetIDString(Entity.ePrimaryStatistic.recharge);
             StatisticsColor[idx] = Constants.Color_PrimaryStatisticsModifiers;
 
             float valueModified = GetModifiedPrimaryStatistic(Entity.ePrimaryStatistic.recharge, _SpellRechargeSpeed);
@@ -82,7 +82,7 @@ public partial class PlayerEntity : CharacterEntity
 
         // LUCK
         {
-            StatisticsID[idx] = Entity.GetIDString(Entity.ePrimaryStatistic.luck);
+            StatisticsID[idx] = GetIDString(Entity.ePrimaryStatistic.luck);
             StatisticsColor[idx] = Constants.Color_PrimaryStatisticsModifiers;
 
             float valueModified = GetModifiedPrimaryStatistic(Entity.ePrimaryStatistic.luck, _Luck);
@@ -117,7 +117,7 @@ public partial class PlayerEntity : CharacterEntity
                 if (percent == 100.0f)
                     continue;
 
-                StatisticsID[idx] = Entity.GetIDString(resistance);
+                StatisticsID[idx] = GetIDString(resistance);
                 StatisticsColor[idx] = Constants.Color_ResistanceModifiers;
                 StatisticsValue[idx] = ((int)((percent > 0.0f ? 0.5f : (-0.5f)) + 100.0f - percent)).ToString() + "%";
 

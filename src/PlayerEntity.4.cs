@@ -632,7 +632,7 @@ public partial class PlayerEntity : CharacterEntity
       CPRButtonBar.transform.position = this.transform.position + (GetFacingRight() ? this.CPRButtonUIDelta : this.CPRButtonUIDeltaFacingLeft);
     }
 
-    for (int i = 0; i < this.CPRButtonUIs.Length; ++i)
+    for (int i = 0; i < this.CPRButtonUIs.Count; ++i)
     {
       Entity e = this.CPRButtonUIs[i];
       if (CPRInProgressEntity != null)
@@ -649,7 +649,7 @@ public partial class PlayerEntity : CharacterEntity
       }
     }
 
-    for (int i = 0; i < this.CPRReadyButtonUIs.Length; ++i)
+    for (int i = 0; i < this.CPRReadyButtonUIs.Count; ++i)
     {
       Entity e = this.CPRReadyButtonUIs[i];
       if (CPRInProgressEntity != null)

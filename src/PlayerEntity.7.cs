@@ -42,7 +42,7 @@ public partial class PlayerEntity : CharacterEntity
                 // Light attack is also the key for skills, buying, pickup and talking, so no
                 // attack starts when one of those combos is pressed with it.
                 if (StatusPanelVisible &&
-                    StatusPanel.GetActivePanel() == PlayerStatusPanel.ePanel.character_status &&
+                    StatusPanel.GetActivePanel() == PlayerStatusPanel.eStatusPanel.spells &&
                     (_PlayerInput.SkillButton1Pressed || _PlayerInput.SkillButton2Pressed || _PlayerInput.SkillButton3Pressed || _PlayerInput.SkillButton4Pressed))
                 {
                     // Nothing
@@ -84,7 +84,7 @@ public partial class PlayerEntity : CharacterEntity
             else if (_PlayerInput.HeavyAttackButtonPressed)
             {
                 if (StatusPanelVisible &&
-                    StatusPanel.GetActivePanel() == PlayerStatusPanel.ePanel.character_status &&
+                    StatusPanel.GetActivePanel() == PlayerStatusPanel.eStatusPanel.spells &&
                     (_PlayerInput.SkillButton1Pressed || _PlayerInput.SkillButton2Pressed || _PlayerInput.SkillButton3Pressed || _PlayerInput.SkillButton4Pressed))
                 {
                     // Nothing

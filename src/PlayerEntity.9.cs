@@ -157,7 +157,7 @@ public partial class PlayerEntity : CharacterEntity
 				newHp = newHp + 20;
 				// The executing player and dead players are skipped; only living teammates get the
 				// effect and the heal.
-				for (int i = 0; i < MapData._Players.Length; i++) {
+				for (int i = 0; i < MapData._Players.Count; i++) {
 					if (MapData._Players [i] == this)
 						continue;
 					if (MapData._Players [i]._CurrentHP <= 0)

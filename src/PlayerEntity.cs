@@ -225,6 +225,13 @@ public partial class PlayerEntity : CharacterEntity
 	private int DefaultClothIdx = -1; 
 	private int HeadOriginalSpritesIdx = -1;
 
+	// Random heads come from the first 12 sets of _HeadSprites; the buff heads follow them.
+	public enum eCharacterHeadIndices
+	{
+		uglyface = 12,
+		shithead = 13
+	}
+
 	public GameObject DefaultActiveItemPrefab;
 
 	private float LieAndStandUpAutomaticallyEndTime = Mathf.Infinity;

@@ -557,7 +557,7 @@ public class PlayerPanel : MonoBehaviour {
 		}
 	}
 
-	public void SetSpellBarPercent(int spellIdx, float percent, bool enableSpellReadyAnims, bool startBoost)
+	public void SetSpellBarPercent(int spellIdx, float percent, bool enableSpellReadyAnims = false, bool startBoost = false)
 	{
 		// Percent 0..100 maps to fillAmount 0..1. Red while charging, green when full, which also
 		// ends a slot's empty status.

@@ -283,7 +283,7 @@ public class ShowControllerGlyph : MonoBehaviour
                         // Hardware glyphs are used when this device has its own set; otherwise the
                         // element is mapped through the controller's first template to the Xbox
                         // 360 set.
-                        if (GlobalManager._Instance.ControllerIconType == GlobalManager.eControllerIconType.by_plugged_in_controller) {
+                        if (GlobalManager._Instance.ControllerIconType == GlobalManager.eControllerIconType.autodetected) {
 
                             //find out, do we have glyph set for this controller, if no, then use by controller template
 

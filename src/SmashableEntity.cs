@@ -203,7 +203,7 @@ public class SmashableEntity : DamageableEntity {
         }
     }
 
-    public override void DestroyEntity(float time)
+    public override void DestroyEntity(float time = 0f)
     {
         if (Destroyed)
         {
@@ -2106,7 +2106,7 @@ public class SmashableEntity : DamageableEntity {
 
     public void DoHitEffectAndAnimFromCode(DamageableEntity.eDamageAnimType damageAnimType, DamageableEntity entityWhoAttack, bool enableMatchTarget)
     {
-        if (damageAnimType == global::DamageableEntity.eDamageAnimType.none || damageAnimType == global::DamageableEntity.eDamageAnimType.alone)
+        if (damageAnimType == global::DamageableEntity.eDamageAnimType.no_damageanim || damageAnimType == global::DamageableEntity.eDamageAnimType.alone)
         {
             return;
         }

@@ -232,6 +232,14 @@ public class SoundManager : MonoBehaviour
 		MasterMixer.ClearFloat ("musicVol");
 	}
 
+	public enum eSfxMixerSnapshots
+	{
+		snapshot_default = 0,
+		reverb_indoor = 1,
+		reverb_dungeon_1 = 2,
+		reverb_dungeon_2 = 3
+	}
+
 	/// <summary>
 	/// Weights go to SfxMixerSnapshots in order, so that array needs at least two entries; any
 	/// variation other than 0 to 3 does nothing.
@@ -387,7 +395,7 @@ public class SoundManager : MonoBehaviour
     //
     // Ambient
     //
-    public SoundData PlayAmbient (GameObject audioOwnerGameObject, string id, bool fade)
+    public SoundData PlayAmbient (GameObject audioOwnerGameObject, string id, bool fade = false)
 	{
 		int soundIdx = -1;
 		for (int i = 0; i < AmbientSoundProtos.Length; ++i) {
@@ -426,7 +434,7 @@ public class SoundManager : MonoBehaviour
 		return newSD;
 	}
 
-	public void StopAmbient (GameObject audioOwnerGameObject, string id, bool fade)
+	public void StopAmbient (GameObject audioOwnerGameObject, string id, bool fade = true)
 	{
 		SoundData targetSD = null;
 
@@ -557,7 +565,7 @@ public class SoundManager : MonoBehaviour
 		return sd;
 	}
 
-	public void StopSfx (GameObject audioOwnerGameObject, string id, bool fade)
+	public void StopSfx (GameObject audioOwnerGameObject, string id, bool fade = true)
 	{
 		SoundData targetSD = null;
 

@@ -16,7 +16,7 @@ public class SpawnPointAir : MonoBehaviour
 
 		GameObject go = GameManager._Instance.CreateGameObject (GameManager._Instance.GetEnemyPrefab(enemyProperty.Type), pos, Quaternion.identity, GameManager.eParentType.mapdata, GameManager._Instance.GetActiveMapData ());
 		EnemyEntity et = go.GetComponent<EnemyEntity> ();
-		if(enemyProperty.WeaponType != WeaponEntity.eWeaponType.none)
+		if(enemyProperty.WeaponType != ItemEntity.eWeaponType.invalid)
         {
             et.DefaultWeaponTypeForced = enemyProperty.WeaponType;
         }

@@ -118,7 +118,7 @@ public class SpawnPointEnemy : MonoBehaviour {
 		GameObject enemyGameObject = GameManager._Instance.CreateGameObject ( GameManager._Instance.GetEnemyPrefab ( enemyType ), vTargetPosition, Quaternion.identity, GameManager.eParentType.mapdata, GameManager._Instance.GetActiveMapData() );
 		EnemyEntity enemyEntity = enemyGameObject.GetComponent<EnemyEntity>();
 		// Weapon must be forced before Initialize so the enemy starts with it.
-		if ( defaultWeaponType != ItemEntity.eWeaponType.NONE ) {
+		if ( defaultWeaponType != ItemEntity.eWeaponType.invalid ) {
 			enemyEntity.DefaultWeaponTypeForced = defaultWeaponType;
 		}
 		enemyEntity.Initialize();

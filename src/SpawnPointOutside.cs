@@ -23,7 +23,7 @@ public class SpawnPointOutside : MonoBehaviour {
 		EnemyEntity enemyEntity = enemyGameObject.GetComponent<EnemyEntity>();
 		
 		// set weapon before call Initialize()
-		if ( enemyInSpawnPoint.WeaponType != ItemEntity.eWeaponType.NONE )
+		if ( enemyInSpawnPoint.WeaponType != ItemEntity.eWeaponType.invalid )
 			enemyEntity.DefaultWeaponTypeForced = enemyInSpawnPoint.WeaponType;
 
 

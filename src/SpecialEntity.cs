@@ -2558,7 +2558,7 @@ public class SpecialEntity : DamageableEntity
 		}
 
 		// If there is no knock effect then stop here
-		if(p.damageAnimType == eDamageAnimType.dot ||
+		if(p.damageAnimType == eDamageAnimType.no_damageanim ||
 			p.damageAnimType == eDamageAnimType.alone)
 		{
 			return true;

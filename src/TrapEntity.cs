@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class TrapEntity : Entity
 {
@@ -614,8 +615,8 @@ public class TrapEntity : Entity
 
     private bool IsTrapActivatedByPlayer()
     {
-        PlayerEntity[] players = MapData._Players;
-        for(int i=0 ; i<players.Length ; i++)
+        List<PlayerEntity> players = MapData._Players;
+        for(int i=0 ; i<players.Count ; i++)
         {
             PlayerEntity player = players[i];
             // Creatures in mid-air never trigger or take trap damage.
