@@ -66,6 +66,8 @@ namespace UnityEngine
         [NonSerialized] int m_Serial;
 
         public float speed { get => m_Speed; set => m_Speed = value; }
+        // Stand-in only: the current state's name, for the host's screen.
+        public string CurrentStateName => m_HasState ? (m_State.name.Length > 0 ? m_State.name : "#" + m_StateHash) : "";
 
         // FNV-1a over the UTF-8 bytes of the name.
         public static int StringToHash(string name)

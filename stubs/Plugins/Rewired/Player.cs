@@ -32,9 +32,10 @@ namespace Rewired
         public string name { get; }
         public ControllerHelper controllers { get; }
 
+        // The host presses between frames; EngineLoop.RunFrame counts the frame up first, so the press starts on the next one.
         internal void Press(int actionId, float value, int frames)
         {
-            _holds[actionId] = new Hold { frame = Time.frameCount, frames = frames, value = value };
+            _holds[actionId] = new Hold { frame = Time.frameCount + 1, frames = frames, value = value };
             lastActiveController = ReInput.keyboard;
         }
 

@@ -24,7 +24,7 @@ namespace Rewired
         }
 
         /// <summary>
-        /// Host input: presses an action (any of its names) for a player, held for the seconds given (at least one frame).
+        /// Host input: presses an action (any of its names) for a player from the next frame, held for the seconds given (at least one frame).
         /// A trailing '-' gives the axis value -1, no sign or a trailing '+' gives +1. False for an unknown action or player.
         /// </summary>
         public static bool Press(string actionName, int playerId, float seconds)
