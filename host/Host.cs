@@ -15,7 +15,16 @@ public static class Host
 
     public static void Start(string firstScene = "boot")
     {
+        // A start in the same process (tests): the earlier world goes, so the managers' _Instance fields read null.
+        foreach (Scene scene in SceneManager.GetAllLoadedScenes())
+        {
+            foreach (GameObject root in scene.GetRootGameObjects())
+            {
+                UnityEngine.Object.DestroyImmediate(root);
+            }
+        }
         EngineLoop.Reset();
+        PlayerPrefs.Reload();
         ReInput.Reset();
         Application.HasQuit = false;
         Ended = false;
@@ -71,7 +80,8 @@ public static class Host
         {
             return "unknown action or player: " + line.Trim() + "\n";
         }
-        Run(Frames(held));
+        // Then one frame released, so that the next press is a new one (as a key let go between two presses).
+        Run(Frames(held) + 1);
         return Ended ? "the game has quit\n" : "";
     }
 
@@ -88,7 +98,8 @@ public static class Host
                 Describe(root.transform, 1, sb);
             }
         }
-        if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null)
+        if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null &&
+            EventSystem.current.currentSelectedGameObject.activeInHierarchy)
         {
             sb.Append("selected: ").Append(EventSystem.current.currentSelectedGameObject.name).Append('\n');
         }

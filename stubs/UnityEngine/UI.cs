@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (Unity engine API, not available here): Text, Image, Selectable and Button keep their state; Button.onClick runs on submit or click.
+// Stand-in for UnityEngine.UI (Unity engine API, not available here): Text, Image, Selectable and Button keep their state; Button.onClick runs on submit or click; Selectable finds its neighbour in a direction by position.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -57,6 +57,35 @@ namespace UnityEngine.UI
         }
         public virtual void OnPointerEnter(PointerEventData eventData) { }
         public virtual void OnPointerExit(PointerEventData eventData) { }
+
+        public Selectable FindSelectableOnLeft() => FindSelectable(new Vector3(-1f, 0f, 0f));
+        public Selectable FindSelectableOnRight() => FindSelectable(new Vector3(1f, 0f, 0f));
+        public Selectable FindSelectableOnUp() => FindSelectable(new Vector3(0f, 1f, 0f));
+        public Selectable FindSelectableOnDown() => FindSelectable(new Vector3(0f, -1f, 0f));
+
+        // Automatic navigation: the active interactable Selectable that lies most nearly in that direction, by
+        // position (the projection on the direction over the squared distance).
+        public Selectable FindSelectable(Vector3 direction)
+        {
+            Selectable best = null;
+            float bestScore = 0f;
+            foreach (GameObject go in SceneManagement.SceneManager.AllGameObjects())
+            {
+                foreach (Selectable s in go.GetComponents<Selectable>())
+                {
+                    if (s == this || !s.interactable || !s.isActiveAndEnabled)
+                        continue;
+                    Vector3 v = s.transform.position - transform.position;
+                    float dot = Vector3.Dot(direction, v);
+                    if (dot > 0f && dot / v.sqrMagnitude > bestScore)
+                    {
+                        bestScore = dot / v.sqrMagnitude;
+                        best = s;
+                    }
+                }
+            }
+            return best;
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler

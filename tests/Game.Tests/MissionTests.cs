@@ -1,0 +1,43 @@
+using UnityEngine;
+using Xunit;
+
+public class MissionTests
+{
+    // After character selection the player stands in the mission's first room; walking is stopped by block polygons,
+    // the camera follows within the room's bounds, and the open door leads to the next room.
+    [Fact]
+    public void WalkThroughTheFirstRoomToTheNext()
+    {
+        TestSetup.FreshDataFolder();
+        Host.Start("mission");
+        foreach (string line in new[] { "wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2" })
+        {
+            Host.Execute(line);
+        }
+        MapData room = GameManager._Instance.GetActiveMapData();
+        PlayerEntity player = room._Players[0];
+        Assert.Equal("camp_main", player.gameObject.scene.name);
+        Assert.Contains("  punk_girl (-8.1, 100, 0)", Host.Screen());
+        Assert.True(room.IsBlock(new Vector3(0f, 100f, 0f)) && room.IsBlock(new Vector3(0f, 100f, 4f)));
+        Assert.False(room.IsBlock(new Vector3(-5f, 100f, 0f)));
+
+        Host.Execute("HorizontalMove_R 1 1");
+        Assert.InRange(player.transform.position.x, -6f, -1f);
+        Host.Execute("HorizontalMove_R 1 2");
+        Assert.InRange(player.transform.position.x, -1.5f, -1f);
+        Host.Execute("VerticalMove_Up 1 1");
+        Host.Execute("HorizontalMove_R 1 3");
+        Assert.InRange(player.transform.position.z, 2.5f, 3f);
+        Assert.InRange(player.transform.position.x, 9.5f, 10f);
+        Host.Execute("wait 2");
+        Assert.InRange(GameManager._Instance._CameraScript.transform.position.x, 5f, 6f);
+
+        Host.Execute("VerticalMove_Down 1 0.75");
+        Host.Execute("HorizontalMove_R 1 1");
+        Host.Execute("wait 2");
+        Assert.Equal("aboveground_tutorial", player.gameObject.scene.name);
+        Assert.Contains("  punk_girl (-8.1, 300, 0)", Host.Screen());
+        Assert.Equal(2, GameManager._Instance.GetMissionRoomNumActive());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
