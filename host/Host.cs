@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using Rewired;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -86,7 +87,7 @@ public static class Host
     }
 
     // What a renderer would show: active texts, the selected UI object, images and sprites with their positions,
-    // animator states, and the AudioSources that play.
+    // animator states, the AudioSources that play, and the audio mixers' snapshots.
     public static string Screen()
     {
         StringBuilder sb = new StringBuilder();
@@ -96,6 +97,22 @@ public static class Host
             foreach (GameObject root in scene.GetRootGameObjects())
             {
                 Describe(root.transform, 1, sb);
+            }
+        }
+        // The audio mixers' snapshots (paused/unpaused, reverb blend) as the last transition set them.
+        if (SoundManager._Instance != null)
+        {
+            foreach (AudioMixer mixer in new[] { SoundManager._Instance.MasterMixer, SoundManager._Instance.SfxMixer })
+            {
+                if (mixer != null && mixer.LastSnapshots != null)
+                {
+                    sb.Append("mixer ").Append(mixer.name).Append(" snapshot");
+                    for (int i = 0; i < mixer.LastSnapshots.Length && i < mixer.LastWeights.Length; i++)
+                    {
+                        sb.Append(' ').Append(mixer.LastSnapshots[i].name).Append(' ').Append(mixer.LastWeights[i].ToString("0.##", CultureInfo.InvariantCulture));
+                    }
+                    sb.Append('\n');
+                }
             }
         }
         if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null &&

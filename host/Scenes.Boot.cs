@@ -107,20 +107,76 @@ public static partial class Scenes
         sound.OtherSfxMixerGroup = new AudioMixerGroup(sound.SfxMixer, "Other");
         sound.PausedSnapshot = new AudioMixerSnapshot(sound.MasterMixer, "Paused");
         sound.UnpausedSnapshot = new AudioMixerSnapshot(sound.MasterMixer, "Unpaused");
-        sound.SfxMixerSnapshots = new AudioMixerSnapshot[4];
-        foreach (SoundManager.eSfxMixerSnapshots s in Enum.GetValues(typeof(SoundManager.eSfxMixerSnapshots)))
-        {
-            sound.SfxMixerSnapshots[(int)s] = new AudioMixerSnapshot(sound.SfxMixer, s.ToString());
-        }
+        // The reverb blends weigh two snapshots: the default one and the reverb.
+        sound.SfxMixerSnapshots = new[] { new AudioMixerSnapshot(sound.SfxMixer, "snapshot_default"), new AudioMixerSnapshot(sound.SfxMixer, "reverb") };
         // Music: the first track plays during the boss UI, a random one in the mission, the last one in the menu.
-        sound.MusicSoundProtos = Sounds(120f, "music_boss", "music_mission_1", "music_mission_2", "music_menu");
-        sound.AmbientSoundProtos = new SoundProto[0];
-        sound.CharacterSfxSoundProtos = Sounds(0.5f, "wheelchaired_attack_1", "army_commando_h_attack");
-        sound.OtherSfxSoundProtos = Sounds(0.5f, "break_pot_2").Concat(Sounds(10f, "intro_story")).ToArray();
+        sound.MusicSoundProtos = Sounds(30f, "music_boss music_mission_1 music_mission_2 music_menu");
+        // Weather thunder (CameraScript.DoLightning).
+        sound.AmbientSoundProtos = Sounds(3f, "thunder_outdoor_01 thunder_outdoor_02 thunder_outdoor_03");
+        // Character, player-voice and enemy-voice sfx share one table.
+        sound.CharacterSfxSoundProtos = new[]
+        {
+            Sounds(0.5f, "unarmed_attack_1..6 hit_1..4 knock_1..3 break_away_1..2 grab_enemy twirl_enemy throw_enemy throw_item",
+                "step_1..3 roll_1..2 jump_up_1..2 jump_landing_1..2 eat_1..2 drink_1..2 poo_1..4 use_inventory_item",
+                "damage_dot_1..3 damage_special_1..2 player_die player_revive electric_defibrillator drone_die earthquake",
+                "acid flame smoke electricity melee_1..2 shovel_1..2 sword_1..3 chainsaw chainsaw_pre_idle gun_empty",
+                "assault_rifle crossbow flare_gun flamethrower grenade_launcher pistol rpg shock_gun shotgun",
+                "turret_fire turret_machinegun turret_shock"),
+            Sounds(1f, "punk_girl_attack_1..6 punk_girl_attack_long_1..3 punk_girl_hit_1..3 punk_girl_laugh_1..2",
+                "punk_girl_create_spell punk_girl_hiccup punk_girl_standup punk_girl_zero_hp",
+                "wheelchaired_attack_1..3 wheelchaired_attack_long_1..3 wheelchaired_attack_male_1..3 wheelchaired_attack_male_long_1..3",
+                "wheelchaired_create_spell_1..5 wheelchaired_hit_1..4 wheelchaired_laugh_1..2 wheelchaired_hiccup wheelchaired_standup",
+                "wheelchaired_zero_hp cough_man cough_woman enemy_die_1..5 enrage enraged_infected_male_1..5 enraged_infected_woman",
+                "army_commando_attack army_commando_h_attack army_flametrooper_attack army_flametrooper_h_attack army_hazmat_attack",
+                "army_hazmat_h_attack army_officer_attack army_officer_h_attack army_soldier_attack army_soldier_h_attack",
+                "army_soldier_rpg_attack army_soldier_rpg_h_attack army_woman_attack army_woman_h_attack infected_bat_attack",
+                "infected_bulldog_attack infected_businessman_attack infected_businessman_h_attack infected_businessman_s_attack",
+                "infected_dustman_attack infected_dustman_h_attack infected_farmer_attack infected_farmer_h_attack infected_gorilla_attack",
+                "infected_holidaymaker_attack infected_holidaymaker_h_attack infected_holidaymaker_s_attack infected_owl_attack",
+                "infected_rocker_attack infected_rocker_h_attack infected_rocker_run infected_security_attack infected_security_h_attack",
+                "infected_security_run infected_tiger_attack infected_vulture_attack infected_warthog_attack infected_woman_attack",
+                "infected_woman_h_attack elite_infected_bladearm_attack elite_infected_bladearm_attack_spin elite_infected_bladearm_h_attack",
+                "elite_infected_woodcutter_attack elite_infected_woodcutter_attack_charge elite_infected_woodcutter_attack_throw"),
+            Sounds(2f, "boss_start_army_heli boss_start_desert_warrior boss_start_mutant_bison boss_start_walker_droid",
+                "boss_army_heli_attack_airstrike boss_army_heli_attack_bomb_1..2 boss_army_heli_attack_guided_rocket",
+                "boss_army_heli_attack_machinegun boss_army_heli_attack_machinegun_lvl1 boss_army_heli_attack_machinegun_lvl2",
+                "boss_army_heli_attack_machinegun_lvl3 boss_army_heli_attack_small_rocket boss_walker_droid_attack_lightning",
+                "boss_walker_droid_attack_plasma boss_walker_droid_call_drones boss_walker_droid_call_explosives_1..2",
+                "boss_walker_droid_drop_mine elite_army_tracked_robot_attack"),
+            Looped(Sounds(2f, "boss_army_heli_rotor_loop")),
+            Sounds(20f, "campfire_girl_guitar_1..3"),
+        }.SelectMany(p => p).ToArray();
+        sound.OtherSfxSoundProtos = new[]
+        {
+            Sounds(0.5f, "break_car break_cloth break_metal_1..2 break_pot_1..2 break_stone break_wood_1..3",
+                "hit_cloth hit_metal_1..4 hit_pot hit_stone_1..2 hit_undefined_1..2 hit_wood_1..4 landing_chest_1..2 open_cage",
+                "impact_acid impact_barrel impact_bodypart impact_electric impact_glass explosion_1..2 explosion_small_1..2",
+                "fallen_arrows item_buy panel_left_right panel_on_off music_box_end",
+                "pick_up_blueprint pick_up_cell pick_up_cloth pick_up_coin pick_up_heal pick_up_item",
+                "attack_dog bee cat dog dragon eagle elephant magpie pig polar_bear ram ray sardine snake"),
+            Looped(Sounds(2f, "loop_acid loop_fire loop_smoke")),
+            Sounds(5f, "music_box"),
+            Sounds(12f, "intro_story"),
+        }.SelectMany(p => p).ToArray();
         return sound.gameObject;
     }
 
-    // Placeholder clips of that length, one for each id.
-    public static SoundProto[] Sounds(float length, params string[] ids) =>
-        Array.ConvertAll(ids, id => new SoundProto { SoundID = id, SoundClip = AudioClip.Create(id, length) });
+    // Placeholder clips of that length, one for each id of the space-separated lists; "name_1..3" stands for
+    // name_1, name_2 and name_3, as the code builds them with Random.Range(1, 4).
+    public static SoundProto[] Sounds(float length, params string[] ids) => ids
+        .SelectMany(list => list.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+        .SelectMany(id => id.Contains("..")
+            ? Enumerable.Range(1, int.Parse(id.Substring(id.IndexOf("..") + 2))).Select(n => id.Substring(0, id.LastIndexOf('_') + 1) + n)
+            : new[] { id })
+        .Select(id => new SoundProto { SoundID = id, SoundClip = AudioClip.Create(id, length) })
+        .ToArray();
+
+    static SoundProto[] Looped(SoundProto[] protos)
+    {
+        foreach (SoundProto proto in protos)
+        {
+            proto.Loop = true;
+        }
+        return protos;
+    }
 }

@@ -1,7 +1,6 @@
 // The "mission" scene: the GameManager prefab with its catalogues, the playable characters and their UI prefabs,
 // the main camera, the character selection and the in-game menu. The rooms are in Scenes.Rooms.cs.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -28,6 +27,7 @@ public static partial class Scenes
         Serialized(camera);
 
         AddLoader(GameManagerPrefab());
+        AddLoadingScreen();
         CharacterSelectionObject();
         AddEventSystem();
 
@@ -52,7 +52,7 @@ public static partial class Scenes
         gm.Traits = Table<Entity.eTrait, GameManager.TraitProperty>((id, icon) => new GameManager.TraitProperty { TraitID = id, Icon = icon });
         gm.Buffs = Table<DamageableEntity.eBuffType, GameManager.BuffProperty>((id, icon) => new GameManager.BuffProperty { BuffID = id, Icon = icon });
         gm.DOTs = Table<DamageableEntity.eDamageType, GameManager.DOTProperty>((id, icon) => new GameManager.DOTProperty { DOTID = id, Icon = icon });
-        gm.Spells = Table<GameManager.eSpellID, GameManager.SpellProperty>((id, icon) => new GameManager.SpellProperty { SpellID = id, Icon = icon, CoolDownTimeDefault = 20f });
+        gm.Spells = Table<GameManager.eSpellID, GameManager.SpellProperty>((id, icon) => new GameManager.SpellProperty { SpellID = id, Icon = icon });
         gm.Weathers = Table<GameManager.eWeatherID, GameManager.WeatherProperty>((id, icon) => new GameManager.WeatherProperty
         {
             WeatherID = id,
@@ -116,11 +116,10 @@ public static partial class Scenes
     {
         GameObject go = GameObject.CreatePrefab(name);
         go.tag = "Player";
-        Art(Tree(go, "_anim( _pelvis:S( _chest( _head( headtop_1:S ) _n_head _g_head ) ) )"), name);
+        Art(Tree(go, "_anim( _pelvis:S( _chest( _head( headtop_1:S ) _n_head _g_head _right_hand_weapon_z _g_right_hand_weapon_z ) ) )"), name);
         AddAnimator(go, "player");
         PlayerEntity player = go.AddComponent<PlayerEntity>();
         player._PlayerStringID = Enum.Parse<PlayerEntity.ePlayerStringID>(name);
-        player._PlayerBaseStatistics = new PlayerEntity.PlayerBaseStatistics();
         player._MaxHP = 100f;
         player.MoveSpeed = 3f;
         player.RunSpeed = 5f;

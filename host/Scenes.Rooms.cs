@@ -88,11 +88,11 @@ public static partial class Scenes
 
     static void PlaceholderRoom(string scene)
     {
-        (string id, string scene, Room type, Door[] doors)[] entries = Array.FindAll(s_RoomCatalogue, r => r.scene == scene);
+        // Every door that a catalogue entry of this scene names.
         List<Door> doors = new List<Door>();
-        foreach (var entry in entries)
+        foreach (var room in Array.FindAll(s_RoomCatalogue, r => r.scene == scene))
         {
-            doors.AddRange(Array.FindAll(entry.doors, d => !doors.Contains(d)));
+            doors.AddRange(Array.FindAll(room.doors, d => !doors.Contains(d)));
         }
 
         GameObject staticMap = new GameObject(scene + "_static_map");

@@ -8,12 +8,15 @@ public class SaveTests
 {
     static string SlotFile(int id) => Path.Combine(Application.persistentDataPath, "player_progress_" + id + ".dbg");
 
+    // As a user: through the splash screens, Play on the main menu and the intro (skipped) to the mission, where the
+    // panel is joined.
     static void JoinPanel()
     {
-        Host.Start("mission");
-        Host.Execute("wait 1");
-        Host.Execute("UI_Submit");
-        Host.Execute("wait 1");
+        Host.Start();
+        foreach (string line in new[] { "wait 7", "UI_Submit", "wait 1", "UI_Submit", "wait 1", "UI_Cancel", "wait 1", "UI_Submit", "wait 1" })
+        {
+            Host.Execute(line);
+        }
     }
 
     // A run saves its slot with the run counted; the next start reads it, the delete popup empties it; a broken file or
@@ -63,7 +66,10 @@ public class SaveTests
     public void OnlyACharacterOfThisBuildIsReadied()
     {
         TestSetup.FreshDataFolder();
-        JoinPanel();
+        Host.Start("mission");
+        Host.Execute("wait 1");
+        Host.Execute("UI_Submit");
+        Host.Execute("wait 1");
         Host.Execute("UI_Submit");
         Host.Execute("UI_Submit");
         Host.Execute("wait 2");

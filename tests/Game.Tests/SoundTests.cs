@@ -1,0 +1,99 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class SoundTests
+{
+    static void Do(params string[] lines)
+    {
+        foreach (string line in lines)
+        {
+            Host.Execute(line);
+        }
+    }
+
+    // Character selection with the first character, as MissionTests does; the player then stands in the first room.
+    static void StartMission()
+    {
+        Host.Start("mission");
+        Do("wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2");
+    }
+
+    // The one AudioSource of that object that plays.
+    static AudioSource Playing(GameObject owner) => Array.Find(owner.GetComponents<AudioSource>(), a => a.isPlaying);
+
+    // The menu plays the last music track on the SoundManager's object.
+    [Fact]
+    public void TheMenuTrackPlays()
+    {
+        TestSetup.FreshDataFolder();
+        Host.Start();
+        Do("wait 7");
+        Assert.Contains("SoundManager(Clone) (0, 0, 0) plays music_menu", Host.Screen());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // When the track ends, its AudioSource is destroyed and the next track starts on a new one.
+    [Fact]
+    public void ATrackThatEndsIsFollowedByAnother()
+    {
+        TestSetup.FreshDataFolder();
+        Host.Start();
+        Do("wait 7");
+        AudioSource first = Playing(SoundManager._Instance.gameObject);
+        Assert.Equal("music_menu", first.clip.name);
+        Do("wait 31");
+        Assert.True(first == null);
+        AudioSource next = Playing(SoundManager._Instance.gameObject);
+        Assert.Equal("music_menu", next.clip.name);
+        Assert.Single(SoundManager._Instance.GetComponents<AudioSource>());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // In the mission a track plays on the camera; a new one (picked at random) follows when it ends.
+    [Fact]
+    public void TheMissionPlaysATrackAndAnotherWhenItEnds()
+    {
+        TestSetup.FreshDataFolder();
+        StartMission();
+        GameObject camera = GameManager._Instance._CameraScript.gameObject;
+        AudioSource first = Playing(camera);
+        Assert.StartsWith("music_", first.clip.name);
+        Assert.Contains("main_camera", Host.Screen());
+        Do("wait 31");
+        Assert.True(first == null);
+        Assert.StartsWith("music_", Playing(camera).clip.name);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // A light attack plays an unarmed attack sfx on the player; the finished AudioSource is removed.
+    [Fact]
+    public void AnAttackPlaysAnEffect()
+    {
+        TestSetup.FreshDataFolder();
+        StartMission();
+        GameObject player = GameManager._Instance.GetActiveMapData()._Players[0].gameObject;
+        Do("LightAttack");
+        AudioSource attack = Playing(player);
+        Assert.StartsWith("unarmed_attack_", attack.clip.name);
+        Assert.Contains("plays unarmed_attack_", Host.Screen());
+        Do("wait 1");
+        Assert.True(attack == null);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The in-game menu button pauses the game and sets the paused snapshot; unpausing sets the unpaused one.
+    [Fact]
+    public void ThePauseSetsThePausedSnapshotAndTheUnpauseTheUnpausedOne()
+    {
+        TestSetup.FreshDataFolder();
+        StartMission();
+        Do("IngameMenu", "wait 1");
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Same(SoundManager._Instance.PausedSnapshot, SoundManager._Instance.MasterMixer.CurrentSnapshot);
+        Assert.Contains("mixer MasterMixer snapshot Paused 1", Host.Screen());
+        IngameMenuManager._Instance.SetPause(false);
+        Assert.Same(SoundManager._Instance.UnpausedSnapshot, SoundManager._Instance.MasterMixer.CurrentSnapshot);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
