@@ -138,6 +138,12 @@ public static class Host
             {
                 continue;
             }
+            // What the game hides by its colour's or its material's alpha is not drawn.
+            if ((c is Image faded && faded.color.a <= 0f) ||
+                (c is SpriteRenderer hidden && (hidden.color.a <= 0f || (hidden.sharedMaterial != null && hidden.sharedMaterial.color.a <= 0f))))
+            {
+                continue;
+            }
             if (c is Text text && text.text.Length > 0)
             {
                 line.Append(" text \"").Append(text.text.Replace("\n", "\\n")).Append('"');

@@ -34,6 +34,7 @@ public static partial class Scenes
         IngameMenuManager ingameMenu = new GameObject("IngameMenuManager").AddComponent<IngameMenuManager>();
         ingameMenu.FadeImage = AddImage(AddCanvas(ingameMenu.gameObject, "canvas"), "FadeImage", "fade");
         ingameMenu.FadeImage.color = new Color(0f, 0f, 0f, 0.5f);
+        IngameMenuPages(ingameMenu);
         Serialized(ingameMenu.gameObject);
     }
 
@@ -79,7 +80,10 @@ public static partial class Scenes
         });
 
         PlayerUIPrefabs(gm);
+        CombatPrefabs(gm);
         MissionCatalogues(gm);
+        EnemyCatalogue(gm);
+        WorldCatalogues(gm);
         Serialized(gm.gameObject);
         return gm.gameObject;
     }
@@ -137,46 +141,6 @@ public static partial class Scenes
         go.AddComponent<Entity>();
         Serialized(go);
         return go;
-    }
-
-    // The player's panels, pointers, bubbles and buttons (PlayerEntity.Initialize makes one of each).
-    static void PlayerUIPrefabs(GameManager gm)
-    {
-        string panel = "hp_bar_strip:U hp_number:T badge_number:T e_cell_number:T item_name:TA player_head:I trait_icon:I spell_button:A";
-        for (int i = 0; i < 5; i++)
-        {
-            panel += " item_" + i + "_icon:I item_" + i + "_number:T";
-        }
-        foreach (string spell in new[] { "spell_left", "spell_top", "spell_right", "spell_bottom" })
-        {
-            panel += " " + spell + ":UA( " + spell + "_icon:I " + spell + "_icon_ready:IA " + spell + "_bar:I )";
-        }
-        gm.PlayerTopPanelUIPrefab = UIPrefab<PlayerPanel>("player_top_panel", "full_screen_canvas:C( panel_canvas:UA( " + panel + " ) )");
-        gm.PlayerSpellPanelUIPrefab = UIPrefab<PlayerPanel>("player_spell_panel", "full_screen_canvas:C( panel_canvas:UA( " + panel + " ) )");
-        gm.PlayerStatusPanelUIPrefab = UIPrefab<PlayerStatusPanel>("player_status_panel", "full_screen_canvas:C( panel_canvas:UA )");
-        gm.InventoryPickUpBottomPanelUIPrefab = UIPrefab<ItemBottomPanel>("item_bottom_panel",
-            "full_screen_canvas:C( panel_canvas:UA( scalable:U( top:U bottom:U item_name:T item_description:T pointer_color:I ) ) )");
-        gm.PlayerPointerUIPrefab = UIPrefab<PlayerPointer>("player_pointer", "player_pointer_sprite:S player_pointer_number:S");
-        gm.PlayerPointerUIMultiPrefabs = new GameObject[4];
-        for (int i = 0; i < 4; i++)
-        {
-            gm.PlayerPointerUIMultiPrefabs[i] = UIPrefab<PlayerPointer>("player_pointer_p" + (i + 1), "player_pointer_sprite:S player_pointer_number:S");
-        }
-        gm.SpeechBubbleUIPrefab = UIPrefab<SpeechBubble>("speech_bubble", "canvas:C( speech_text:T )");
-        gm.ButtonBarUIPrefab = UIPrefab<ButtonBar>("button_bar", "canvas:C( bar:I )");
-        Func<string, GameObject> sign = name => Art(UIPrefab<Entity>(name, "_anim( sprite:S )"), name);
-        gm._SpecialAttackButtonUIPrefabs = new[] { sign("special_attack_button_1"), sign("special_attack_button_2") };
-        gm.CPRSignUIPrefab = sign("cpr_sign");
-        gm.CPRButtonUIPrefabs = new[] { sign("cpr_button_1"), sign("cpr_button_2"), sign("cpr_button_3") };
-        gm.CPRReadyButtonUIPrefabs = new[] { sign("cpr_ready_button_1"), sign("cpr_ready_button_2") };
-        gm.CounterAttackButtonUIPrefab = sign("counter_attack_button");
-        gm.NPCTalkButtonUIPrefab = sign("npc_talk_button");
-        gm.InventoryPickUpButtonUIPrefab = sign("inventory_pick_up_button");
-        gm.InventoryNotPickableSignUIPrefab = sign("inventory_not_pickable_sign");
-        gm.InventoryBuyButtonUIPrefab = sign("inventory_buy_button");
-        gm.InventoryNotBuyableSignUIPrefab = sign("inventory_not_buyable_sign");
-        gm.WeaponPickUpButtonUIPrefab = sign("weapon_pick_up_button");
-        gm.ExecutionButtonUIPrefab = sign("execution_button");
     }
 
     static GameObject UIPrefab<T>(string name, string tree) where T : Component

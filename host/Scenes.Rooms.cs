@@ -20,15 +20,19 @@ public static partial class Scenes
         ("camp_after_mission", "camp_after_mission", Room.camp_after_mission, new[] { Door.left }),
         ("camp_after_mission_start", "camp_after_mission", Room.camp_after_mission, new[] { Door.left, Door.right }),
         ("work_in_progress", "work_in_progress", Room.aboveground_work_in_progress, new[] { Door.left }),
+        ("boss_walker_droid", "aboveground_boss_walker_droid", Room.aboveground_boss, new[] { Door.left, Door.right }),
+        ("boss_mutant_bison", "aboveground_boss_mutant_bison", Room.aboveground_boss, new[] { Door.left, Door.right }),
+        ("boss_army_heli", "aboveground_boss_army_heli", Room.aboveground_boss, new[] { Door.left, Door.right }),
+        ("boss_desert_warrior", "aboveground_boss_desert_warrior", Room.aboveground_boss, new[] { Door.left, Door.right }),
     };
 
     // Each mission's rooms in order; a room followed by "+<type>" has that branch room behind its second exit.
     static readonly (GameManager.eMissionType type, GameManager.eBiomeType biome, string rooms)[] s_Missions =
     {
-        (GameManager.eMissionType.mission_1, GameManager.eBiomeType.forest, "camp_main+camp_main_shop aboveground_tutorial aboveground camp_after_mission"),
-        (GameManager.eMissionType.mission_2, GameManager.eBiomeType.city, "camp_after_mission aboveground camp_after_mission"),
-        (GameManager.eMissionType.mission_3, GameManager.eBiomeType.mountain, "camp_after_mission aboveground camp_after_mission"),
-        (GameManager.eMissionType.mission_4, GameManager.eBiomeType.desert, "camp_after_mission aboveground aboveground_work_in_progress"),
+        (GameManager.eMissionType.mission_1, GameManager.eBiomeType.forest, "camp_main+camp_main_shop aboveground_tutorial aboveground aboveground_boss camp_after_mission"),
+        (GameManager.eMissionType.mission_2, GameManager.eBiomeType.city, "camp_after_mission aboveground aboveground_boss camp_after_mission"),
+        (GameManager.eMissionType.mission_3, GameManager.eBiomeType.mountain, "camp_after_mission aboveground aboveground_boss camp_after_mission"),
+        (GameManager.eMissionType.mission_4, GameManager.eBiomeType.desert, "camp_after_mission aboveground aboveground_boss aboveground_work_in_progress"),
     };
 
     static void MissionCatalogues(GameManager gm)
@@ -138,6 +142,9 @@ public static partial class Scenes
             Child(mapData.gameObject, "SpawnPointEnemy_" + (i + 1)).AddComponent<SpawnPointEnemy>().transform.localPosition = new Vector3(-4f + 8f * i, 0f, 0f);
             Child(mapData.gameObject, "SpawnPointChest_" + (i + 1)).AddComponent<SpawnPointChest>().transform.localPosition = new Vector3(-5f + 10f * i, 0f, 2f);
         }
+        WorldObjects(scene, mapData);
+        HudObjects(mapData);
+        EnemyObjects(scene, mapData);
         Serialized(mapData.gameObject);
     }
 

@@ -3733,6 +3733,7 @@ public class BossEntity : EnemyEntity
     }
     void Update_boss_phase_change_boss_desert_warrior()
     {
+        SetAnimState(eAnimState.idle);
     }
     void Exit_boss_phase_change_OnAnimStateExit_boss_desert_warrior()
     {
@@ -4010,6 +4011,10 @@ public class BossEntity : EnemyEntity
         MapData.EnemyDied(_EnemyCategory, _EnemyType);
 
         MapData.KillAllRemainingEnemies();
+
+        GameManager._Instance.BossDefeated();
+        GameManager._Instance.SavePlayerProgresses(false);
+        GameManager._Instance.CreateGameObject(GameManager._Instance.BossVanquishedUIPrefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.nothing);
 
         GameManager._Instance.ResetTimeScale();
 

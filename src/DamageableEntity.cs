@@ -15,7 +15,7 @@ public partial class DamageableEntity : Entity
 
 	[HideInInspector]
 	public eDamageAnimType _ItemType;
-	private bool Damageable = false;
+	private bool Damageable = true;
     private bool MidAir = false;
 
 	[Space(10)]

@@ -41,6 +41,7 @@ public partial class GameManager : MonoBehaviour
     public GameObject BluePrintAcquiredUIPrefab;
     private GameObject BluePrintAcquiredUI;
     public GameObject DeathUIPrefab;
+    public GameObject BossVanquishedUIPrefab;
     private GameObject DeathUI;
     private bool SaveEnabled = true;
     public bool PVPEnabled;

@@ -77,6 +77,8 @@ public class MapData : MonoBehaviour
     //Enemies
     [HideInInspector]
     public int NumCreatedEnemies = 0;
+    public NumKilledEnemiesPanel NumKilledEnemiesPanel;
+    private int NumKilledEnemies = 0;
     [HideInInspector]
     public bool KillAllRemainingEnemiesInProgress = false;
 
@@ -518,6 +520,11 @@ public class MapData : MonoBehaviour
         }
 
         NumCreatedEnemies--;
+        NumKilledEnemies++;
+        if (NumKilledEnemiesPanel != null)
+        {
+            NumKilledEnemiesPanel.SetText(NumKilledEnemies, NumKilledEnemies + NumCreatedEnemies);
+        }
 
         if (NumCreatedEnemies == 0)
         {

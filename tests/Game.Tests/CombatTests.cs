@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+// The player's actions and combat, typed as a user would: the mission's camp, then the first room with enemies.
+public class CombatTests
+{
+    static void Type(params string[] lines)
+    {
+        foreach (string line in lines)
+        {
+            Host.Execute(line);
+        }
+    }
+
+    // The camp after the character selection (join, save slot, ready).
+    static PlayerEntity Camp()
+    {
+        TestSetup.FreshDataFolder();
+        Host.Start("mission");
+        Type("wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2");
+        return GameManager._Instance.GetActiveMapData()._Players[0];
+    }
+
+    // Through the right-hand doors of the camp and the tutorial room, around the crate in the middle of each, into the
+    // first room with enemies.
+    static MapData RoomWithEnemies()
+    {
+        for (int room = 0; room < 2; room++)
+        {
+            Type("HorizontalMove_R 1 2", "VerticalMove_Up 1 1", "HorizontalMove_R 1 3", "VerticalMove_Down 1 0.75", "HorizontalMove_R 1 1", "wait 2");
+        }
+        MapData map = GameManager._Instance.GetActiveMapData();
+        Assert.NotEmpty(Enemies(map));
+        return map;
+    }
+
+    // The living enemies that walk the floor (not flying, not animals).
+    static IEnumerable<EnemyEntity> Enemies(MapData map) =>
+        map.GetDamageableEntities().OfType<EnemyEntity>().Concat(map.GetExecutableEnemies().OfType<EnemyEntity>())
+            .Where(e => e.GetType() == typeof(EnemyEntity) && e._CurrentHP > 0f);
+
+    static string State(Component c) => c.GetComponent<Animator>().CurrentStateName;
+
+    // Steps toward the target as a user steering by the screen until the player stands beside it, facing it.
+    static void WalkTo(PlayerEntity player, Component target, float gap, int steps = 100) => WalkTo(player, target.transform.position, gap, steps);
+
+    static void WalkTo(PlayerEntity player, Vector3 target, float gap, int steps = 100)
+    {
+        // A step that does not move an idle player met an obstacle (the crate): around it, 1.5 along z away from the
+        // room's middle, then along x again.
+        int detour = 0;
+        for (int i = 0; i < steps && player._CurrentHP > 0f; i++)
+        {
+            Vector3 d = target - player.transform.position, at = player.transform.position;
+            bool alongX = Mathf.Abs(d.x) > gap || (d.x > 0f) != player.GetFacingRight();
+            if (Mathf.Abs(d.z) > 0.15f && detour == 0 || !alongX && Mathf.Abs(d.z) > 0.15f)
+            {
+                Type((d.z > 0f ? "VerticalMove_Up 1" : "VerticalMove_Down 1") + Hold(d.z));
+            }
+            else if (alongX)
+            {
+                Type((d.x > 0f ? "HorizontalMove_R 1" : "HorizontalMove_L 1") + (Mathf.Abs(d.x) > gap ? Hold(d.x) : ""));
+                detour = Mathf.Max(0, detour - 1);
+                if (Mathf.Abs(d.x) > gap && Vector3.Distance(at, player.transform.position) < 0.01f && State(player) == "idle")
+                {
+                    Type((at.z >= 0f ? "VerticalMove_Up 1" : "VerticalMove_Down 1") + " 0.5");
+                    detour = 3;
+                }
+            }
+            else
+            {
+                return;
+            }
+        }
+    }
+
+    // Longer steps while far away.
+    static string Hold(float distance) => " " + Mathf.Clamp(Mathf.Abs(distance) / 5f, 0.05f, 0.5f).ToString("0.00", CultureInfo.InvariantCulture);
+
+    // Jump and an air attack in the camp, then the light combo (or an execution) on the enemies of the next room until one
+    // dies.
+    [Fact]
+    public void JumpThenFightAnEnemyUntilItDies()
+    {
+        PlayerEntity player = Camp();
+        float ground = player.transform.position.y;
+        Type("Jump");
+        Assert.Equal("jump_up", State(player));
+        Type("LightAttack");
+        Assert.Equal("air_attack", State(player));
+        Type("wait 1.5");
+        Assert.Equal(ground, player.transform.position.y);
+        MapData room = RoomWithEnemies();
+
+        // The nearest enemy each time, until one of them dies.
+        List<EnemyEntity> enemies = Enemies(room).ToList();
+        List<GameManager.eEnemyType> died = GameManager._Instance.SinceMissionStart_EnemiesDied;
+        for (int i = 0; i < 200 && died.Count == 0 && player._CurrentHP > 0f; i++)
+        {
+            EnemyEntity enemy = Enemies(room).OrderBy(e => Vector3.Distance(e.transform.position, player.transform.position)).FirstOrDefault();
+            WalkTo(player, enemy ?? enemies[0], 0.9f, 5);
+            Type("LightAttack", "wait 0.15");
+        }
+        EnemyEntity dead = enemies.Find(e => e._CurrentHP <= 0f);
+        Assert.Equal(dead._EnemyType, died[0]);
+        Type("wait 6");
+        Assert.True(dead == null);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Held block turns the first enemy hit into a block (1 HP at most) or, when it started in the enemy's swing, a
+    // counter attack in slow motion.
+    [Fact]
+    public void BlockAnEnemysAttack()
+    {
+        PlayerEntity player = Camp();
+        MapData room = RoomWithEnemies();
+        WalkTo(player, Enemies(room).First(), 0.9f);
+        ReInput.Press("BlockAndRoll", 0, 10f);
+        for (int i = 0; i < 180 && State(player) != "block"; i++)
+        {
+            Host.Run(1);
+        }
+        float hp = player._CurrentHP;
+        for (int i = 0; i < 360 && player._CurrentHP == hp && Time.timeScale > 0.1f; i++)
+        {
+            Host.Run(1);
+        }
+        Assert.True(State(player) == "block_hit" || Time.timeScale < 1f);
+        Assert.InRange(player._CurrentHP, hp - 1f, hp);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The free drink on the stand of the camp's shop is picked up, then drunk: the empty bottle leaves the inventory.
+    [Fact]
+    public void PickUpAndUseAnItem()
+    {
+        PlayerEntity player = Camp();
+        WalkTo(player, new Vector3(5f, player.transform.position.y, 2.8f), 0.1f);
+        Type("VerticalMove_Up 1 1", "wait 2");
+        MapData shop = GameManager._Instance.GetActiveMapData();
+        Assert.Equal("camp_main_shop", shop.gameObject.scene.name);
+        ItemEntity drink = shop.GetItems().Single(i => i._ItemType == ItemEntity.eItemType.drink);
+        WalkTo(player, drink, 0.3f);
+        Type("PickUpItem", "wait 1");
+        Assert.Contains(drink, player.GetComponentsInChildren<ItemEntity>(true));
+        Type("UseItem");
+        Assert.Equal("drink", State(player));
+        Type("wait 2");
+        Assert.DoesNotContain(drink, player.GetComponentsInChildren<ItemEntity>(true));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The punk girl's first spell, the rain of arrows on SkillButton1: the arrows fall in front of her and the slot's
+    // recharge starts.
+    [Fact]
+    public void CastASpell()
+    {
+        PlayerEntity player = Camp();
+        Type("SkillButton1");
+        Assert.Equal("create_spell", State(player));
+        Type("wait 0.6");
+        Assert.Contains(") sprite fallen_arrows\n", Host.Screen());
+        Type("wait 1.5");
+        MapData camp = GameManager._Instance.GetActiveMapData();
+        List<ItemEntity> arrows = camp.GetItems().FindAll(i => i != null && i.name == "arrow");
+        Assert.Equal(48, arrows.Count);
+        // On the floor in front of her, but for the few that met the wall behind her.
+        Assert.InRange(arrows.Count(a => a.transform.position.y == player.transform.position.y && a.transform.position.x > player.transform.position.x), 40, 48);
+        Assert.Matches("spell_left_bar \\(.*\\) image spell_left_bar fill 0\\.", Host.Screen());
+        Type("wait 3");
+        Assert.Empty(camp.GetItems().FindAll(i => i != null && i.name == "arrow"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // A player left to die in the room with enemies goes down; with no partner to revive her the run is lost: the death
+    // screen, then the camp of a new run with its character selection.
+    [Fact]
+    public void APlayerLeftToDieReachesTheDeathScreenAndTheCamp()
+    {
+        PlayerEntity player = Camp();
+        RoomWithEnemies();
+        for (int i = 0; i < 60 && !GameManager._Instance.Lost; i++)
+        {
+            Type("wait 2");
+        }
+        Assert.Equal("lie", State(player));
+        Type("wait 2");
+        Assert.Contains("title (0, 0, 0) text \"You are dead\"", Host.Screen());
+        for (int i = 0; i < 20 && !Host.Screen().Contains("p1_canvas (0, 0, 0) state character"); i++)
+        {
+            Type("wait 1");
+        }
+        string screen = Host.Screen();
+        Assert.Contains("scene camp_main\n", screen);
+        Assert.Contains("p1_canvas (0, 0, 0) state character", screen);
+        Assert.DoesNotContain("You are dead", screen);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
