@@ -42,7 +42,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random Rng = new System.Random();
+        static System.Random Rng = new System.Random();
+        public static void InitState(int seed) { Rng = new System.Random(seed); }
         // In [0, 1], both ends included.
         public static float value => Rng.Next(0, 16777217) / 16777216f;
         public static float Range(float min, float max) => min + (max - min) * value;

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Globalization;
 using System.Linq;
 using Rewired;
@@ -177,12 +179,14 @@ public class CombatTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // A player left to die in the room with enemies goes down; with no partner to revive her the run is lost: the death
-    // screen, then the camp of a new run with its character selection.
+    // A player left to die in the room with enemies goes down; with no partner to revive her the run is lost: the progress
+    // is saved, the death screen shows, then the camp of a new run with its character selection.
     [Fact]
     public void APlayerLeftToDieReachesTheDeathScreenAndTheCamp()
     {
         PlayerEntity player = Camp();
+        string save = Path.Combine(Application.persistentDataPath, "player_progress_0.dbg");
+        DateTime saved = File.GetLastWriteTimeUtc(save);
         RoomWithEnemies();
         for (int i = 0; i < 60 && !GameManager._Instance.Lost; i++)
         {
@@ -191,6 +195,7 @@ public class CombatTests
         Assert.Equal("lie", State(player));
         Type("wait 2");
         Assert.Contains("title (0, 0, 0) text \"You are dead\"", Host.Screen());
+        Assert.True(File.GetLastWriteTimeUtc(save) > saved);
         for (int i = 0; i < 20 && !Host.Screen().Contains("p1_canvas (0, 0, 0) state character"); i++)
         {
             Type("wait 1");
