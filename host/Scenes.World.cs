@@ -127,6 +127,11 @@ public static partial class Scenes
             item.BluePrintType = Enum.TryParse(w.weapon.ToString(), out BP bp) && w.level > 0 ? bp : BP.invalid;
             item.Damages = new[] { new DamageableEntity.DamageProperty { DamageType = DamageableEntity.eDamageType.normal, Damage = w.damage } };
             item.AttackDistance = ItemEntity.IsMelee(w.type) ? 1f : 6f;
+            if (ItemEntity.IsMelee(w.type))
+            {
+                // Melee weapons have a broken clip, and the code tells them from ranged weapons by it.
+                item.GetComponent<Animator>().controllerName = "melee_weapon";
+            }
             item.DamageAreaRadius = 1f;
             item.NumUseBeforeBreak = ItemEntity.IsMelee(w.type) ? 10 : ItemEntity.IsFireArm(w.type) || w.type == Item.crossbow || w.type == Item.flamethrower ? 12 : 1;
             weapons[w.level].Add(new GameManager.WeaponTypeProperty { WeaponType = w.weapon, Rarity = w.level >= 4 ? Rarity.rare : Rarity.common, GameObject = item.gameObject, BluePrintType = item.BluePrintType });
