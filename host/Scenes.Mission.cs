@@ -2,6 +2,7 @@
 // the main camera, the character selection and the in-game menu. The rooms are in Scenes.Rooms.cs.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -121,6 +122,8 @@ public static partial class Scenes
         GameObject go = GameObject.CreatePrefab(name);
         go.tag = "Player";
         Art(Tree(go, "_anim( _pelvis:S( _chest( _head( headtop_1:S ) _n_head _g_head _right_hand_weapon_z _g_right_hand_weapon_z ) ) )"), name);
+        // The weapon hand at chest height, where thrown weapons leave it.
+        go.GetComponentsInChildren<Transform>(true).First(t => t.name == "_right_hand_weapon_z").localPosition = new Vector3(0.3f, 1f, 0f);
         AddAnimator(go, "player");
         PlayerEntity player = go.AddComponent<PlayerEntity>();
         player._PlayerStringID = Enum.Parse<PlayerEntity.ePlayerStringID>(name);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Rewired;
 using UnityEngine;
 using Xunit;
@@ -204,6 +205,70 @@ public class CombatTests
         Assert.Contains("scene camp_main\n", screen);
         Assert.Contains("p1_canvas (0, 0, 0) state character", screen);
         Assert.DoesNotContain("You are dead", screen);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Local co-op from the menu, both panels joined: player 1 goes down in the camp (a blow of 500 HP), player 2 beside
+    // her answers the CPR prompts with the skill buttons they show (kneel, charge, ready, activate, twice), and player 1
+    // stands up with 20 HP.
+    [Fact]
+    public void APartnersCprRevivesADownedPlayer()
+    {
+        TestSetup.FreshDataFolder();
+        Host.Start();
+        Type("wait 7", "UI_Submit", "wait 1", "UI_Vertical-", "UI_Submit", "wait 1", "UI_Submit", "wait 1", "UI_Cancel", "wait 2",
+            "UI_Submit", "UI_Submit 2", "wait 1", "UI_Submit", "UI_Submit 2", "wait 2", "UI_Submit", "UI_Submit 2", "wait 2");
+        List<PlayerEntity> players = GameManager._Instance.GetActiveMapData()._Players;
+        PlayerEntity downed = players[0];
+        downed.DoDamage(new DamageableEntity.DoDamageParameters { damage1 = new DamageableEntity.DamageProperty { Damage = 500f } }, false);
+        Type("wait 1.5");
+        Assert.Equal("lie", State(downed));
+        for (int i = 0; i < 100 && State(downed) != "lie_standup"; i++)
+        {
+            Match prompt = Regex.Match(Host.Screen(), "sprite cpr_(?:ready_)?button_(\\d)\n");
+            if (prompt.Success)
+            {
+                Type("SkillButton" + prompt.Groups[1].Value + " 2");
+            }
+            Type("wait 0.1");
+        }
+        Assert.Equal(20f, downed._CurrentHP, 1);
+        Type("wait 1");
+        Assert.Equal("idle", State(downed));
+        Assert.Equal("idle", State(players[1]));
+        Assert.False(GameManager._Instance.Lost);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // A shovel dropped in the camp is picked up (heavy attack beside it) and swung at the enemies of the next room: each
+    // hit plays the weapon's attack, damages the enemy and wears the shovel by a use; the hit that spends its last use (2
+    // left here) breaks it, out of her hands, and it goes.
+    [Fact]
+    public void AMeleeWeaponHitsWearsAndBreaks()
+    {
+        PlayerEntity player = Camp();
+        player.CreateItemAndDrop(GameManager._Instance.GetWeaponPrefab(ItemEntity.eWeaponType.melee_2handed_shovel));
+        Type("wait 1.5");
+        ItemEntity shovel = GameManager._Instance.GetActiveMapData().GetItems().Single(i => i._ItemType == ItemEntity.eItemType.melee_2handed);
+        WalkTo(player, shovel, 0.3f);
+        Type("HeavyAttack", "wait 1");
+        Assert.Contains(shovel, player.GetComponentsInChildren<ItemEntity>());
+        shovel.NumUseBeforeBreak = 2;
+        MapData room = RoomWithEnemies();
+        for (int i = 0; i < 30 && shovel.NumUseBeforeBreak > 0; i++)
+        {
+            EnemyEntity enemy = Enemies(room).OrderBy(e => Vector3.Distance(e.transform.position, player.transform.position)).First();
+            WalkTo(player, enemy, 0.9f, 5);
+            float hp = enemy._CurrentHP, uses = shovel.NumUseBeforeBreak;
+            Type("LightAttack");
+            bool swing = State(player) == "attack_melee2h" && State(shovel) == "attack";
+            Type("wait 0.4");
+            Assert.True(shovel.NumUseBeforeBreak == uses || (swing && shovel.NumUseBeforeBreak == uses - 1 && enemy._CurrentHP < hp));
+        }
+        Assert.Equal("broken", State(shovel));
+        Assert.DoesNotContain(shovel, player.GetComponentsInChildren<ItemEntity>());
+        Type("wait 3");
+        Assert.True(shovel == null);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
