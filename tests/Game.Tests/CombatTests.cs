@@ -7,27 +7,11 @@ using System.Text.RegularExpressions;
 using Rewired;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The player's actions and combat, typed as a user would: the mission's camp, then the first room with enemies.
 public class CombatTests
 {
-    static void Type(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            Host.Execute(line);
-        }
-    }
-
-    // The camp after the character selection (join, save slot, ready).
-    static PlayerEntity Camp()
-    {
-        TestSetup.FreshDataFolder();
-        Host.Start("mission");
-        Type("wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2");
-        return GameManager._Instance.GetActiveMapData()._Players[0];
-    }
-
     // Through the right-hand doors of the camp and the tutorial room, around the crate in the middle of each, into the
     // first room with enemies.
     static MapData RoomWithEnemies()
@@ -45,8 +29,6 @@ public class CombatTests
     static IEnumerable<EnemyEntity> Enemies(MapData map) =>
         map.GetDamageableEntities().OfType<EnemyEntity>().Concat(map.GetExecutableEnemies().OfType<EnemyEntity>())
             .Where(e => e.GetType() == typeof(EnemyEntity) && e._CurrentHP > 0f);
-
-    static string State(Component c) => c.GetComponent<Animator>().CurrentStateName;
 
     // Steps toward the target as a user steering by the screen until the player stands beside it, facing it.
     static void WalkTo(PlayerEntity player, Component target, float gap, int steps = 100) => WalkTo(player, target.transform.position, gap, steps);

@@ -2,28 +2,12 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The enemies as the rooms create them: the first outside room's pack, the boss of mission_1, and the bosses' and
 // elites' branches that the missions reach later.
 public class EnemyTests
 {
-    static void Type(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            Host.Execute(line);
-        }
-    }
-
-    // The camp after the character selection (join, save slot, ready).
-    static PlayerEntity Camp()
-    {
-        TestSetup.FreshDataFolder();
-        Host.Start("mission");
-        Type("wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2");
-        return GameManager._Instance.GetActiveMapData()._Players[0];
-    }
-
     // Steers the player to (x, z) of the room, then out through the right-hand door.
     static void ThroughRightDoor(PlayerEntity player)
     {
@@ -56,8 +40,6 @@ public class EnemyTests
         p.entityWhoAttack = player;
         target.DoDamage(p, false);
     }
-
-    static string State(Component c) => c.GetComponent<Animator>().CurrentStateName;
 
     static string Door(MapData room, GameManager.eDoorType type) => State(room._Doors.Single(d => d.DoorType == type));
 

@@ -2,50 +2,34 @@ using System.Text.RegularExpressions;
 using Rewired;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 public class HudTests
 {
-    static void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            Host.Execute(line);
-        }
-    }
-
-    // Character selection with the first character, as MissionTests does; the player then stands in the first room.
-    static PlayerEntity StartMission()
-    {
-        Host.Start("mission");
-        Do("wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2");
-        return GameManager._Instance.GetActiveMapData()._Players[0];
-    }
-
     // The in-game menu button pauses the game on the pause menu (time stands, paused snapshot); resume lets it go on;
     // exit and yes lead back to the menu scene.
     [Fact]
     public void PauseResumeAndExitToTheMenu()
     {
-        TestSetup.FreshDataFolder();
-        PlayerEntity player = StartMission();
-        Do("IngameMenu", "wait 0.5");
+        PlayerEntity player = Camp();
+        Type("IngameMenu", "wait 0.5");
         string screen = Host.Screen();
         Assert.Contains("title (0, 300, 0) text \"Paused\"", screen);
         Assert.Contains("selected: resume_button", screen);
         Assert.Contains("mixer MasterMixer snapshot Paused 1", screen);
         Vector3 at = player.transform.position;
-        Do("HorizontalMove_R 1 1");
+        Type("HorizontalMove_R 1 1");
         Assert.Equal(at, player.transform.position);
 
-        Do("UI_Submit", "wait 0.5");
+        Type("UI_Submit", "wait 0.5");
         Assert.Contains("mixer MasterMixer snapshot Unpaused 1", Host.Screen());
         Assert.Equal(1f, Time.timeScale);
-        Do("HorizontalMove_R 1 1");
+        Type("HorizontalMove_R 1 1");
         Assert.True(player.transform.position.x > at.x + 0.5f);
 
-        Do("IngameMenu", "wait 0.5", "UI_Vertical-", "UI_Vertical-", "UI_Submit", "wait 0.5");
+        Type("IngameMenu", "wait 0.5", "UI_Vertical-", "UI_Vertical-", "UI_Submit", "wait 0.5");
         Assert.Contains("title (0, 300, 0) text \"Exit to the main menu?\"", Host.Screen());
-        Do("UI_Submit", "wait 3");
+        Type("UI_Submit", "wait 3");
         Assert.StartsWith("scene menu", Host.Screen());
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -55,8 +39,7 @@ public class HudTests
     [Fact]
     public void TheHudShowsThePlayersState()
     {
-        TestSetup.FreshDataFolder();
-        PlayerEntity player = StartMission();
+        PlayerEntity player = Camp();
         Assert.Contains("hp_bar_strip (0, 0, 0) image hp_bar_strip", Host.Screen());
         Assert.Contains("badge_number (0, 0, 0) text \"0\"", Host.Screen());
 
@@ -66,20 +49,20 @@ public class HudTests
         hit.damageAnimType = DamageableEntity.eDamageAnimType.hit;
         player.DoDamage(hit, false);
         player.CreateItemAndDrop(GameManager._Instance._Items_autopick_money[0]);
-        Do("wait 3");
+        Type("wait 3");
         string screen = Host.Screen();
         Match bar = Regex.Match(screen, @"hp_bar_strip \((-[\d.]+), 0, 0\)");
         Assert.True(bar.Success && Mathf.Abs(float.Parse(bar.Groups[1].Value) - (player._CurrentHP - 100f)) < 0.01f);
         Assert.Contains("hp_number (0, 0, 0) text \"" + Mathf.RoundToInt(player._CurrentHP) + "/100\"", screen);
         Assert.Contains("badge_number (0, 0, 0) text \"1\"", screen);
 
-        Do("StatusPanel");
+        Type("StatusPanel");
         Assert.Contains("title (0, 0, 0) text \"Inventory items\"", Host.Screen());
-        Do("NextPage");
+        Type("NextPage");
         Assert.Contains("title (0, 0, 0) text \"Passive items\"", Host.Screen());
-        Do("PrevPage", "PrevPage");
+        Type("PrevPage", "PrevPage");
         Assert.Contains("title (0, 0, 0) text \"Cloth\"", Host.Screen());
-        Do("StatusPanel");
+        Type("StatusPanel");
         Assert.DoesNotContain("Cloth", Host.Screen());
 
         ReInput.Press("SkillPanel", 0, 1f);

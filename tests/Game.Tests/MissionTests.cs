@@ -8,14 +8,8 @@ public class MissionTests
     [Fact]
     public void WalkThroughTheFirstRoomToTheNext()
     {
-        TestSetup.FreshDataFolder();
-        Host.Start("mission");
-        foreach (string line in new[] { "wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2" })
-        {
-            Host.Execute(line);
-        }
+        PlayerEntity player = TestSetup.Camp();
         MapData room = GameManager._Instance.GetActiveMapData();
-        PlayerEntity player = room._Players[0];
         Assert.Equal("camp_main", player.gameObject.scene.name);
         Assert.Contains("  punk_girl (-8.1, 100, 0)", Host.Screen());
         Assert.True(room.IsBlock(new Vector3(0f, 100f, 0f)) && room.IsBlock(new Vector3(0f, 100f, 4f)));

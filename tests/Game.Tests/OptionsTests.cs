@@ -2,25 +2,18 @@ using System.IO;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 public class OptionsTests
 {
-    static void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            Host.Execute(line);
-        }
-    }
-
     static void OpenOptionsPage(int downs)
     {
-        Do("wait 7", "UI_Submit", "wait 1", "UI_Vertical-", "UI_Vertical-", "UI_Submit", "wait 1");
+        Type("wait 7", "UI_Submit", "wait 1", "UI_Vertical-", "UI_Vertical-", "UI_Submit", "wait 1");
         for (int i = 0; i < downs; i++)
         {
             Host.Execute("UI_Vertical-");
         }
-        Do("UI_Submit", "wait 1");
+        Type("UI_Submit", "wait 1");
     }
 
     // A changed camera shake, display mode and main volume are shown, stored in PlayerPrefs and read back at the next start.
@@ -30,11 +23,11 @@ public class OptionsTests
         TestSetup.FreshDataFolder();
         Host.Start();
         OpenOptionsPage(0);
-        Do("UI_Vertical-", "UI_Submit", "UI_Horizontal", "UI_Cancel", "UI_Cancel", "wait 1");
-        Do("UI_Vertical-", "UI_Vertical-", "UI_Submit", "wait 1", "UI_Submit", "UI_Horizontal", "UI_Horizontal");
+        Type("UI_Vertical-", "UI_Submit", "UI_Horizontal", "UI_Cancel", "UI_Cancel", "wait 1");
+        Type("UI_Vertical-", "UI_Vertical-", "UI_Submit", "wait 1", "UI_Submit", "UI_Horizontal", "UI_Horizontal");
         Assert.Contains("text \"Window 1600x900\"", Host.Screen());
-        Do("UI_Cancel", "UI_Cancel", "wait 1", "UI_Vertical-", "UI_Vertical-", "UI_Vertical-", "UI_Submit", "wait 1");
-        Do("UI_Vertical-", "UI_Submit", "UI_Horizontal-", "UI_Horizontal-");
+        Type("UI_Cancel", "UI_Cancel", "wait 1", "UI_Vertical-", "UI_Vertical-", "UI_Vertical-", "UI_Submit", "wait 1");
+        Type("UI_Vertical-", "UI_Submit", "UI_Horizontal-", "UI_Horizontal-");
         Assert.Contains("main_volume_setting_text (300, 90, 0) text \"80%\"", Host.Screen());
         JsonElement prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"))).RootElement;
         Assert.Equal(0, prefs.GetProperty("Ints").GetProperty("camera_shake").GetInt32());
@@ -64,7 +57,7 @@ public class OptionsTests
         Rewired.UI.ControlMapper.ControlMapper mapper = Object.FindObjectOfType(typeof(Rewired.UI.ControlMapper.ControlMapper)) as Rewired.UI.ControlMapper.ControlMapper;
         Assert.True(mapper.isOpen);
         Assert.Contains("Control mapper", Host.Screen());
-        Do("UI_Cancel", "wait 1");
+        Type("UI_Cancel", "wait 1");
         Assert.False(mapper.isOpen);
         Assert.DoesNotContain("Control mapper", Host.Screen());
         Assert.Contains("selected: gameplay_button", Host.Screen());

@@ -1,24 +1,10 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 public class SoundTests
 {
-    static void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            Host.Execute(line);
-        }
-    }
-
-    // Character selection with the first character, as MissionTests does; the player then stands in the first room.
-    static void StartMission()
-    {
-        Host.Start("mission");
-        Do("wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2");
-    }
-
     // The one AudioSource of that object that plays.
     static AudioSource Playing(GameObject owner) => Array.Find(owner.GetComponents<AudioSource>(), a => a.isPlaying);
 
@@ -28,7 +14,7 @@ public class SoundTests
     {
         TestSetup.FreshDataFolder();
         Host.Start();
-        Do("wait 7");
+        Type("wait 7");
         Assert.Contains("SoundManager(Clone) (0, 0, 0) plays music_menu", Host.Screen());
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -39,10 +25,10 @@ public class SoundTests
     {
         TestSetup.FreshDataFolder();
         Host.Start();
-        Do("wait 7");
+        Type("wait 7");
         AudioSource first = Playing(SoundManager._Instance.gameObject);
         Assert.Equal("music_menu", first.clip.name);
-        Do("wait 31");
+        Type("wait 31");
         Assert.True(first == null);
         AudioSource next = Playing(SoundManager._Instance.gameObject);
         Assert.Equal("music_menu", next.clip.name);
@@ -54,13 +40,12 @@ public class SoundTests
     [Fact]
     public void TheMissionPlaysATrackAndAnotherWhenItEnds()
     {
-        TestSetup.FreshDataFolder();
-        StartMission();
+        Camp();
         GameObject camera = GameManager._Instance._CameraScript.gameObject;
         AudioSource first = Playing(camera);
         Assert.StartsWith("music_", first.clip.name);
         Assert.Contains("main_camera", Host.Screen());
-        Do("wait 31");
+        Type("wait 31");
         Assert.True(first == null);
         Assert.StartsWith("music_", Playing(camera).clip.name);
         Assert.Empty(EngineLoop.Exceptions);
@@ -70,14 +55,13 @@ public class SoundTests
     [Fact]
     public void AnAttackPlaysAnEffect()
     {
-        TestSetup.FreshDataFolder();
-        StartMission();
+        Camp();
         GameObject player = GameManager._Instance.GetActiveMapData()._Players[0].gameObject;
-        Do("LightAttack");
+        Type("LightAttack");
         AudioSource attack = Playing(player);
         Assert.StartsWith("unarmed_attack_", attack.clip.name);
         Assert.Contains("plays unarmed_attack_", Host.Screen());
-        Do("wait 1");
+        Type("wait 1");
         Assert.True(attack == null);
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -86,9 +70,8 @@ public class SoundTests
     [Fact]
     public void ThePauseSetsThePausedSnapshotAndTheUnpauseTheUnpausedOne()
     {
-        TestSetup.FreshDataFolder();
-        StartMission();
-        Do("IngameMenu", "wait 1");
+        Camp();
+        Type("IngameMenu", "wait 1");
         Assert.Equal(0f, Time.timeScale);
         Assert.Same(SoundManager._Instance.PausedSnapshot, SoundManager._Instance.MasterMixer.CurrentSnapshot);
         Assert.Contains("mixer MasterMixer snapshot Paused 1", Host.Screen());

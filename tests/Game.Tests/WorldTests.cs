@@ -1,21 +1,12 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 public class WorldTests
 {
     static MapData Room => GameManager._Instance.GetActiveMapData();
     static PlayerEntity Player => Room._Players[0];
-
-    // Into the mission's first room (camp_main) with the first save slot and the first character.
-    static void StartInCamp()
-    {
-        Host.Start("mission");
-        foreach (string line in new[] { "wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2" })
-        {
-            Host.Execute(line);
-        }
-    }
 
     // Walks in short steps, first along x then along z, to (x, z) on the active room's floor.
     static void WalkTo(float x, float z)
@@ -42,8 +33,7 @@ public class WorldTests
     [Fact]
     public void BlueprintFoundIsUnlockedWithTheChiefAndSaved()
     {
-        TestSetup.FreshDataFolder();
-        StartInCamp();
+        Camp();
         NPCEntity chief = Room._NPCs.Find(n => n.name == "chief");
         WalkTo(-4f, 1f);
         chief.CreateItemAndDrop(GameManager._Instance.GetBluePrintPrefab(ItemEntity.eBluePrintCategory.abilities, ItemEntity.eBluePrintType.ability_steal_soul_1));
@@ -54,7 +44,7 @@ public class WorldTests
         Host.Execute("wait 0.5");
         Assert.Contains("item_title (0, 0, 0) text \"Blueprint acquired\"", Host.Screen());
 
-        StartInCamp();
+        Camp(true);
         Player.AddEnergyCell(12);
         WalkTo(-4f, 2f);
         Host.Execute("NPCTalk 1 0.5");
@@ -73,7 +63,7 @@ public class WorldTests
         Host.Execute("UI_Cancel");
         Host.Execute("wait 2");
 
-        StartInCamp();
+        Camp(true);
         Assert.Equal(GameManager.BluePrintProperty.eBluePrintPhase.unlocked,
             GameManager._Instance.GetPlayerProgress(Player._PlayerId).GetBluePrintPhase(ItemEntity.eBluePrintCategory.abilities, ItemEntity.eBluePrintType.ability_steal_soul_1));
         Assert.Empty(EngineLoop.Exceptions);
@@ -83,8 +73,7 @@ public class WorldTests
     [Fact]
     public void PetFollowsItsOwner()
     {
-        TestSetup.FreshDataFolder();
-        StartInCamp();
+        Camp();
         WalkTo(-4f, 1f);
         NPCEntity chief = Room._NPCs.Find(n => n.name == "chief");
         chief.CreateItemAndDrop(GameManager._Instance.GetPetPrefab(PetEntity.ePetType.cat));
@@ -107,8 +96,7 @@ public class WorldTests
     [Fact]
     public void BuyBreakPickUpAndTalkInTheCamp()
     {
-        TestSetup.FreshDataFolder();
-        StartInCamp();
+        Camp();
         WalkTo(-8f, 2.6f);
         WalkTo(5f, 2.6f);
         Host.Execute("VerticalMove_Up 1 1");
@@ -179,8 +167,7 @@ public class WorldTests
     [Fact]
     public void RescuedPrisonerIsSavedAndLivesInTheCamp()
     {
-        TestSetup.FreshDataFolder();
-        StartInCamp();
+        Camp();
         for (int room = 0; room < 2; room++)
         {
             WalkTo(-8f, 2.6f);
@@ -205,7 +192,7 @@ public class WorldTests
         Assert.Contains("text \"Thank you! See you back at the camp.\"", Host.Screen());
         Assert.True(GameManager._Instance.IsPersonSaved(person));
 
-        StartInCamp();
+        Camp(true);
         string screen = Host.Screen();
         Assert.Contains("  " + name + " (", screen);
         Assert.Contains(person + "_structure (", screen);
