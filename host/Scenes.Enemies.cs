@@ -12,7 +12,7 @@ using Damage = DamageableEntity.DamageProperty;
 
 public static partial class Scenes
 {
-    // Type, component, animator controller, category, max HP, move speed.
+    // Type, component, animator controller, category, max HP (a boss's for each of its three phases), move speed.
     static readonly (Enemy type, Type component, string controller, Category category, float hp, float speed)[] s_Enemies =
     {
         (Enemy.infected_farmer, typeof(EnemyEntity), "enemy", Category.infected_human, 30f, 1.2f),
@@ -24,10 +24,10 @@ public static partial class Scenes
         (Enemy.elite_infected_bladearm, typeof(EliteEntity), "elite", Category.elite, 120f, 1.2f),
         (Enemy.elite_army_tracked_robot, typeof(EliteEntity), "elite_army_tracked_robot", Category.elite, 140f, 1f),
         (Enemy.elite_infected_woodcutter, typeof(EliteEntity), "elite_infected_woodcutter", Category.elite, 130f, 1.2f),
-        (Enemy.boss_walker_droid, typeof(BossEntity), "walker_droid", Category.boss, 150f, 1f),
-        (Enemy.boss_mutant_bison, typeof(BossEntity), "mutant_bison", Category.boss, 150f, 1.2f),
-        (Enemy.boss_army_heli, typeof(BossEntity), "army_heli", Category.boss, 150f, 1.4f),
-        (Enemy.boss_desert_warrior, typeof(BossEntity), "desert_warrior", Category.boss, 150f, 1.3f),
+        (Enemy.boss_walker_droid, typeof(BossEntity), "walker_droid", Category.boss, 60f, 1f),
+        (Enemy.boss_mutant_bison, typeof(BossEntity), "mutant_bison", Category.boss, 60f, 1.2f),
+        (Enemy.boss_army_heli, typeof(BossEntity), "army_heli", Category.boss, 60f, 1.4f),
+        (Enemy.boss_desert_warrior, typeof(BossEntity), "desert_warrior", Category.boss, 60f, 1.3f),
     };
 
     // The packs of each room type: packs split by ';', a pack's spawn points by '|', the enemies of one by ' '.
