@@ -6,8 +6,6 @@ using UnityEngine.SceneManagement;
 
 public partial class GameManager : MonoBehaviour
 {
-    //singleton, it will be later overwritten in the awake function with a reference to itself
-
     // ------------------------------------------------ PUBLIC ATTRIBUTES ------------------------------------------------------
 
     //JUST FOR DEBUG TEST
