@@ -33,7 +33,7 @@ public static partial class Scenes
     {
         LoadingScreen loading = new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
         loading.LoadingUI = AddCanvas(loading.gameObject, "LoadingUI");
-        AddText(loading.LoadingUI, "loading_text", "Loading...");
+        AddLocalizedText(loading.LoadingUI, "loading_text", "loading_screen_text");
         loading.ProgressBar = AddImage(loading.LoadingUI, "progress_bar", "progress_bar", 0f, -100f);
         return loading;
     }

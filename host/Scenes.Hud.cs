@@ -15,10 +15,10 @@ public static partial class Scenes
     {
         List<IngameMenuManager.MenuTypeProperty> menus = new List<IngameMenuManager.MenuTypeProperty>();
         Action<string, MenuPage> menu = (type, page) => menus.Add(new IngameMenuManager.MenuTypeProperty { Type = Enum.Parse<IngameMenuManager.eMenuType>(type), Page = page });
-        IngameMainMenu main = Page<IngameMainMenu>(menu, "main_menu", "Paused");
+        IngameMainMenu main = Page<IngameMainMenu>(menu, "main_menu", "menu_paused");
         main._Buttons = Buttons(main, false, (t, b) => new IngameMainMenu.ButtonTypeProperty { Type = t, Button = b },
             IngameMainMenu.eButtonType.resume_button, IngameMainMenu.eButtonType.options_button, IngameMainMenu.eButtonType.exit_button);
-        IngameExitMenu exit = Page<IngameExitMenu>(menu, "exit_menu", "Exit to the main menu?");
+        IngameExitMenu exit = Page<IngameExitMenu>(menu, "exit_menu", "menu_exit_to_main_menu_question");
         exit._Buttons = Buttons(exit, false, (t, b) => new IngameExitMenu.ButtonTypeProperty { Type = t, Button = b },
             IngameExitMenu.eButtonType.yes_button, IngameExitMenu.eButtonType.no_button);
         AddOptionsPages(menu);
@@ -108,7 +108,7 @@ public static partial class Scenes
             animator.controllerName = n == "panel_canvas" ? "player_panel" : n.EndsWith("_ready") ? "spell_icon_ready" : n == "spell_button" || n == "item_name" ? n
                 : name == "player_top_panel" ? "spell_slot" : "spell_icon";
         }
-        Labels(go, "badge_number", "0", "e_cell_number", "0");
+        Labels(go, false, "badge_number", "0", "e_cell_number", "0");
         foreach (Image glyph in go.GetComponentsInChildren<Image>(true).Where(i => i.name.EndsWith("_glyph")))
         {
             glyph.gameObject.AddComponent<ShowControllerGlyph>().RewiredActionID = "SkillButton" + (Array.IndexOf(s_SpellSlots, glyph.transform.parent.name) + 1);
@@ -151,15 +151,15 @@ public static partial class Scenes
         {
             if (t.name == "title")
             {
-                string tab = t.parent.name.Substring(4);
-                t.GetComponent<Text>().text = char.ToUpper(tab[0]) + tab.Substring(1).Replace('_', ' ');
+                t.GetComponent<Text>().text = "status_panel_" + t.parent.name.Substring(4);
+                t.gameObject.AddComponent<TextLocalized>();
             }
             else if (t.name.StartsWith("tab_"))
             {
                 t.GetComponent<Animator>().controllerName = "status_tab";
             }
         }
-        Labels(go, "text", "Press a skill button to put the spell there");
+        Labels(go, true, "text", "status_panel_spell_selection_mode");
         return go;
     }
 
@@ -176,9 +176,10 @@ public static partial class Scenes
             + " scalable:U( item_description:T ) item_name:T compare:U( compare_text:T ) press_text:T hold_text:T a_button_image:I"
             + " a_button_npctalk_image:I y_button_image:I x_button_image:I pick_up_text:T buy_text:T interact_text:T cannot_pick_up_text:T"
             + " cannot_buy_1_text:T badge_image:P cannot_buy_2_text:T" + rows + " ) )");
-        Labels(go, "compare_text", "Compare with yours", "press_text", "Press", "hold_text", "Hold", "pick_up_text", "to pick up",
-            "buy_text", "to buy", "interact_text", "to talk", "cannot_pick_up_text", "Cannot pick up", "cannot_buy_1_text", "Not enough",
-            "cannot_buy_2_text", "to buy");
+        Labels(go, true, "compare_text", "item_bottom_panel_compare", "press_text", "item_bottom_panel_press", "hold_text", "item_bottom_panel_hold",
+            "pick_up_text", "item_bottom_panel_pick_up", "buy_text", "item_bottom_panel_buy", "interact_text", "item_bottom_panel_interact",
+            "cannot_pick_up_text", "item_bottom_panel_cannot_pick_up", "cannot_buy_1_text", "item_bottom_panel_cannot_buy_1",
+            "cannot_buy_2_text", "item_bottom_panel_cannot_buy_2");
         string[] glyphs = { "a_button_image", "PickUpItem", "a_button_npctalk_image", "NPCTalk", "y_button_image", "HeavyAttack", "x_button_image", "BuyItem" };
         for (int i = 0; i < glyphs.Length; i += 2)
         {
@@ -206,7 +207,7 @@ public static partial class Scenes
     {
         GameObject go = UIPrefab<DeathUI>("death_ui", "canvas:C( title:T playtime_text:T playtime_time:T samples_text:T samples_number:T blueprints:U enemies:U )");
         AddAnimator(go, "death_ui");
-        Labels(go, "title", "You are dead", "playtime_text", "Play time", "samples_text", "Energy cells");
+        Labels(go, true, "title", "death_ui_title", "playtime_text", "death_ui_playtime", "samples_text", "death_ui_energy_cells");
         DeathUI death = go.GetComponent<DeathUI>();
         death.BluePrintIconUIPrefab = UIPrefab<RectTransform>("blueprint_icon", "effect");
         death.EnemyIconUIPrefab = UIPrefab<RectTransform>("enemy_icon", "effect");
@@ -225,8 +226,9 @@ public static partial class Scenes
         mapData.NumKilledEnemiesPanel = panel.AddComponent<NumKilledEnemiesPanel>();
     }
 
-    // Sets the texts of the Texts named so (name, text, name, text...).
-    static void Labels(GameObject go, params string[] labels)
+    // Sets the texts of the Texts named so (name, text, name, text...); localized ones are fixed labels whose texts are
+    // localization ids, turned into the localized texts by TextLocalized.
+    static void Labels(GameObject go, bool localized, params string[] labels)
     {
         foreach (Text text in go.GetComponentsInChildren<Text>(true))
         {
@@ -234,6 +236,10 @@ public static partial class Scenes
             if (i >= 0 && i % 2 == 0)
             {
                 text.text = labels[i + 1];
+                if (localized)
+                {
+                    text.gameObject.AddComponent<TextLocalized>();
+                }
             }
         }
     }

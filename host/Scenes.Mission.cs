@@ -71,6 +71,14 @@ public static partial class Scenes
         gm._Items_cloth_level_1 = Items("cloth_1_", 3, ItemEntity.eItemType.cloth, go => new GameManager.ClothTypeProperty { GameObject = go });
         gm._Items_cloth_level_2 = Items("cloth_2_", 1, ItemEntity.eItemType.cloth, go => new GameManager.ClothTypeProperty { GameObject = go });
         gm._Items_cloth_level_3 = Items("cloth_3_", 1, ItemEntity.eItemType.cloth, go => new GameManager.ClothTypeProperty { GameObject = go });
+        // Each cloth carries one extra statistic, whose text shows its number.
+        Entity.eExtraStatistic[] extras = { Entity.eExtraStatistic.fast_food, Entity.eExtraStatistic.firecracker_shoes,
+            Entity.eExtraStatistic.low_wind_resistance, Entity.eExtraStatistic.vengeance, Entity.eExtraStatistic.sprint };
+        GameManager.ClothTypeProperty[] cloths = gm._Items_cloth_level_1.Concat(gm._Items_cloth_level_2).Concat(gm._Items_cloth_level_3).ToArray();
+        for (int i = 0; i < cloths.Length; i++)
+        {
+            cloths[i].GameObject.GetComponent<ItemEntity>()._PlayerStatisticsModifiers.ExtraStatisticModifiers = new[] { new ItemEntity.ExtraStatisticModifier { ID = extras[i] } };
+        }
         GameManager.eSpellID[] spells = { GameManager.eSpellID.enrage, GameManager.eSpellID.eagle_attack, GameManager.eSpellID.acid_cyclone,
             GameManager.eSpellID.electric_aura, GameManager.eSpellID.lightning, GameManager.eSpellID.shield, GameManager.eSpellID.fallen_arrows };
         gm._Items_spell_level_1 = Array.ConvertAll(spells, id =>

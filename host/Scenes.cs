@@ -72,12 +72,20 @@ public static partial class Scenes
         return image;
     }
 
-    // A button with a plain Text label child.
-    public static ButtonExt AddButton(GameObject parent, string name, string label, float x = 0f, float y = 0f)
+    // A button with a TextLocalizedExt label child: its text is the label's localization id.
+    public static ButtonExt AddButton(GameObject parent, string name, string labelID, float x = 0f, float y = 0f)
     {
         ButtonExt button = UI(parent, name, x, y).AddComponent<ButtonExt>();
-        AddText(button.gameObject, "text", label);
+        UI(button.gameObject, "text").AddComponent<TextLocalizedExt>().text = labelID;
         return button;
+    }
+
+    // A fixed label: its text is a localization id, which TextLocalized turns into the localized text at Start.
+    public static Text AddLocalizedText(GameObject parent, string name, string textID, float x = 0f, float y = 0f)
+    {
+        Text t = AddText(parent, name, textID, x, y);
+        t.gameObject.AddComponent<TextLocalized>();
+        return t;
     }
 
     // A UI object with a Canvas.
