@@ -1,4 +1,4 @@
-// The host's loop and typed commands: `<action> [player] [seconds]`, `wait <seconds>`, `screen`, `quit`.
+// The host's loop and typed commands: `<action>[+<action>...] [player] [seconds]`, `wait <seconds>`, `screen`, `quit`.
 using System;
 using System.Globalization;
 using System.IO;
@@ -75,9 +75,12 @@ public static class Host
         if ((words.Length > 1 && !int.TryParse(words[1], out player)) ||
             (words.Length > 2 && !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out held)))
         {
-            return "usage: <action> [player] [seconds]\n";
+            return "usage: <action>[+<action>...] [player] [seconds]\n";
         }
-        if (!ReInput.Press(words[0], player - 1, held))
+        // Actions joined by '+' are held together, as two keys of a keyboard; none is pressed if one is unknown.
+        string[] actions = words[0].Split('+', StringSplitOptions.RemoveEmptyEntries);
+        if (actions.Length == 0 || Array.Exists(actions, a => ReInput.mapping.GetAction(a.TrimEnd('-')) == null) ||
+            !Array.TrueForAll(actions, a => ReInput.Press(a, player - 1, held)))
         {
             return "unknown action or player: " + line.Trim() + "\n";
         }

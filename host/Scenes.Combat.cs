@@ -11,7 +11,7 @@ public static partial class Scenes
     // Spell, cooldown in seconds, the SpecialEntity type its cast creates (common: none, the spell is a buff).
     static readonly (Spell id, float cooldown, Special type)[] s_Spells =
     {
-        (Spell.enrage, 30f, Special.common),
+        (Spell.barbed_wire, 30f, Special.common),
         (Spell.eagle_attack, 25f, Special.eagle),
         (Spell.acid_cyclone, 30f, Special.cyclone),
         (Spell.electric_aura, 30f, Special.common),

@@ -71,7 +71,7 @@ public static partial class Scenes
         gm._Items_cloth_level_1 = Items("cloth_1_", 3, ItemEntity.eItemType.cloth, go => new GameManager.ClothTypeProperty { GameObject = go });
         gm._Items_cloth_level_2 = Items("cloth_2_", 1, ItemEntity.eItemType.cloth, go => new GameManager.ClothTypeProperty { GameObject = go });
         gm._Items_cloth_level_3 = Items("cloth_3_", 1, ItemEntity.eItemType.cloth, go => new GameManager.ClothTypeProperty { GameObject = go });
-        GameManager.eSpellID[] spells = { GameManager.eSpellID.enrage, GameManager.eSpellID.eagle_attack, GameManager.eSpellID.acid_cyclone,
+        GameManager.eSpellID[] spells = { GameManager.eSpellID.barbed_wire, GameManager.eSpellID.eagle_attack, GameManager.eSpellID.acid_cyclone,
             GameManager.eSpellID.electric_aura, GameManager.eSpellID.lightning, GameManager.eSpellID.shield, GameManager.eSpellID.fallen_arrows };
         gm._Items_spell_level_1 = Array.ConvertAll(spells, id =>
         {
@@ -132,7 +132,9 @@ public static partial class Scenes
         player.RunSpeed = 5f;
         player._HeadSprites = new[] { new CharacterEntity.HeadSpriteProperty { ID = "head_1", Sprites = new[] { Placeholder("headtop_1") }, UISprite = Placeholder(name + "_head") } };
         player.ShadowPrefab = ShadowPrefab();
-        player.DefaultActiveItemPrefab = ItemPrefab("active_item_" + name, ItemEntity.eItemType.active_inventory_item).gameObject;
+        ItemEntity activeItem = ItemPrefab("active_item_" + name, ItemEntity.eItemType.active_inventory_item);
+        activeItem.ActiveType = ItemEntity.eActiveType.first_aid_kit;
+        player.DefaultActiveItemPrefab = activeItem.gameObject;
         Serialized(go);
         return go;
     }

@@ -823,9 +823,9 @@ public partial class PlayerEntity : CharacterEntity
             }
             else if (_PlayerInput.LightAttackButtonPressed)
             {
-                // If an attack button is pressed together with a skill button while the items
+                // If an attack button is pressed together with a skill button while the spells
                 // panel is open, no attack happens, because the press belongs to the panel.
-                if (StatusPanelVisible && StatusPanel.GetActivePanel() == PlayerStatusPanel.eStatusPanel.ITEMS &&
+                if (StatusPanelVisible && StatusPanel.GetActivePanel() == PlayerStatusPanel.eStatusPanel.spells &&
                     (_PlayerInput.SkillButton1Pressed || _PlayerInput.SkillButton2Pressed || _PlayerInput.SkillButton3Pressed || _PlayerInput.SkillButton4Pressed))
                 {
                 }
@@ -848,7 +848,7 @@ public partial class PlayerEntity : CharacterEntity
             }
             else if (_PlayerInput.HeavyAttackButtonPressed)
             {
-                if (StatusPanelVisible && StatusPanel.GetActivePanel() == PlayerStatusPanel.eStatusPanel.ITEMS &&
+                if (StatusPanelVisible && StatusPanel.GetActivePanel() == PlayerStatusPanel.eStatusPanel.spells &&
                     (_PlayerInput.SkillButton1Pressed || _PlayerInput.SkillButton2Pressed || _PlayerInput.SkillButton3Pressed || _PlayerInput.SkillButton4Pressed))
                 {
                 }

@@ -34,7 +34,6 @@ public class PlayerStatusPanel : MonoBehaviour
 	public enum eStatusPanel
 	{
 		none,
-		ITEMS,
 		default_item,
 		weapon,
 		cloth,

@@ -133,7 +133,7 @@ namespace UnityEngine
         public bool HasState(int layerIndex, int stateID)
         {
             ControllerData c = Controller;
-            return c == null || c.states.Exists(s => s.hash == stateID);
+            return c != null && c.states.Exists(s => s.hash == stateID);
         }
 
         double Length => m_State.length > 0f ? m_State.length : 1.0;

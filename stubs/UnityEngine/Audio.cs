@@ -1,4 +1,4 @@
-// Stand-in for Unity's AudioClip, AudioSource and audio mixer (Unity engine API, not available here): nothing is heard; a source plays for its clip's length in game time.
+// Stand-in for Unity's AudioClip, AudioSource and audio mixer (Unity engine API, not available here): nothing is heard; a source plays for its clip's length in real time.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
@@ -31,9 +31,9 @@ namespace UnityEngine
         float _OneShotEnd = float.NegativeInfinity;
 
         public bool isPlaying =>
-            isActiveAndEnabled && ((_Playing && (loop || Time.time < _PlayEnd)) || Time.time < _OneShotEnd);
+            isActiveAndEnabled && ((_Playing && (loop || Time.realtimeSinceStartup < _PlayEnd)) || Time.realtimeSinceStartup < _OneShotEnd);
 
-        float EndOf(AudioClip c) => c == null ? Time.time : (pitch == 0f ? float.PositiveInfinity : Time.time + c.length / Math.Abs(pitch));
+        float EndOf(AudioClip c) => c == null ? Time.realtimeSinceStartup : (pitch == 0f ? float.PositiveInfinity : Time.realtimeSinceStartup + c.length / Math.Abs(pitch));
 
         public void Play()
         {
