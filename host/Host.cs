@@ -87,7 +87,7 @@ public static class Host
     }
 
     // What a renderer would show: active texts, the selected UI object, images and sprites with their positions,
-    // animator states, the AudioSources that play, and the audio mixers' snapshots.
+    // animator states, the camera's colour LUT, the AudioSources that play, and the audio mixers' snapshots.
     public static string Screen()
     {
         StringBuilder sb = new StringBuilder();
@@ -163,6 +163,10 @@ public static class Host
             else if (c is Animator animator && animator.CurrentStateName.Length > 0)
             {
                 line.Append(" state ").Append(animator.CurrentStateName);
+            }
+            else if (c is AmplifyColorEffect lut && lut.LutTexture != null)
+            {
+                line.Append(" lut ").Append(lut.LutTexture.name);
             }
             else if (c is AudioSource audio && audio.isPlaying)
             {

@@ -111,8 +111,9 @@ public static partial class Scenes
         sound.SfxMixerSnapshots = new[] { new AudioMixerSnapshot(sound.SfxMixer, "snapshot_default"), new AudioMixerSnapshot(sound.SfxMixer, "reverb") };
         // Music: the first track plays during the boss UI, a random one in the mission, the last one in the menu.
         sound.MusicSoundProtos = Sounds(30f, "music_boss music_mission_1 music_mission_2 music_menu");
-        // Weather thunder (CameraScript.DoLightning).
-        sound.AmbientSoundProtos = Sounds(3f, "thunder_outdoor_01 thunder_outdoor_02 thunder_outdoor_03");
+        // Weather thunder (CameraScript.DoLightning) and the rain weathers' loops (CameraScript.SetWeather).
+        sound.AmbientSoundProtos = Sounds(3f, "thunder_outdoor_01 thunder_outdoor_02 thunder_outdoor_03")
+            .Concat(Looped(Sounds(60f, "ambient_outside_day_rain_light ambient_outside_day_rain ambient_outside_midnight_rain"))).ToArray();
         // Character, player-voice and enemy-voice sfx share one table.
         sound.CharacterSfxSoundProtos = new[]
         {

@@ -30,10 +30,11 @@ public static partial class Scenes
         (Enemy.boss_desert_warrior, typeof(BossEntity), "desert_warrior", Category.boss, 60f, 1.3f),
     };
 
-    // The packs of each room type: packs split by ';', a pack's spawn points by '|', the enemies of one by ' '.
+    // The packs of each room type: packs split by ';', a pack's spawn points by '|', the enemies of one by ' '. The elites
+    // among them come only when GameManager.IsEliteEnemyCreationEnabled (in mission_1 once a boss has been beaten).
     static readonly (GameManager.eRoomType room, string packs)[] s_EnemyPacks =
     {
-        (GameManager.eRoomType.aboveground, "infected_farmer | infected_dustman infected_bat; army_soldier | infected_farmer infected_dustman"),
+        (GameManager.eRoomType.aboveground, "infected_farmer elite_infected_bladearm | infected_dustman infected_bat; army_soldier elite_army_tracked_robot | infected_farmer infected_dustman elite_infected_woodcutter"),
     };
 
     // Each mission's boss, by the mission's biome; its room is "aboveground_boss_" + the boss's controller.

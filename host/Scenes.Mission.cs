@@ -61,6 +61,7 @@ public static partial class Scenes
             Outside = id.ToString().StartsWith("outside"),
             AmplifyColorLutTexture = new Texture2D(1, 1) { name = id + "_lut" },
             WeatherObjectName = id.ToString(),
+            SoundID = id.ToString().Contains("rain") ? "ambient_" + id : "",
         });
 
         // The characters' starting items: their default item, cloth and spells.
@@ -111,6 +112,7 @@ public static partial class Scenes
         AddAnimator(go, "item");
         ItemEntity item = go.AddComponent<ItemEntity>();
         item._ItemType = type;
+        item.InventoryIcon = Placeholder(name);
         Serialized(go);
         return item;
     }

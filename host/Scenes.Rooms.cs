@@ -44,7 +44,7 @@ public static partial class Scenes
             MissionType = m.type,
             MissionID = m.type + "_" + m.biome,
             MissionOutsideBiome = m.biome,
-            OutsideWeathers = new[] { GameManager.eWeatherID.outside_bright_sun, GameManager.eWeatherID.outside_sunset },
+            OutsideWeathers = Array.FindAll(Enum.GetValues<GameManager.eWeatherID>(), id => id.ToString().StartsWith("outside")),
             InsideWeathers = new[] { GameManager.eWeatherID.inside_dark_dungeon },
             RoomTemplates = Array.ConvertAll(m.rooms.Split(' '), r => new GameManager.MissionRoomTemplate
             {

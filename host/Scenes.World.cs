@@ -319,7 +319,7 @@ public static partial class Scenes
     // ------------------------------------------------ ROOMS ------------------------------------------------------
 
     // What a room holds of the world's objects, at (x, z) on its floor: the camp its people, stands, chest and blueprint
-    // book; the shops their stands; the rooms outside chests, pots and cages.
+    // book; the shops their stands and trader; the rooms outside chests, pots and cages.
     static void WorldObjects(string scene, MapData mapData)
     {
         GameObject map = mapData.gameObject;
@@ -341,7 +341,6 @@ public static partial class Scenes
         {
             case "camp_main":
                 NPC(at("chief", -3f, 2f), 9);
-                NPC(at("trader", 2f, 2f), 2);
                 NPC(at("gate_guard", 8f, -2f), 1);
                 NPC(at("campfire_girl", 3.5f, -2f), 1);
                 Smashable(at("chest_camp", -6f, -2f), Smash.chest_camp, 30f);
@@ -371,6 +370,7 @@ public static partial class Scenes
                 stand("weapon", 5f, 1.5f);
                 stand("free_drink", 5f, -2f);
                 stand("free_spell", 7f, -2f);
+                NPC(at("trader", 0f, 2f), 2);
                 break;
             case "camp_after_mission":
                 NPC(at("chief", -3f, 2f), 9);
@@ -384,7 +384,7 @@ public static partial class Scenes
             case "aboveground_tutorial":
             case "aboveground_1":
             case "aboveground_2":
-                Smashable(at("chest_small", -3.5f, -2.2f), Smash.chest_small, 30f);
+                Smashable(at("chest_small", -3.5f, -2.2f), Smash.chest_small, 30f).DropBluePrintWhenDestroyed = true;
                 Smashable(at("pot", 6f, -2f), Smash.small_smashable, 10f)._MaterialType = SmashableEntity.eMaterialType.pot;
                 if (scene != "aboveground_tutorial")
                 {
