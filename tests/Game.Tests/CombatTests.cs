@@ -66,7 +66,7 @@ public class CombatTests
     // Longer steps while far away.
     static string Hold(float distance) => " " + Mathf.Clamp(Mathf.Abs(distance) / 5f, 0.05f, 0.5f).ToString("0.00", CultureInfo.InvariantCulture);
 
-    // Jump and an air attack in the camp, then the light combo (or an execution) on the enemies of the next room until one
+    // Jump and an air attack and a roll in the camp, then the light combo (or an execution) on the enemies of the next room until one
     // dies.
     [Fact]
     public void JumpThenFightAnEnemyUntilItDies()
@@ -79,6 +79,8 @@ public class CombatTests
         Assert.Equal("air_attack", State(player));
         Type("wait 1.5");
         Assert.Equal(ground, player.transform.position.y);
+        Type("BlockAndRoll+HorizontalMove_L 1 0.2");
+        Assert.Equal("roll", State(player));
         MapData room = RoomWithEnemies();
 
         // The nearest enemy each time, until one of them dies.
@@ -97,25 +99,26 @@ public class CombatTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Held block turns the first enemy hit into a block (1 HP at most) or, when it started in the enemy's swing, a
-    // counter attack in slow motion.
+    // Block entered in an enemy's swing at the player turns its hit into a counter attack in slow motion (1 HP lost at
+    // most).
     [Fact]
     public void BlockAnEnemysAttack()
     {
         PlayerEntity player = Camp();
         MapData room = RoomWithEnemies();
-        WalkTo(player, Enemies(room).First(), 0.9f);
-        ReInput.Press("BlockAndRoll", 0, 10f);
-        for (int i = 0; i < 180 && State(player) != "block"; i++)
+        EnemyEntity enemy = Enemies(room).First();
+        WalkTo(player, enemy, 0.9f);
+        for (int i = 0; i < 600 && !(enemy.AttackPhase_CounterAttackPossible && enemy.EnemyWillBeDamaged == player); i++)
         {
             Host.Run(1);
         }
         float hp = player._CurrentHP;
-        for (int i = 0; i < 360 && player._CurrentHP == hp && Time.timeScale > 0.1f; i++)
+        ReInput.Press("BlockAndRoll", 0, 10f);
+        for (int i = 0; i < 360 && Time.timeScale > 0.1f; i++)
         {
             Host.Run(1);
         }
-        Assert.True(State(player) == "block_hit" || Time.timeScale < 1f);
+        Assert.Equal(Constants.CounterAttackTimeScale, Time.timeScale);
         Assert.InRange(player._CurrentHP, hp - 1f, hp);
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -141,7 +144,7 @@ public class CombatTests
     }
 
     // The punk girl's first spell, the rain of arrows on SkillButton1: the arrows fall in front of her and the slot's
-    // recharge starts.
+    // recharge starts; her second spell, on SkillButton2, is cast and recharges too.
     [Fact]
     public void CastASpell()
     {
@@ -159,6 +162,8 @@ public class CombatTests
         Assert.Matches("spell_left_bar \\(.*\\) image spell_left_bar fill 0\\.", Host.Screen());
         Type("wait 3");
         Assert.Empty(camp.GetItems().FindAll(i => i != null && i.name == "arrow"));
+        Type("SkillButton2", "wait 1");
+        Assert.Matches("spell_top_bar \\(.*\\) image spell_top_bar fill 0\\.", Host.Screen());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -196,7 +201,7 @@ public class CombatTests
     [Fact]
     public void APartnersCprRevivesADownedPlayer()
     {
-        TestSetup.FreshDataFolder();
+        FreshDataFolder();
         Host.Start();
         Type("wait 7", "UI_Submit", "wait 1", "UI_Vertical-", "UI_Submit", "wait 1", "UI_Submit", "wait 1", "UI_Cancel", "wait 2",
             "UI_Submit", "UI_Submit 2", "wait 1", "UI_Submit", "UI_Submit 2", "wait 2", "UI_Submit", "UI_Submit 2", "wait 2");

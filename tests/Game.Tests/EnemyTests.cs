@@ -138,9 +138,9 @@ public class EnemyTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The last room of mission_4 sends elites, one of the three kinds at a time.
+    // The elite sender that mission_4's last room invokes creates one elite of its three kinds.
     [Fact]
-    public void LastRoomOfMission4SendsElites()
+    public void TheEliteSenderCreatesOneElite()
     {
         Camp();
         MapData room = GameManager._Instance.GetActiveMapData();

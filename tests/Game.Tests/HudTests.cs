@@ -17,6 +17,7 @@ public class HudTests
         Assert.Contains("title (0, 300, 0) text \"Paused\"", screen);
         Assert.Contains("selected: resume_button", screen);
         Assert.Contains("mixer MasterMixer snapshot Paused 1", screen);
+        Assert.Equal(0f, Time.timeScale);
         Vector3 at = player.transform.position;
         Type("HorizontalMove_R 1 1");
         Assert.Equal(at, player.transform.position);
@@ -34,12 +35,15 @@ public class HudTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The top panel's HP bar falls when the player is hit and the badge count rises when a dropped coin is picked up; the
-    // status panel opens and its tabs switch; the spell panel shows the keys of the skill buttons.
+    // The top panel's HP bar falls when the player is hit and the badge count rises when a dropped coin is picked up; a
+    // dropped food tells its heal; the status panel opens, its tabs switch, a skill button with an attack on its spells tab
+    // attacks not, and its cloth tab tells the cloth's extra statistic; the spell panel shows the keys of the skill
+    // buttons; the default active item heals.
     [Fact]
     public void TheHudShowsThePlayersState()
     {
         PlayerEntity player = Camp();
+        player.CreateItemAndDrop(GameManager._Instance._Items_food_small_hp[0], 0f);
         Assert.Contains("hp_bar_strip (0, 0, 0) image hp_bar_strip", Host.Screen());
         Assert.Contains("badge_number (0, 0, 0) text \"0\"", Host.Screen());
 
@@ -51,6 +55,7 @@ public class HudTests
         player.CreateItemAndDrop(GameManager._Instance._Items_autopick_money[0]);
         Type("wait 3");
         string screen = Host.Screen();
+        Assert.Contains("text \"A small snack that heals 10 HP.\"", screen);
         Match bar = Regex.Match(screen, @"hp_bar_strip \((-[\d.]+), 0, 0\)");
         Assert.True(bar.Success && Mathf.Abs(float.Parse(bar.Groups[1].Value) - (player._CurrentHP - 100f)) < 0.01f);
         Assert.Contains("hp_number (0, 0, 0) text \"" + Mathf.RoundToInt(player._CurrentHP) + "/100\"", screen);
@@ -60,8 +65,12 @@ public class HudTests
         Assert.Contains("title (0, 0, 0) text \"Inventory items\"", Host.Screen());
         Type("NextPage");
         Assert.Contains("title (0, 0, 0) text \"Passive items\"", Host.Screen());
-        Type("PrevPage", "PrevPage");
+        Type("NextPage", "NextPage", "NextPage", "SkillButton1+LightAttack");
+        Assert.Contains("title (0, 0, 0) text \"Spells\"", Host.Screen());
+        Assert.Equal("idle", State(player));
+        Type("PrevPage", "PrevPage", "PrevPage", "PrevPage", "PrevPage");
         Assert.Contains("title (0, 0, 0) text \"Cloth\"", Host.Screen());
+        Assert.Matches("row_0_id \\(0, 0, 0\\) text \"[^\"@]*\\d", Host.Screen());
         Type("StatusPanel");
         Assert.DoesNotContain("Cloth", Host.Screen());
 
@@ -70,6 +79,8 @@ public class HudTests
         screen = Host.Screen();
         Assert.Matches(@"spell_left \([^)]*\) state on", screen);
         Assert.Contains("image glyph_key_1", screen);
+        Type("UseItem", "wait 3");
+        Assert.Equal(100f, player._CurrentHP, 1);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

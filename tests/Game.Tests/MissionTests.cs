@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 public class MissionTests
 {
@@ -8,27 +9,24 @@ public class MissionTests
     [Fact]
     public void WalkThroughTheFirstRoomToTheNext()
     {
-        PlayerEntity player = TestSetup.Camp();
+        PlayerEntity player = Camp();
         MapData room = GameManager._Instance.GetActiveMapData();
         Assert.Equal("camp_main", player.gameObject.scene.name);
         Assert.Contains("  punk_girl (-8.1, 100, 0)", Host.Screen());
         Assert.True(room.IsBlock(new Vector3(0f, 100f, 0f)) && room.IsBlock(new Vector3(0f, 100f, 4f)));
         Assert.False(room.IsBlock(new Vector3(-5f, 100f, 0f)));
 
-        Host.Execute("HorizontalMove_R 1 1");
+        Type("HorizontalMove_R 1 1");
         Assert.InRange(player.transform.position.x, -6f, -1f);
-        Host.Execute("HorizontalMove_R 1 2");
+        Type("HorizontalMove_R 1 2");
         Assert.InRange(player.transform.position.x, -1.5f, -1f);
-        Host.Execute("VerticalMove_Up 1 1");
-        Host.Execute("HorizontalMove_R 1 3");
+        Type("VerticalMove_Up 1 1", "HorizontalMove_R 1 3");
         Assert.InRange(player.transform.position.z, 2.5f, 3f);
         Assert.InRange(player.transform.position.x, 9.5f, 10f);
-        Host.Execute("wait 2");
+        Type("wait 2");
         Assert.InRange(GameManager._Instance._CameraScript.transform.position.x, 5f, 6f);
 
-        Host.Execute("VerticalMove_Down 1 0.75");
-        Host.Execute("HorizontalMove_R 1 1");
-        Host.Execute("wait 2");
+        Type("VerticalMove_Down 1 0.75", "HorizontalMove_R 1 1", "wait 2");
         Assert.Equal("aboveground_tutorial", player.gameObject.scene.name);
         Assert.Contains("  punk_girl (-8.1, 300, 0)", Host.Screen());
         Assert.Equal(2, GameManager._Instance.GetMissionRoomNumActive());

@@ -11,7 +11,7 @@ public class OptionsTests
         Type("wait 7", "UI_Submit", "wait 1", "UI_Vertical-", "UI_Vertical-", "UI_Submit", "wait 1");
         for (int i = 0; i < downs; i++)
         {
-            Host.Execute("UI_Vertical-");
+            Type("UI_Vertical-");
         }
         Type("UI_Submit", "wait 1");
     }
@@ -20,7 +20,7 @@ public class OptionsTests
     [Fact]
     public void ChangedOptionsLastToTheNextStart()
     {
-        TestSetup.FreshDataFolder();
+        FreshDataFolder();
         Host.Start();
         OpenOptionsPage(0);
         Type("UI_Vertical-", "UI_Submit", "UI_Horizontal", "UI_Cancel", "UI_Cancel", "wait 1");
@@ -36,7 +36,7 @@ public class OptionsTests
 
         Screen.SetResolution(1920, 1080, true);
         Host.Start();
-        Host.Execute("wait 7");
+        Type("wait 7");
         Assert.Equal(1600, Screen.width);
         Assert.False(Screen.fullScreen);
         Assert.False(GlobalManager._Instance.GetCameraShake(false));
@@ -51,7 +51,7 @@ public class OptionsTests
     [Fact]
     public void ControlsPageOpensAndClosesTheControlMapper()
     {
-        TestSetup.FreshDataFolder();
+        FreshDataFolder();
         Host.Start();
         OpenOptionsPage(1);
         Rewired.UI.ControlMapper.ControlMapper mapper = Object.FindObjectOfType(typeof(Rewired.UI.ControlMapper.ControlMapper)) as Rewired.UI.ControlMapper.ControlMapper;

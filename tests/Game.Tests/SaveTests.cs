@@ -3,6 +3,7 @@ using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 public class SaveTests
 {
@@ -13,10 +14,7 @@ public class SaveTests
     static void JoinPanel()
     {
         Host.Start();
-        foreach (string line in new[] { "wait 7", "UI_Submit", "wait 1", "UI_Submit", "wait 1", "UI_Cancel", "wait 1", "UI_Submit", "wait 1" })
-        {
-            Host.Execute(line);
-        }
+        Type("wait 7", "UI_Submit", "wait 1", "UI_Submit", "wait 1", "UI_Cancel", "wait 1", "UI_Submit", "wait 1");
     }
 
     // A run saves its slot with the run counted; the next start reads it, the delete popup empties it; a broken file or
@@ -24,23 +22,19 @@ public class SaveTests
     [Fact]
     public void SlotIsSavedReadAgainAndDeleted()
     {
-        TestSetup.FreshDataFolder();
+        FreshDataFolder();
         JoinPanel();
         Assert.Contains("save_slot_1 (0, 0, 0) text \"1: New save\"", Host.Screen());
-        Host.Execute("UI_Submit");
-        Host.Execute("wait 2");
-        Host.Execute("UI_Submit");
-        Host.Execute("wait 2");
+        Type("UI_Submit", "wait 2", "UI_Submit", "wait 2");
         Assert.True(File.Exists(SlotFile(0)));
 
         JoinPanel();
         string screen = Host.Screen();
         Assert.DoesNotContain("text \"1: New save\"", screen);
         Assert.Contains("save_2field_value_0 (0, 0, 0) text \"1\"", screen);
-        Host.Execute("UI_Y");
+        Type("UI_Y");
         Assert.Contains("save_popup_window", Host.Screen());
-        Host.Execute("UI_Submit");
-        Host.Execute("wait 0.5");
+        Type("UI_Submit", "wait 0.5");
         Assert.False(File.Exists(SlotFile(0)));
         Assert.Contains("save_slot_1 (0, 0, 0) text \"1: New save\"", Host.Screen());
 
@@ -65,31 +59,18 @@ public class SaveTests
     [Fact]
     public void OnlyACharacterOfThisBuildIsReadied()
     {
-        TestSetup.FreshDataFolder();
+        FreshDataFolder();
         Host.Start("mission");
-        Host.Execute("wait 1");
-        Host.Execute("UI_Submit");
-        Host.Execute("wait 1");
-        Host.Execute("UI_Submit");
-        Host.Execute("UI_Submit");
-        Host.Execute("wait 2");
+        Type("wait 1", "UI_Submit", "wait 1", "UI_Submit", "UI_Submit", "wait 2");
         Assert.Contains("p1_canvas (0, 0, 0) state character", Host.Screen());
-        Host.Execute("UI_Vertical-");
-        Host.Execute("wait 1");
-        Host.Execute("UI_Vertical-");
-        Host.Execute("wait 1");
-        Host.Execute("UI_Submit");
-        Host.Execute("wait 2");
+        Type("UI_Vertical-", "wait 1", "UI_Vertical-", "wait 1", "UI_Submit", "wait 2");
         string screen = Host.Screen();
         Assert.Contains("text \"Redneck\"", screen);
         Assert.Contains("image na_in_this_build", screen);
         Assert.Contains("p1_canvas (0, 0, 0) state character", screen);
         Assert.Empty(GameManager._Instance.GetActiveMapData()._Players);
 
-        Host.Execute("UI_Vertical+");
-        Host.Execute("wait 1");
-        Host.Execute("UI_Submit");
-        Host.Execute("wait 2");
+        Type("UI_Vertical+", "wait 1", "UI_Submit", "wait 2");
         Assert.Single(GameManager._Instance.GetActiveMapData()._Players);
         Assert.Contains("  wheelchaired (", Host.Screen());
         Assert.Empty(EngineLoop.Exceptions);

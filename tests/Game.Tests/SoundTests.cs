@@ -8,22 +8,11 @@ public class SoundTests
     // The one AudioSource of that object that plays.
     static AudioSource Playing(GameObject owner) => Array.Find(owner.GetComponents<AudioSource>(), a => a.isPlaying);
 
-    // The menu plays the last music track on the SoundManager's object.
-    [Fact]
-    public void TheMenuTrackPlays()
-    {
-        TestSetup.FreshDataFolder();
-        Host.Start();
-        Type("wait 7");
-        Assert.Contains("SoundManager(Clone) (0, 0, 0) plays music_menu", Host.Screen());
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
     // When the track ends, its AudioSource is destroyed and the next track starts on a new one.
     [Fact]
     public void ATrackThatEndsIsFollowedByAnother()
     {
-        TestSetup.FreshDataFolder();
+        FreshDataFolder();
         Host.Start();
         Type("wait 7");
         AudioSource first = Playing(SoundManager._Instance.gameObject);
@@ -36,7 +25,7 @@ public class SoundTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // In the mission a track plays on the camera; a new one (picked at random) follows when it ends.
+    // In the mission a track plays on the camera; a new one (picked at random) follows when it ends, in the pause menu too.
     [Fact]
     public void TheMissionPlaysATrackAndAnotherWhenItEnds()
     {
@@ -45,8 +34,8 @@ public class SoundTests
         AudioSource first = Playing(camera);
         Assert.StartsWith("music_", first.clip.name);
         Assert.Contains("main_camera", Host.Screen());
-        Type("wait 31");
-        Assert.True(first == null);
+        Type("IngameMenu", "wait 31");
+        Assert.False(first.isPlaying);
         Assert.StartsWith("music_", Playing(camera).clip.name);
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -63,20 +52,6 @@ public class SoundTests
         Assert.Contains("plays unarmed_attack_", Host.Screen());
         Type("wait 1");
         Assert.True(attack == null);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    // The in-game menu button pauses the game and sets the paused snapshot; unpausing sets the unpaused one.
-    [Fact]
-    public void ThePauseSetsThePausedSnapshotAndTheUnpauseTheUnpausedOne()
-    {
-        Camp();
-        Type("IngameMenu", "wait 1");
-        Assert.Equal(0f, Time.timeScale);
-        Assert.Same(SoundManager._Instance.PausedSnapshot, SoundManager._Instance.MasterMixer.CurrentSnapshot);
-        Assert.Contains("mixer MasterMixer snapshot Paused 1", Host.Screen());
-        IngameMenuManager._Instance.SetPause(false);
-        Assert.Same(SoundManager._Instance.UnpausedSnapshot, SoundManager._Instance.MasterMixer.CurrentSnapshot);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -22,10 +22,10 @@ public class WorldTests
                     break;
                 }
                 string action = axis == 0 ? (delta > 0 ? "HorizontalMove_R" : "HorizontalMove_L") : (delta > 0 ? "VerticalMove_Up" : "VerticalMove_Down");
-                Host.Execute(action + " 1 " + Math.Clamp(Math.Abs(delta) / 4.5f, 1f / 60f, 1f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                Type(action + " 1 " + Math.Clamp(Math.Abs(delta) / 4.5f, 1f / 60f, 1f).ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
         }
-        Host.Execute("wait 0.3");
+        Type("wait 0.3");
     }
 
     // A blueprint picked up shows BluePrintAcquired and is written to the book; in the next run the chief opens the
@@ -37,31 +37,25 @@ public class WorldTests
         NPCEntity chief = Room._NPCs.Find(n => n.name == "chief");
         WalkTo(-4f, 1f);
         chief.CreateItemAndDrop(GameManager._Instance.GetBluePrintPrefab(ItemEntity.eBluePrintCategory.abilities, ItemEntity.eBluePrintType.ability_steal_soul_1));
-        Host.Execute("wait 2");
+        Type("wait 2");
         ItemEntity blueprint = Room.GetItems().Find(i => i._ItemType == ItemEntity.eItemType.blueprint_item);
         WalkTo(blueprint.transform.position.x - Room.transform.position.x, blueprint.transform.position.z);
-        Host.Execute("PickUpItem 1 0.3");
-        Host.Execute("wait 0.5");
+        Type("PickUpItem 1 0.3", "wait 0.5");
         Assert.Contains("item_title (0, 0, 0) text \"Blueprint acquired\"", Host.Screen());
 
         Camp(true);
         Player.AddEnergyCell(12);
         WalkTo(-4f, 2f);
-        Host.Execute("NPCTalk 1 0.5");
-        Host.Execute("wait 1.5");
+        Type("NPCTalk 1 0.5", "wait 1.5");
         Assert.Contains("popup_header (0, 100, 0) text \"New ability blueprint\"", Host.Screen());
-        Host.Execute("UI_X");
-        Host.Execute("wait 1");
+        Type("UI_X", "wait 1");
         for (int i = 0; i < 10; i++)
         {
-            Host.Execute("UI_Submit");
+            Type("UI_Submit");
         }
-        Host.Execute("wait 1");
+        Type("wait 1");
         Assert.Contains("popup_header (0, 100, 0) text \"Ability unlocked\"", Host.Screen());
-        Host.Execute("UI_X");
-        Host.Execute("wait 1");
-        Host.Execute("UI_Cancel");
-        Host.Execute("wait 2");
+        Type("UI_X", "wait 1", "UI_Cancel", "wait 2");
 
         Camp(true);
         Assert.Equal(GameManager.BluePrintProperty.eBluePrintPhase.unlocked,
@@ -77,15 +71,14 @@ public class WorldTests
         WalkTo(-4f, 1f);
         NPCEntity chief = Room._NPCs.Find(n => n.name == "chief");
         chief.CreateItemAndDrop(GameManager._Instance.GetPetPrefab(PetEntity.ePetType.cat));
-        Host.Execute("wait 2");
+        Type("wait 2");
         ItemEntity cat = Room.GetItems().Find(i => i._ItemType == ItemEntity.eItemType.pet_item);
         WalkTo(cat.transform.position.x - Room.transform.position.x, cat.transform.position.z);
-        Host.Execute("PickUpItem 1 0.3");
-        Host.Execute("wait 1");
+        Type("PickUpItem 1 0.3", "wait 1");
         PetEntity pet = (PetEntity)UnityEngine.Object.FindObjectOfType(typeof(PetEntity));
         Assert.NotNull(pet);
         WalkTo(5f, -2f);
-        Host.Execute("wait 2");
+        Type("wait 2");
         Assert.InRange(pet.transform.position.x - Player.transform.position.x, -2f, 2f);
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -99,64 +92,55 @@ public class WorldTests
         Camp();
         WalkTo(-8f, 2.6f);
         WalkTo(5f, 2.6f);
-        Host.Execute("VerticalMove_Up 1 1");
-        Host.Execute("wait 3");
+        Type("VerticalMove_Up 1 1", "wait 3");
         Assert.Equal("camp_main_shop", Player.gameObject.scene.name);
         ItemEntity weapon = Room.GetItems().Find(i => i.IsWeaponItem() && i.GetPrice() > 0);
         WalkTo(weapon.transform.position.x - Room.transform.position.x, weapon.transform.position.z - 0.1f);
-        Host.Execute("BuyItem 1 0.5");
+        Type("BuyItem 1 0.5");
         Assert.Contains("cannot_buy_1_text (0, 0, 0) text \"Not enough\"", Host.Screen());
         Assert.Equal(0, Player._BadgeMoney);
         Assert.False(weapon.IsItemInUse());
 
         WalkTo(2f, -2f);
         WalkTo(0f, -2f);
-        Host.Execute("VerticalMove_Down 1 1");
-        Host.Execute("wait 3");
+        Type("VerticalMove_Down 1 1", "wait 3");
         Assert.Equal("camp_main", Player.gameObject.scene.name);
+        // Random numbers from here on that make the chest drop an item beside the badges.
+        UnityEngine.Random.InitState(2);
         SmashableEntity chest = (SmashableEntity)Room.GetDamageableEntities().Find(e => e.name == "chest_camp");
         WalkTo(Player.transform.position.x, -2f);
         WalkTo(-5.2f, -2f);
         for (int i = 0; i < 8 && chest._CurrentHP > 0; i++)
         {
-            Host.Execute("LightAttack");
-            Host.Execute("wait 0.3");
+            Type("LightAttack", "wait 0.3");
         }
         foreach (float z in new[] { -2.4f, 2.4f })
         {
             WalkTo(-8f, z);
             for (int i = 0; i < 4; i++)
             {
-                Host.Execute("LightAttack");
-                Host.Execute("wait 0.3");
+                Type("LightAttack", "wait 0.3");
             }
         }
-        Host.Execute("wait 2");
+        Type("wait 2");
         Assert.True(chest._CurrentHP <= 0);
         Assert.True(Player._BadgeMoney > 0);
         ItemEntity drop = Room.GetItems().Find(i => i.IsInventoryItem() && !i.IsItemInUse() && i.GetPrice() == 0);
-        if (drop != null)
-        {
-            WalkTo(drop.transform.position.x - Room.transform.position.x, drop.transform.position.z);
-            Host.Execute("PickUpItem 1 0.3");
-            Host.Execute("wait 1");
-            Assert.True(drop.IsItemInUse());
-        }
+        WalkTo(drop.transform.position.x - Room.transform.position.x, drop.transform.position.z);
+        Type("PickUpItem 1 0.3", "wait 1");
+        Assert.True(drop.IsItemInUse());
 
         WalkTo(-4f, 2f);
-        Host.Execute("NPCTalk 1 0.5");
-        Host.Execute("wait 0.5");
+        Type("NPCTalk 1 0.5", "wait 0.5");
         Assert.Contains("speech_text (-3, 100.72, 2) text \"The infected have taken everything beyond these walls.\"", Host.Screen());
 
         float badges = Player._BadgeMoney;
         WalkTo(5f, 2.6f);
-        Host.Execute("VerticalMove_Up 1 1");
-        Host.Execute("wait 3");
+        Type("VerticalMove_Up 1 1", "wait 3");
         weapon = Room.GetItems().Find(i => i.IsWeaponItem() && i.GetPrice() > 0 && i.GetPrice() <= badges);
         int price = weapon.GetPrice();
         WalkTo(weapon.transform.position.x - Room.transform.position.x, weapon.transform.position.z - 0.1f);
-        Host.Execute("BuyItem 1 0.5");
-        Host.Execute("wait 1");
+        Type("BuyItem 1 0.5", "wait 1");
         Assert.Equal(badges - price, Player._BadgeMoney);
         Assert.True(weapon.GetPrice() == 0 && weapon.IsItemInUse());
         Assert.Empty(EngineLoop.Exceptions);
@@ -173,11 +157,10 @@ public class WorldTests
             WalkTo(-8f, 2.6f);
             WalkTo(9f, 2.6f);
             WalkTo(9f, 0f);
-            Host.Execute("HorizontalMove_R 1 1");
-            Host.Execute("wait 3");
+            Type("HorizontalMove_R 1 1", "wait 3");
         }
         Room.KillAllRemainingEnemies();
-        Host.Execute("wait 3");
+        Type("wait 3");
         NPCEntity prisoner = Room._NPCs.Find(n => n.StillPrisoner());
         CampObject.eType person = prisoner.GetComponent<CampObject>().Type;
         string name = prisoner.name;
@@ -185,10 +168,9 @@ public class WorldTests
         WalkTo(1.9f, 2f);
         for (int i = 0; i < 10 && prisoner.StillPrisoner(); i++)
         {
-            Host.Execute("LightAttack");
-            Host.Execute("wait 0.3");
+            Type("LightAttack", "wait 0.3");
         }
-        Host.Execute("wait 0.5");
+        Type("wait 0.5");
         Assert.Contains("text \"Thank you! See you back at the camp.\"", Host.Screen());
         Assert.True(GameManager._Instance.IsPersonSaved(person));
 
