@@ -8,27 +8,6 @@ using static TestSetup;
 // elites' branches that the missions reach later.
 public class EnemyTests
 {
-    // Steers the player to (x, z) of the room, then out through the right-hand door.
-    static void ThroughRightDoor(PlayerEntity player)
-    {
-        foreach (Vector2 to in new[] { new Vector2(-2f, 2f), new Vector2(9.5f, 2f), new Vector2(9.5f, 0f) })
-        {
-            for (int i = 0; i < 60; i++)
-            {
-                Vector3 d = player.GetMapData().transform.position + new Vector3(to.x, 0f, to.y) - player.transform.position;
-                if (Mathf.Abs(d.z) > 0.2f)
-                {
-                    Type(d.z > 0f ? "VerticalMove_Up 1 0.2" : "VerticalMove_Down 1 0.2");
-                }
-                else if (Mathf.Abs(d.x) > 0.3f)
-                {
-                    Type(d.x > 0f ? "HorizontalMove_R 1 0.3" : "HorizontalMove_L 1 0.3");
-                }
-            }
-        }
-        Type("HorizontalMove_R 1 1", "wait 2");
-    }
-
     // A blow from the player through the game's own damage call.
     static void Hit(DamageableEntity target, PlayerEntity player, float damage)
     {
@@ -43,15 +22,19 @@ public class EnemyTests
 
     static string Door(MapData room, GameManager.eDoorType type) => State(room._Doors.Single(d => d.DoorType == type));
 
-    // The first outside room closes its doors on its pack; the enemies come to the player and hurt it, and when the
+    // The tutorial room's chest drops a blueprint. The first outside room closes its doors on its pack; the enemies come to the player and hurt it, and when the
     // last one dies under the player's blows the doors open.
     [Fact]
     public void RoomEnemiesHurtThePlayerThenDieAndTheDoorsOpen()
     {
         PlayerEntity player = Camp();
-        ThroughRightDoor(player);
-        ThroughRightDoor(player);
+        ThroughRightDoor();
         MapData room = GameManager._Instance.GetActiveMapData();
+        Hit(room.GetDamageableEntities().Find(e => e.name == "chest_small"), player, 100f);
+        Type("wait 2");
+        Assert.Contains(room.GetItems(), i => i._ItemType == ItemEntity.eItemType.blueprint_item);
+        ThroughRightDoor();
+        room = GameManager._Instance.GetActiveMapData();
         EnemyEntity[] enemies = room.GetComponentsInChildren<EnemyEntity>().Where(e => room.IsThisEnemyCategoryCountToNumCreatedEnemies(e._EnemyCategory)).ToArray();
         Assert.Equal(3, enemies.Length);
         Assert.Equal(3, room.NumCreatedEnemies);
@@ -79,17 +62,17 @@ public class EnemyTests
     }
 
     // Mission_1's boss waits through its banner, fights through its three phases and dies: the overlay shows, the doors
-    // open and the defeat is in the save.
+    // open and the defeat is in the save; the next run's outside room then holds elites.
     [Fact]
     public void BossFightFromTheIntroToTheSavedDefeat()
     {
         PlayerEntity player = Camp();
         GameManager._Instance.PlayerNoDieTest = true;
-        ThroughRightDoor(player);
-        ThroughRightDoor(player);
+        ThroughRightDoor();
+        ThroughRightDoor();
         GameManager._Instance.GetActiveMapData().KillAllRemainingEnemies();
         Type("wait 6");
-        ThroughRightDoor(player);
+        ThroughRightDoor();
         MapData room = GameManager._Instance.GetActiveMapData();
         BossEntity boss = room.GetComponentInChildren<BossEntity>();
         Assert.Equal("start_idle", State(boss));
@@ -118,6 +101,10 @@ public class EnemyTests
         PlayerProgress saved = new PlayerProgress();
         saved.Initialize(0);
         Assert.True(saved.IsBossDefeated());
+        // The new run goes past the tutorial, to the outside room.
+        Camp(true);
+        ThroughRightDoor();
+        Assert.NotEmpty(GameManager._Instance.GetActiveMapData().GetComponentsInChildren<EliteEntity>());
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -36,9 +36,9 @@ public class HudTests
     }
 
     // The top panel's HP bar falls when the player is hit and the badge count rises when a dropped coin is picked up; a
-    // dropped food tells its heal; the status panel opens, its tabs switch, a skill button with an attack on its spells tab
+    // dropped food tells its heal and the item held its icon; the status panel opens, its tabs switch, a skill button with an attack on its spells tab
     // attacks not, and its cloth tab tells the cloth's extra statistic; the spell panel shows the keys of the skill
-    // buttons; the default active item heals.
+    // buttons; the default active item heals; a knock shakes the camera.
     [Fact]
     public void TheHudShowsThePlayersState()
     {
@@ -56,6 +56,7 @@ public class HudTests
         Type("wait 3");
         string screen = Host.Screen();
         Assert.Contains("text \"A small snack that heals 10 HP.\"", screen);
+        Assert.Contains("item_2_icon (0, 0, 0) image active_item_punk_girl", screen);
         Match bar = Regex.Match(screen, @"hp_bar_strip \((-[\d.]+), 0, 0\)");
         Assert.True(bar.Success && Mathf.Abs(float.Parse(bar.Groups[1].Value) - (player._CurrentHP - 100f)) < 0.01f);
         Assert.Contains("hp_number (0, 0, 0) text \"" + Mathf.RoundToInt(player._CurrentHP) + "/100\"", screen);
@@ -81,6 +82,10 @@ public class HudTests
         Assert.Contains("image glyph_key_1", screen);
         Type("UseItem", "wait 3");
         Assert.Equal(100f, player._CurrentHP, 1);
+        hit.damageAnimType = DamageableEntity.eDamageAnimType.knock;
+        player.DoDamage(hit, false);
+        Host.Run(2);
+        Assert.Equal("knocked", State(GameManager._Instance._CameraScript));
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

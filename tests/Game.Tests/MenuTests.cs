@@ -4,7 +4,8 @@ using static TestSetup;
 
 public class MenuTests
 {
-    // Splash screens to the menu, a page opened and closed, a harmless mistake, then exit.
+    // Splash screens to the menu (its labels localized, a missing id marked), a page opened and closed, a harmless
+    // mistake, then exit.
     [Fact]
     public void BootToMenuOpenAPageAndExit()
     {
@@ -17,6 +18,7 @@ public class MenuTests
         string screen = Host.Screen();
         Assert.Contains("text \"Early-Access build (06-May-2019) - v.0.6.0506\"", screen);
         Assert.Contains("text \"Play\"", screen);
+        Assert.Equal("***no_such_id", LocalizationManager._Instance.GetLocalizedText("no_such_id"));
         Assert.Contains("selected: play_button", screen);
         Assert.Contains("plays music_menu", screen);
 

@@ -33,17 +33,4 @@ public class RulesTests
         Assert.True(map.IsBlock(new Vector3(10f, 100f, 0f), true));
         Assert.False(map.IsBlock(new Vector3(10f, 100f, 0f), false));
     }
-
-    [Fact]
-    public void LocalizedTextFillsItsVariablesAndMarksAMissingId()
-    {
-        EngineLoop.Reset();
-        LocalizationManager localization = new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
-        Entity entity = new GameObject("entity").AddComponent<Entity>();
-        EngineLoop.RunFrame();
-
-        Assert.Equal("Small Belly: food heals twice as much, but you can eat only once every 10 seconds.",
-            entity.GetIDString(Entity.eTrait.small_belly));
-        Assert.Equal("***no_such_id", localization.GetLocalizedText("no_such_id"));
-    }
 }

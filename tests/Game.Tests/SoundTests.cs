@@ -54,4 +54,22 @@ public class SoundTests
         Assert.True(attack == null);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    // A rain room plays its ambient loop, flashes its lightning on the camera and sounds its thunder.
+    [Fact]
+    public void ARainRoomHasLightningAndThunder()
+    {
+        FreshDataFolder();
+        UnityEngine.Random.InitState(2);
+        Camp(true);
+        string screen = "";
+        for (int i = 0; i < 70 && !screen.Contains("plays thunder_outdoor_0"); i++)
+        {
+            Type("wait 0.5");
+            screen = Host.Screen();
+        }
+        Assert.Matches(@"sub_camera \([^)]*\) state lightning_\d lut outside_day_rain_lut", screen);
+        Assert.Contains("plays ambient_outside_day_rain", screen);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

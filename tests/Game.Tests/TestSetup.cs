@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 // The engine stand-in is one static world: tests run one at a time.
@@ -35,6 +36,38 @@ public static class TestSetup
         Host.Start("mission");
         Type("wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2");
         return GameManager._Instance.GetActiveMapData()._Players[0];
+    }
+
+    public static MapData Room => GameManager._Instance.GetActiveMapData();
+    public static PlayerEntity Player => Room._Players[0];
+
+    // Walks in short steps, first along x then along z, to (x, z) on the active room's floor.
+    public static void WalkTo(float x, float z)
+    {
+        for (int axis = 0; axis < 2; axis++)
+        {
+            for (int i = 0; i < 40; i++)
+            {
+                Vector3 d = Room.transform.position + new Vector3(x, 0f, z) - Player.transform.position;
+                float delta = axis == 0 ? d.x : d.z;
+                if (Math.Abs(delta) < 0.15f)
+                {
+                    break;
+                }
+                string action = axis == 0 ? (delta > 0 ? "HorizontalMove_R" : "HorizontalMove_L") : (delta > 0 ? "VerticalMove_Up" : "VerticalMove_Down");
+                Type(action + " 1 " + Math.Clamp(Math.Abs(delta) / 4.5f, 1f / 60f, 1f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+            }
+        }
+        Type("wait 0.3");
+    }
+
+    // Out of the room through its right-hand door, around the crate in its middle.
+    public static void ThroughRightDoor()
+    {
+        WalkTo(-8f, 2.6f);
+        WalkTo(9f, 2.6f);
+        WalkTo(9f, 0f);
+        Type("HorizontalMove_R 1 1", "wait 3");
     }
 
     public static string State(UnityEngine.Component c) => c.GetComponent<UnityEngine.Animator>().CurrentStateName;

@@ -1,33 +1,9 @@
-using System;
 using UnityEngine;
 using Xunit;
 using static TestSetup;
 
 public class WorldTests
 {
-    static MapData Room => GameManager._Instance.GetActiveMapData();
-    static PlayerEntity Player => Room._Players[0];
-
-    // Walks in short steps, first along x then along z, to (x, z) on the active room's floor.
-    static void WalkTo(float x, float z)
-    {
-        for (int axis = 0; axis < 2; axis++)
-        {
-            for (int i = 0; i < 40; i++)
-            {
-                Vector3 d = Room.transform.position + new Vector3(x, 0f, z) - Player.transform.position;
-                float delta = axis == 0 ? d.x : d.z;
-                if (Math.Abs(delta) < 0.15f)
-                {
-                    break;
-                }
-                string action = axis == 0 ? (delta > 0 ? "HorizontalMove_R" : "HorizontalMove_L") : (delta > 0 ? "VerticalMove_Up" : "VerticalMove_Down");
-                Type(action + " 1 " + Math.Clamp(Math.Abs(delta) / 4.5f, 1f / 60f, 1f).ToString(System.Globalization.CultureInfo.InvariantCulture));
-            }
-        }
-        Type("wait 0.3");
-    }
-
     // A blueprint picked up shows BluePrintAcquired and is written to the book; in the next run the chief opens the
     // book, where cells unlock it, and the unlock is saved when the book closes.
     [Fact]
@@ -85,7 +61,8 @@ public class WorldTests
 
     // As a user in the camp and its shop: with no badges a stand's weapon is marked too dear and holding buy leaves it
     // there; broken pots and the chest drop badges (taken by walking by) and items to pick up; the chief says his line;
-    // back in the shop the weapon is bought for its price.
+    // back in the shop the weapon is bought for its price; with the black market unlocked the trader there restocks the
+    // stands for 100 badges.
     [Fact]
     public void BuyBreakPickUpAndTalkInTheCamp()
     {
@@ -143,6 +120,18 @@ public class WorldTests
         Type("BuyItem 1 0.5", "wait 1");
         Assert.Equal(badges - price, Player._BadgeMoney);
         Assert.True(weapon.GetPrice() == 0 && weapon.IsItemInUse());
+
+        GameManager._Instance.GetPlayerProgress(0).SetBluePrintPhase(ItemEntity.eBluePrintCategory.abilities, ItemEntity.eBluePrintType.ability_black_market,
+            GameManager.BluePrintProperty.eBluePrintPhase.unlocked);
+        Player.AddBadgeMoney(100);
+        badges = Player._BadgeMoney;
+        ItemEntity offer = Room.GetItems().Find(i => i.GetPrice() > 0);
+        WalkTo(-1.6f, -2f);
+        WalkTo(-1.6f, 1.6f);
+        WalkTo(-0.6f, 1.6f);
+        Type("NPCTalk 1 0.5", "wait 1");
+        Assert.Equal(badges - 100, Player._BadgeMoney);
+        Assert.True(offer == null);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -152,13 +141,8 @@ public class WorldTests
     public void RescuedPrisonerIsSavedAndLivesInTheCamp()
     {
         Camp();
-        for (int room = 0; room < 2; room++)
-        {
-            WalkTo(-8f, 2.6f);
-            WalkTo(9f, 2.6f);
-            WalkTo(9f, 0f);
-            Type("HorizontalMove_R 1 1", "wait 3");
-        }
+        ThroughRightDoor();
+        ThroughRightDoor();
         Room.KillAllRemainingEnemies();
         Type("wait 3");
         NPCEntity prisoner = Room._NPCs.Find(n => n.StillPrisoner());
