@@ -144,7 +144,7 @@ public class CombatTests
     }
 
     // The punk girl's first spell, the rain of arrows on SkillButton1: the arrows fall in front of her and the slot's
-    // recharge starts; her second spell, on SkillButton2, is cast and recharges too.
+    // recharge starts; each spell of the pool, dealt to her second slot, is cast and recharges.
     [Fact]
     public void CastASpell()
     {
@@ -162,8 +162,14 @@ public class CombatTests
         Assert.Matches("spell_left_bar \\(.*\\) image spell_left_bar fill 0\\.", Host.Screen());
         Type("wait 3");
         Assert.Empty(camp.GetItems().FindAll(i => i != null && i.name == "arrow"));
-        Type("SkillButton2", "wait 1");
-        Assert.Matches("spell_top_bar \\(.*\\) image spell_top_bar fill 0\\.", Host.Screen());
+        ItemEntity second = player.GetComponentsInChildren<ItemEntity>().Last(i => i._ItemType == ItemEntity.eItemType.spell_item);
+        foreach (GameManager.SpellTypeProperty dealt in GameManager._Instance._Items_spell_level_1)
+        {
+            second.SpellParameters = new ItemEntity.SpellCollectionProperty { SpellID = dealt.GameObject.GetComponent<ItemEntity>().SpellParameters.SpellID };
+            second.SpellParameters.Initialize();
+            Type("SkillButton2", "wait 1.5");
+            Assert.True(second.SpellParameters.CoolDownTimer > 0f);
+        }
         Assert.Empty(EngineLoop.Exceptions);
     }
 

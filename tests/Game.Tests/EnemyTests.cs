@@ -101,7 +101,7 @@ public class EnemyTests
         PlayerProgress saved = new PlayerProgress();
         saved.Initialize(0);
         Assert.True(saved.IsBossDefeated());
-        // The new run goes past the tutorial, to the outside room.
+        // Past the tutorial, to the outside room.
         Camp(true);
         ThroughRightDoor();
         Assert.NotEmpty(GameManager._Instance.GetActiveMapData().GetComponentsInChildren<EliteEntity>());

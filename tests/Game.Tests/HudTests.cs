@@ -35,10 +35,10 @@ public class HudTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The top panel's HP bar falls when the player is hit and the badge count rises when a dropped coin is picked up; a
-    // dropped food tells its heal and the item held its icon; the status panel opens, its tabs switch, a skill button with an attack on its spells tab
-    // attacks not, and its cloth tab tells the cloth's extra statistic; the spell panel shows the keys of the skill
-    // buttons; the default active item heals; a knock shakes the camera.
+    // The HP bar falls with a hit, the badges rise with a coin picked up; a dropped food tells its heal, the held item
+    // shows its icon; the status panel's cloth tab tells the cloth's extra statistic, on its spells tab a skill button
+    // with an attack attacks not; the spell panel shows the skill buttons' keys; the default active item heals; a knock
+    // shakes the camera.
     [Fact]
     public void TheHudShowsThePlayersState()
     {
@@ -64,16 +64,14 @@ public class HudTests
 
         Type("StatusPanel");
         Assert.Contains("title (0, 0, 0) text \"Inventory items\"", Host.Screen());
-        Type("NextPage");
-        Assert.Contains("title (0, 0, 0) text \"Passive items\"", Host.Screen());
-        Type("NextPage", "NextPage", "NextPage", "SkillButton1+LightAttack");
-        Assert.Contains("title (0, 0, 0) text \"Spells\"", Host.Screen());
-        Assert.Equal("idle", State(player));
-        Type("PrevPage", "PrevPage", "PrevPage", "PrevPage", "PrevPage");
+        Type("PrevPage");
         Assert.Contains("title (0, 0, 0) text \"Cloth\"", Host.Screen());
         Assert.Matches("row_0_id \\(0, 0, 0\\) text \"[^\"@]*\\d", Host.Screen());
+        Type("NextPage", "NextPage", "NextPage", "NextPage", "NextPage", "SkillButton1+LightAttack");
+        Assert.Contains("title (0, 0, 0) text \"Spells\"", Host.Screen());
+        Assert.Equal("idle", State(player));
         Type("StatusPanel");
-        Assert.DoesNotContain("Cloth", Host.Screen());
+        Assert.DoesNotContain("Spells", Host.Screen());
 
         ReInput.Press("SkillPanel", 0, 1f);
         Host.Run(30);

@@ -55,7 +55,7 @@ public class SoundTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // A rain room plays its ambient loop, flashes its lightning on the camera and sounds its thunder.
+    // A rain room plays its ambient loop, shows its lightning and sounds its thunder.
     [Fact]
     public void ARainRoomHasLightningAndThunder()
     {

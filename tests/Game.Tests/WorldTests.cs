@@ -82,7 +82,7 @@ public class WorldTests
         WalkTo(0f, -2f);
         Type("VerticalMove_Down 1 1", "wait 3");
         Assert.Equal("camp_main", Player.gameObject.scene.name);
-        // Random numbers from here on that make the chest drop an item beside the badges.
+        // Seeded: the chest drops an item beside the badges.
         UnityEngine.Random.InitState(2);
         SmashableEntity chest = (SmashableEntity)Room.GetDamageableEntities().Find(e => e.name == "chest_camp");
         WalkTo(Player.transform.position.x, -2f);
@@ -124,13 +124,10 @@ public class WorldTests
         GameManager._Instance.GetPlayerProgress(0).SetBluePrintPhase(ItemEntity.eBluePrintCategory.abilities, ItemEntity.eBluePrintType.ability_black_market,
             GameManager.BluePrintProperty.eBluePrintPhase.unlocked);
         Player.AddBadgeMoney(100);
-        badges = Player._BadgeMoney;
         ItemEntity offer = Room.GetItems().Find(i => i.GetPrice() > 0);
-        WalkTo(-1.6f, -2f);
-        WalkTo(-1.6f, 1.6f);
-        WalkTo(-0.6f, 1.6f);
+        WalkTo(1f, 2f);
         Type("NPCTalk 1 0.5", "wait 1");
-        Assert.Equal(badges - 100, Player._BadgeMoney);
+        Assert.Equal(badges - price, Player._BadgeMoney);
         Assert.True(offer == null);
         Assert.Empty(EngineLoop.Exceptions);
     }
