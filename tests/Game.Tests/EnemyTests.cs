@@ -29,12 +29,12 @@ public class EnemyTests
     {
         PlayerEntity player = Camp();
         ThroughRightDoor();
-        MapData room = GameManager._Instance.GetActiveMapData();
+        MapData room = Room;
         Hit(room.GetDamageableEntities().Find(e => e.name == "chest_small"), player, 100f);
         Type("wait 2");
         Assert.Contains(room.GetItems(), i => i._ItemType == ItemEntity.eItemType.blueprint_item);
         ThroughRightDoor();
-        room = GameManager._Instance.GetActiveMapData();
+        room = Room;
         EnemyEntity[] enemies = room.GetComponentsInChildren<EnemyEntity>().Where(e => room.IsThisEnemyCategoryCountToNumCreatedEnemies(e._EnemyCategory)).ToArray();
         Assert.Equal(3, enemies.Length);
         Assert.Equal(3, room.NumCreatedEnemies);
@@ -104,7 +104,7 @@ public class EnemyTests
         // Past the tutorial, to the outside room.
         Camp(true);
         ThroughRightDoor();
-        Assert.NotEmpty(GameManager._Instance.GetActiveMapData().GetComponentsInChildren<EliteEntity>());
+        Assert.NotEmpty(Room.GetComponentsInChildren<EliteEntity>());
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -35,7 +35,7 @@ public static class TestSetup
         }
         Host.Start("mission");
         Type("wait 1", "UI_Submit", "wait 1", "UI_Submit", "wait 2", "UI_Submit", "wait 2");
-        return GameManager._Instance.GetActiveMapData()._Players[0];
+        return Player;
     }
 
     public static MapData Room => GameManager._Instance.GetActiveMapData();
