@@ -2426,6 +2426,7 @@ public class BluePrintUI : MonoBehaviour
 		PlayerInputEnabled = false;
 
 		DoEndAnim();
+		DoEndAnim_toppanel();
 		// Deactivation waits about 0.42 s so the off animation can play first.
 		Invoke("Deactivate", 0.41666666f);
 	}
