@@ -303,7 +303,6 @@ public abstract partial class CharacterEntity : DamageableEntity
 			}
 
 			if(!entity.IsDamageable(this))	continue;
-			if(!airAttack && entity.IsMidAir())	continue;
 
 
 			// for SetDistanceToCheckAttack
