@@ -1005,6 +1005,9 @@ public class CharacterSelection : MonoBehaviour
             else
                 show_save = false;
 
+            if (ppp.ShowSaveSelectionUI)
+                ppp.PlayerProgressDataIDLocked = false;
+
             // In single player, panel 0's progress is loaded now, because the camp objects depend
             // on the saved characters.
             if (GlobalManager._Instance.SinglePlayer)
@@ -1017,6 +1020,8 @@ public class CharacterSelection : MonoBehaviour
                 GameManager._Instance.RefreshCampObjects(true);
             }
         }
+
+        RefreshSaveLocks();
 
         // Input is enabled only after every panel has been reset.
         PlayerInputEnabled = true;
