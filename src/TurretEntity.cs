@@ -139,6 +139,9 @@ public class TurretEntity : DamageableEntity {
 		if (_Initialized) return;
 		base.Initialize ( );
 
+        // HP starts at the modified max that the HP bar divides by, as for enemies.
+        _CurrentHP = GetModifiedPrimaryStatistic(ePrimaryStatistic.hp, _MaxHP);
+
         TimeInitialized = Time.time;
 
         // The HP bar is parented to the map data rather than to the turret. So it does not follow
