@@ -920,11 +920,11 @@ public class Entity : MonoBehaviour
 
     public void MatchTargetEntity(Entity targetEntity, Vector3 deltaPos, float time, bool checkBlockMap, bool groundUnit, bool sortingOrderEnabled = true)
     {
-        this.MatchEntity = targetEntity;
-        this.MatchEntityDeltaPos = deltaPos;
         // The first target is the entity's current position plus the offset; the coroutine keeps
         // following it from there.
-        this.MatchTarget(this.MatchEntity.transform.position + this.MatchEntityDeltaPos, time, checkBlockMap, groundUnit, sortingOrderEnabled);
+        this.MatchTarget(targetEntity.transform.position + deltaPos, time, checkBlockMap, groundUnit, sortingOrderEnabled);
+        this.MatchEntity = targetEntity;
+        this.MatchEntityDeltaPos = deltaPos;
     }
 
     public void MatchTarget(Vector3 targetPos, float time, bool checkBlockMap, bool groundUnit, bool sortingOrderEnabled = true)
@@ -934,6 +934,8 @@ public class Entity : MonoBehaviour
         {
             base.StopCoroutine(this._MatchTargetCoroutine);
             this._MatchTargetCoroutine = null;
+            this.MatchEntity = null;
+            this.MatchEntityDeltaPos = Vector3.zero;
         }
         // Only an x or y difference above 0.001 starts a move. A target that differs in z alone is
         // ignored, although any running move has already been stopped.
