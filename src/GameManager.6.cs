@@ -858,11 +858,19 @@ public partial class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// This search begins at level 2, so names from level 1 or the remaining list are never found
-    /// and fall back to common.
+    /// The remaining list is searched first, then levels 1 through 5. A name that is not found
+    /// falls back to common.
     /// </summary>
     public eItemRarity GetWeaponItemRarity(string objectName)
     {
+        for (int nIdx = 0; nIdx < _Items_weapon_remaining.Length; nIdx++)
+            if (_Items_weapon_remaining[nIdx].GameObject.name == objectName)
+                return _Items_weapon_remaining[nIdx].Rarity;
+
+        for (int nIdx = 0; nIdx < _Items_weapon_level_1.Length; nIdx++)
+            if (_Items_weapon_level_1[nIdx].GameObject.name == objectName)
+                return _Items_weapon_level_1[nIdx].Rarity;
+
         for (int nIdx = 0; nIdx < _Items_weapon_level_2.Length; nIdx++)
             if (_Items_weapon_level_2[nIdx].GameObject.name == objectName)
                 return _Items_weapon_level_2[nIdx].Rarity;
