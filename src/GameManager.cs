@@ -766,9 +766,9 @@ public partial class GameManager : MonoBehaviour
         // plus spawned ones total Min(10, _NumPlayerCharacters).
         for (; counter < Mathf.Min(10, _NumPlayerCharacters) + 1; counter++)
         {
-            // _PlayerProgresses holds four entries (filled in Start), so more than four characters
-            // in total runs past the list.
-            _PlayerProgresses[counter - 1].Initialize(counter - 1);
+            // _PlayerProgresses holds four entries (filled in Start), so from the fourth character
+            // on they share the last entry, like the player ids.
+            _PlayerProgresses[Mathf.Min(4, counter) - 1].Initialize(Mathf.Min(4, counter) - 1);
 
             Vector3 entranceMissionRoomPos = GetDoorEnterPlayPos(Mathf.Min(4, counter));
             // Random.Range with ints excludes the upper bound, so only the first two playable
@@ -779,7 +779,7 @@ public partial class GameManager : MonoBehaviour
             entity = player.GetComponent<PlayerEntity>();
             entity.SetPlayerControllerId((int)(0.9f + counter / mult));
             entity._PlayerId = Mathf.Min(4, counter) - 1;
-            entity.LoadBadgeAndCell(_PlayerProgresses[counter - 1], false);
+            entity.LoadBadgeAndCell(_PlayerProgresses[Mathf.Min(4, counter) - 1], false);
 
             entity.SetMapData(ActiveMapData);
             entity.Initialize();
