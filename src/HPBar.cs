@@ -56,6 +56,8 @@ public class HPBar : MonoBehaviour {
 
         // Stopping by name before restarting keeps a single slide running toward the latest value.
         StopCoroutine("UpdateHPBar");
+        CancelInvoke("FadeOutStart");
+        CancelInvoke("HideHPBar");
         StartCoroutine("UpdateHPBar");
 
     }
