@@ -2841,9 +2841,8 @@ public class ItemEntity : Entity
                     else
                     {
                         Quaternion quat = transform.rotation;
-                        // Quaternion components x and y are used here as though they were Euler
-                        // angles.
-                        transform.localRotation = Quaternion.Euler(quat.x, quat.y, ThrowingDeltaDirectionXY);
+                        // The current Euler x and y angles are kept; only the z tilt is replaced.
+                        transform.localRotation = Quaternion.Euler(quat.eulerAngles.x, quat.eulerAngles.y, ThrowingDeltaDirectionXY);
                     }
                     break;
                 }
