@@ -22,9 +22,8 @@ public class ParallaxScroll : MonoBehaviour
 
 	public void LateUpdate()
 	{
-		// Only the active map's layers are moved; a layer with no map set is skipped unless the
-		// active map is also null.
-		if (MapData != GameManager._Instance.GetActiveMapData())
+		// Only the active map's layers are moved; a layer with no map set is always skipped.
+		if (MapData == null || MapData != GameManager._Instance.GetActiveMapData())
     		return;
 		
 		// Dividing by the offset slows the layer: with _OffsetX 4, the camera moving 8 units moves
