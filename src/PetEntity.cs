@@ -844,7 +844,8 @@ public class PetEntity : DamageableEntity
 
 		CalculateGroundPos(transform.position, false);
 		// The shadow is moved after the pet so it sits on the ground under the new position.
-		Shadow.transform.position = GroundPos;
+		if( Shadow )
+			Shadow.transform.position = GroundPos;
 
 		SetSortingOrder(transform.position.z);
 
