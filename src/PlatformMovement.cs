@@ -64,6 +64,7 @@ public class PlatformMovement : MonoBehaviour
 		{
 			Accelerate = false;
 			Decelerate = true;
+			CancelInvoke( "SetSpeed" );
 			SetSpeed();
 		}
 		if (Decelerate == true)
