@@ -346,11 +346,11 @@ public partial class PlayerEntity : CharacterEntity
         for (int index = 20; index >= 0; --index)
         {
             Vector2 vector2 = Random.insideUnitCircle * 0.1f * (float)index;
-            // The offset adds to the point left by the try before, so the tries drift as a random
-            // walk and do not sample around the player. If no try passes, the last point is still
+            // The offset is taken from the player's position on every try, so each try samples
+            // around the player. If no try passes, the last point is still
             // used.
-            vector3_1.x = vector3_1.x + vector2.x;
-            vector3_1.z = vector3_1.z + vector2.y;
+            vector3_1.x = base.transform.position.x + vector2.x;
+            vector3_1.z = base.transform.position.z + vector2.y;
             // Ground height is found from 1 unit above the candidate, searching 40 units. The
             // result is lifted by the standard creation height.
             vector3_1.y = GameManager._Instance.GetGroundY(vector3_1 + Vector3.up, 40f) + Constants.EntityCreateYFromGround;
