@@ -7,7 +7,7 @@ public partial class PlayerEntity : CharacterEntity
     {
         // Every exit from the special grab runs through here, so a second call after the link has
         // been cleared does nothing.
-        if (SpecialAttackerEnemy.SpecialAttackedPlayer == null) return;
+        if (SpecialAttackerEnemy == null || SpecialAttackerEnemy.SpecialAttackedPlayer == null) return;
 
 
         EnableAnimStateChange = true;
