@@ -285,6 +285,7 @@ public partial class PlayerEntity : CharacterEntity
 			CuttedHalfExecutableEntity.SetTeamLeaderEntity (GetTeamLeaderEntity ()); // Although very rare case, but if this is a summoned enemy's execution (ex, zombie on the ground executed by player) we need to pass team leader.
 			CuttedHalfExecutableEntity.Initialize ();
 			CuttedHalfExecutableEntity.gameObject.layer = ExecutableEntity.gameObject.layer;
+			CuttedHalfExecutableEntity.NeedExtraRewardWhenDie = ExecutableEntity.NeedExtraRewardWhenDie;
 			CuttedHalfExecutableEntity_EnemyCategory = ExecutableEntity._EnemyCategory;
 			CuttedHalfExecutableEntity_EnemyType = ExecutableEntity._EnemyType;
 			if (ExecutableEntity.GetFacingRight () != CuttedHalfExecutableEntity.GetFacingRight ()) {
