@@ -749,9 +749,9 @@ public class SpecialEntity : DamageableEntity
 				_CurrentMovementDirection.Set(horizMoving, 0.0f, vertMoving);
 				_CurrentMovementDirection = _CurrentMovementDirection.normalized * _CurrentMoveSpeed * Time.smoothDeltaTime;
 
-				// When no detour is found, the drone stays in place this frame. LastPosForMovement
-				// then matches below, and the drone ascends.
-				_NextPlannedPos = this.transform.position;
+				// When no detour is found, the drone keeps moving in its original direction this
+				// frame.
+				_NextPlannedPos = this.transform.position + _CurrentMovementDirection;
 			}
 		}
 
