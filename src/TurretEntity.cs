@@ -795,10 +795,11 @@ public class TurretEntity : DamageableEntity {
     protected virtual void Update_hit_idle() {
 
         // 상태 변화 확인
-        if (_Animator.GetCurrentAnimatorStateInfo(0).shortNameHash != _Hash_hit_idle) return;
+        bool hasHitIdleClip = _Animator.HasState(0, _Hash_hit_idle);
+        if (hasHitIdleClip && _Animator.GetCurrentAnimatorStateInfo(0).shortNameHash != _Hash_hit_idle) return;
 
         // 재생(정방향& 정역순. playBackTime %2==1)시 1.0이 되게 됨. 한 번만 재생될 때 (playBackTime==1)은 1.0이 됨.
-        if (_Animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f)
+        if (!hasHitIdleClip || _Animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f)
         {
             // After the hit reaction, an auto-attacking turret attacks right away. Other turrets
             // go back to idle and wait for a target.
@@ -898,10 +899,11 @@ public class TurretEntity : DamageableEntity {
     protected virtual void Update_deploy() {
 
         // 상태 변화 확인
-        if (_Animator.GetCurrentAnimatorStateInfo(0).shortNameHash != _Hash_deploy) return;
+        bool hasDeployClip = _Animator.HasState(0, _Hash_deploy);
+        if (hasDeployClip && _Animator.GetCurrentAnimatorStateInfo(0).shortNameHash != _Hash_deploy) return;
 
         // 재생(정방향& 정역순. playBackTime %2==1)시 1.0이 되게 됨. 한 번만 재생될 때 (playBackTime==1)은 1.0이 됨.
-        if (_Animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f)
+        if (!hasDeployClip || _Animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f)
         {
             // After deploying, the turret enters nothing, which starts the attack cycle if its map
             // is active.
