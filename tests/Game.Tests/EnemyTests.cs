@@ -46,6 +46,13 @@ public class EnemyTests
         }
         Assert.True(player._CurrentHP < 100f);
 
+        // A blow while the HP bar fades out keeps it shown through its new slide.
+        Hit(enemies[0], player, 15f);
+        Type("wait 1.2");
+        Hit(enemies[0], player, 15f);
+        Type("wait 0.4");
+        Assert.True(enemies[0].HPBar.gameObject.activeSelf);
+
         for (int i = 0; i < 40 && enemies.Any(e => e != null && e._CurrentHP > 0f); i++)
         {
             foreach (EnemyEntity enemy in enemies.Where(e => e != null && e._CurrentHP > 0f))
