@@ -44,21 +44,21 @@ public class EliteEntity : EnemyEntity
 
             if (this._AnimNode)
             {
-                Transform[] componentsInChildren = Utils.GetTopLevelChildren(this._AnimNode.transform);
-                for (int j = 0; j < componentsInChildren.Length; j = j + 1)
+                Transform[] topLevelChildren = Utils.GetTopLevelChildren(this._AnimNode.transform);
+                for (int j = 0; j < topLevelChildren.Length; j = j + 1)
                 {
-                    Transform transform = componentsInChildren[j];
-                    if (transform.gameObject.name == "_pivot")
+                    Transform child = topLevelChildren[j];
+                    if (child.gameObject.name == "_pivot")
                     {
                         // Collects every renderer under the first _pivot child except the laser
                         // parts, so tinting leaves the laser untouched. The loop stops after that
                         // child.
                         this._RendersToColoring = new List<Renderer>();
-                        Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<Transform>(true);
-                        for (int k = 0; k < componentsInChildren2.Length; k = k + 1)
+                        Transform[] pivotNodes = child.gameObject.GetComponentsInChildren<Transform>(true);
+                        for (int k = 0; k < pivotNodes.Length; k = k + 1)
                         {
-                            Transform transform2 = componentsInChildren2[k];
-                            string name = transform2.gameObject.name;
+                            Transform node = pivotNodes[k];
+                            string name = node.gameObject.name;
                             switch (name)
                             {
                                 case "laser":
@@ -67,10 +67,10 @@ public class EliteEntity : EnemyEntity
                                     break;
                                 default:
                                     {
-                                        Renderer component = transform2.GetComponent<Renderer>();
-                                        if (component)
+                                        Renderer partRenderer = node.GetComponent<Renderer>();
+                                        if (partRenderer)
                                         {
-                                            this._RendersToColoring.Add(component);
+                                            this._RendersToColoring.Add(partRenderer);
                                         }
 
                                         break;
@@ -205,9 +205,9 @@ public class EliteEntity : EnemyEntity
         this._DoDamageParameters.damage1.Damage = base.GetModifiedPrimaryStatistic(ePrimaryStatistic.unarmed_damage, 3f * this._UnarmedBaseDamage);
         this._DoDamageParameters.damageAnimType = DamageableEntity.eDamageAnimType.hit;
         this._DoDamageParameters.itemType = ItemEntity.eItemType.invalid;
-        bool num = base.DamageEnemies(animationEvent.floatParameter, 0f, true, false, 0.4f, 0.33f, false, true);
+        bool attackSuccess = base.DamageEnemies(animationEvent.floatParameter, 0f, true, false, 0.4f, 0.33f, false, true);
         // A landed hit resets AttackStartTime.
-        if (num)
+        if (attackSuccess)
         {
             this.AttackStartTime = 0f;
         }
@@ -259,8 +259,8 @@ public class EliteEntity : EnemyEntity
                 break;
         }
 
-        bool num = base.DamageEnemies(this._LightAttackDamageRange, 0f, true, false, 0.4f, 0.33f, false, false);
-        if (num)
+        bool attackSuccess = base.DamageEnemies(this._LightAttackDamageRange, 0f, true, false, 0.4f, 0.33f, false, false);
+        if (attackSuccess)
         {
             this.AttackStartTime = 0f;
             base.PlayEffect("damage_collision", this.GetFacingRight(), true);
@@ -287,10 +287,10 @@ public class EliteEntity : EnemyEntity
             if (Constants.GroundPosInvalid != vector.y)
             {
                 GameObject gameObject = GameManager._Instance.CreateGameObject(this.EliteObjectPrefab1, vector, Quaternion.identity, GameManager.eParentType.mapdata, this.MapData);
-                SpecialEntity component = gameObject.GetComponent<SpecialEntity>();
+                SpecialEntity strike = gameObject.GetComponent<SpecialEntity>();
                 // The team leader must be set before Initialize so the strike knows its owner.
-                component.SetTeamLeaderEntity(this);
-                component.Initialize();
+                strike.SetTeamLeaderEntity(this);
+                strike.Initialize();
             }
 
         }
@@ -312,10 +312,10 @@ public class EliteEntity : EnemyEntity
             // fires.
             if (this.EliteObject1)
             {
-                SpecialEntity component = this.EliteObject1.GetComponent<SpecialEntity>();
+                SpecialEntity blade = this.EliteObject1.GetComponent<SpecialEntity>();
                 // The blade's state is cleared before it is destroyed so it stops acting this
                 // frame.
-                component.SetAnimState(SpecialEntity.eAnimState.nothing);
+                blade.SetAnimState(SpecialEntity.eAnimState.nothing);
                 Destroy(this.EliteObject1.gameObject);
                 this.EliteObject1 = null;
             }
@@ -352,25 +352,25 @@ public class EliteEntity : EnemyEntity
         // blade on the entity's own ground line and depth.
         Vector3 position = new Vector3(nodeTransform.position.x, base.transform.position.y, base.transform.position.z);
         this.EliteObject1 = GameManager._Instance.CreateGameObject(this.EliteObjectPrefab1, position, Quaternion.identity, GameManager.eParentType.mapdata, this.MapData);
-        SpecialEntity component = this.EliteObject1.GetComponent<SpecialEntity>();
-        component.SetTeamLeaderEntity(this);
-        component.Initialize();
+        SpecialEntity blade = this.EliteObject1.GetComponent<SpecialEntity>();
+        blade.SetTeamLeaderEntity(this);
+        blade.Initialize();
         // A new blade starts with its default facing, so it is flipped to match the thrower.
-        if (component.GetFacingRight() != this.GetFacingRight())
+        if (blade.GetFacingRight() != this.GetFacingRight())
         {
-            component.Flip();
+            blade.Flip();
         }
 
         // The second object carries the LineRenderer that draws the ligament between the arm and
         // the blade.
         this.EliteObject2 = GameManager._Instance.CreateGameObject(this.EliteObjectPrefab2, position, Quaternion.identity, GameManager.eParentType.mapdata, this.MapData);
-        Entity component2 = this.EliteObject2.GetComponent<Entity>();
-        component2.Initialize();
+        Entity ligament = this.EliteObject2.GetComponent<Entity>();
+        ligament.Initialize();
         this._LineRenderer = this.EliteObject2.GetComponent<LineRenderer>();
         this._LineRenderer.sortingLayerName = "Playfield";
         // The line ends at the blade's own node, so it follows the blade as it flies and is pulled
         // back.
-        this.LineRendererPos1 = component.GetNodeTransform("_ligament_end_z");
+        this.LineRendererPos1 = blade.GetNodeTransform("_ligament_end_z");
     }
 
     private void On_infected_bladearm_BladePull(AnimationEvent animationEvent)
@@ -390,8 +390,8 @@ public class EliteEntity : EnemyEntity
             return;
         }
 
-        SpecialEntity component = this.EliteObject1.GetComponent<SpecialEntity>();
-        component.SetAnimState(SpecialEntity.eAnimState.bladearm_pull);
+        SpecialEntity blade = this.EliteObject1.GetComponent<SpecialEntity>();
+        blade.SetAnimState(SpecialEntity.eAnimState.bladearm_pull);
     }
 
     private void On_infected_bladearm_BladeDestroy(AnimationEvent animationEvent)
@@ -413,8 +413,8 @@ public class EliteEntity : EnemyEntity
 
         if (this.EliteObject1)
         {
-            SpecialEntity component = this.EliteObject1.GetComponent<SpecialEntity>();
-            component.SetAnimState(SpecialEntity.eAnimState.nothing);
+            SpecialEntity blade = this.EliteObject1.GetComponent<SpecialEntity>();
+            blade.SetAnimState(SpecialEntity.eAnimState.nothing);
             Destroy(this.EliteObject1.gameObject);
             this.EliteObject1 = null;
         }
@@ -703,10 +703,10 @@ public class EliteEntity : EnemyEntity
             return;
         }
 
-        bool flag = this.NeedRetreat();
-        bool flag2 = this.NeedUnarmedAttackRun();
+        bool need_retreat = this.NeedRetreat();
+        bool unarmed_run_attack = this.NeedUnarmedAttackRun();
         // The weighted roll below is reached only when no attack was started here.
-        if (!flag && !flag2)
+        if (!need_retreat && !unarmed_run_attack)
         {
             if (this.AI_AttackAnyOpponentsInAttackRange())
             {
@@ -727,23 +727,23 @@ public class EliteEntity : EnemyEntity
 
         }
 
-        int num = GameManager._Instance.RandomChoose(this.AI_UpdateRandomTargetWeight);
+        int state_idx = GameManager._Instance.RandomChoose(this.AI_UpdateRandomTargetWeight);
 
-        if (flag2)
+        if (unarmed_run_attack)
         {
             this.Increase_AIUnarmedAttackIdx();
             // A run attack forces behaviour 3, unless the last choice was also 3; then it drops to
             // 1 so two run-ups never follow each other.
-            num = 3;
-            if (this.LastChooseAIBehavior == num)
+            state_idx = 3;
+            if (this.LastChooseAIBehavior == state_idx)
             {
-                num = 1;
+                state_idx = 1;
             }
 
         }
         else
         {
-            if (flag)
+            if (need_retreat)
             {
                 if (this.WeaponItemInHand)
                 {
@@ -755,31 +755,31 @@ public class EliteEntity : EnemyEntity
                 }
 
                 // Retreat always maps to behaviour 1, whatever the weighted roll gave.
-                num = 1;
+                state_idx = 1;
             }
 
         }
 
         // A second move-to-attack choice within 0.8 s of the last one is turned into behaviour 1
         // with a further target, so the entity does not keep closing in on the same spot.
-        if (num == 2 && this.LastChooseAIBehavior == 2 && UnityEngine.Time.time - this.LastChooseAIBehaviorTime < 0.8f)
+        if (state_idx == 2 && this.LastChooseAIBehavior == 2 && UnityEngine.Time.time - this.LastChooseAIBehaviorTime < 0.8f)
         {
-            num = 1;
+            state_idx = 1;
             this.ChooseAITargetPosFurther = true;
         }
 
         // The previous behaviour is saved before it is overwritten, because case 1 needs both the
         // old and the new value.
         int lastChooseAIBehavior = this.LastChooseAIBehavior;
-        this.LastChooseAIBehavior = num;
+        this.LastChooseAIBehavior = state_idx;
         this.LastChooseAIBehaviorTime = UnityEngine.Time.time;
-        switch (num)
+        switch (state_idx)
         {
             case 0:
                 base.SetAIState(eAIState.idle);
                 break;
             case 1:
-                this.ChooseAIState_retreat_OR_move_to_weapon_OR_move_to_pos(flag, lastChooseAIBehavior, num);
+                this.ChooseAIState_retreat_OR_move_to_weapon_OR_move_to_pos(need_retreat, lastChooseAIBehavior, state_idx);
                 break;
             case 2:
                 this.ChooseAIState_move_to_weapon_OR_move_to_attack_distance();
