@@ -96,47 +96,48 @@ public partial class GameManager : MonoBehaviour {
 
 
 	/// <summary>
-	/// Only probs and num are set here; the rolling is done in GetItemDropInternal. The probs and
-	/// num arrays do not have to be the same length.
+	/// Only numItemsWeight and randomItemWeight are set here; the rolling is done in
+	/// GetItemDropInternal. The numItemsWeight and randomItemWeight arrays do not have to be the
+	/// same length.
 	/// </summary>
 	public List<GameObject> GetItemDropBySmashableSmallMoneyOnly(float luckPercent) {
 		List<GameObject> item_objs = new List<GameObject>();
 
-		float[] probs = { 5.0f, 10.0f, 20.0f, 30.0f, 40.0f, 50.0f, 60.0f, 70.0f };
+		float[] numItemsWeight = { 5.0f, 10.0f, 20.0f, 30.0f, 40.0f, 50.0f, 60.0f, 70.0f };
 
-		float[] num = { 1.0f, 90f, 0f, 0f, 0.0f, 0f, 0.0f, 0f, 0.0f, 0f, 0f, 0f };
+		float[] randomItemWeight = { 1.0f, 90f, 0f, 0f, 0.0f, 0f, 0.0f, 0f, 0.0f, 0f, 0f, 0f };
 
-		return GetItemDropInternal(item_objs, num, probs, luckPercent);
+		return GetItemDropInternal(item_objs, randomItemWeight, numItemsWeight, luckPercent);
 
 	}
 	public List<GameObject> GetItemDropBySmashableSmall(float luckPercent) {
 		List<GameObject> item_objs = new List<GameObject>();
 
-		float[] probs = { 70.0f, 20.0f, 10.0f, 1f };
+		float[] numItemsWeight = { 70.0f, 20.0f, 10.0f, 1f };
 
-		float[] num = { 200f, 60f, 0f, 0f, 1.0f, 0f, 0.0f, 3.0f, 0f, 0f, 0f, 0f };
+		float[] randomItemWeight = { 200f, 60f, 0f, 0f, 1.0f, 0f, 0.0f, 3.0f, 0f, 0f, 0f, 0f };
 
-		return GetItemDropInternal(item_objs, num, probs, luckPercent);
+		return GetItemDropInternal(item_objs, randomItemWeight, numItemsWeight, luckPercent);
 
 	}
 	public List<GameObject> GetItemDropBySmashableMedium(float luckPercent) {
 		List<GameObject> item_objs = new List<GameObject>();
 
-		float[] probs = { 20f, 70f, 20.0f, 10.0f, 1.0f };
+		float[] numItemsWeight = { 20f, 70f, 20.0f, 10.0f, 1.0f };
 
-		float[] num = { 84f, 15f, 0f, 0f, 0.0f, 1f, 0.0f, 3.0f, 1.0f, 0f, 1.0f, 0f };
+		float[] randomItemWeight = { 84f, 15f, 0f, 0f, 0.0f, 1f, 0.0f, 3.0f, 1.0f, 0f, 1.0f, 0f };
 
-		return GetItemDropInternal(item_objs, num, probs, luckPercent);
+		return GetItemDropInternal(item_objs, randomItemWeight, numItemsWeight, luckPercent);
 
 	}
 	public List<GameObject> GetItemDropBySmashableBig(float luckPercent) {
 		List<GameObject> item_objs = new List<GameObject>();
 
-		float[] probs = { 1f, 20f, 70f, 20.0f, 10.0f, 1.0f };
+		float[] numItemsWeight = { 1f, 20f, 70f, 20.0f, 10.0f, 1.0f };
 
-		float[] num = { 200f, 20f, 0f, 0f, 0.0f, 2f, 1.0f, 25.0f, 1.0f, 1.0f, 30f, 3.0f };
+		float[] randomItemWeight = { 200f, 20f, 0f, 0f, 0.0f, 2f, 1.0f, 25.0f, 1.0f, 1.0f, 30f, 3.0f };
 
-		return GetItemDropInternal(item_objs, num, probs, luckPercent);
+		return GetItemDropInternal(item_objs, randomItemWeight, numItemsWeight, luckPercent);
 	}
 
 
@@ -144,21 +145,21 @@ public partial class GameManager : MonoBehaviour {
 	public List<GameObject> GetItemDropByChestCamp(PlayerEntity player) {
 		List<GameObject> item_objs = new List<GameObject>();
 
-		float[] probsNormal = { 1f, 10.0f, 80f, 90.0f, 10.0f, 1.0f };
+		float[] numItemsWeightNormal = { 1f, 10.0f, 80f, 90.0f, 10.0f, 1.0f };
 
 		// the total amount of the first two entries is split by the number of players
 		int numRest = 0;
-		// The total of 240 is split between the first two num entries. With 4 players,
-		// numPerPlayer = 60 and numRest = 180, and the two always add back to 240 up to integer
-		// truncation. With 0 players the Mathf.Max keeps this at 240 and 0.
+		// The total of 240 is split between the first two randomItemWeightNormal entries. With 4
+		// players, numPerPlayer = 60 and numRest = 180, and the two always add back to 240 up to
+		// integer truncation. With 0 players the Mathf.Max keeps this at 240 and 0.
 		int numPerPlayer = 240 / Mathf.Max(1, ActiveMapData._Players.Count);
 		numRest = numRest + 240 - numPerPlayer;
 
-		float[] numNormal = { numRest, numPerPlayer, 0, 0, 36f, 24f, 0, 0, 12f, 0, 32f, 1f };
+		float[] randomItemWeightNormal = { numRest, numPerPlayer, 0, 0, 36f, 24f, 0, 0, 12f, 0, 32f, 1f };
 
 		if (PetTest) {
-			// Setting the last num entry this high applies only while PetTest is on.
-			numNormal[11] = 9999999.0f;
+			// Setting the last randomItemWeightNormal entry this high applies only while PetTest is on.
+			randomItemWeightNormal[11] = 9999999.0f;
 		}
 
 		// Luck comes from this player's modified luck, not from a caller argument. That makes camp
@@ -169,18 +170,18 @@ public partial class GameManager : MonoBehaviour {
 		// 0, 100, 200, and so on by index. For six entries that gives 0, 100, 200, 300, 10, 1.
 		// Luck is also multiplied by 4.5.
 		if (IsMissionRoomActiveCamp() && player.IsAbilityUnlocked(ItemEntity.eBluePrintType.ability_supply_specialist)) {
-			for (int i = 0; i < probsNormal.Length - 2; i++) {
-				probsNormal[i] = 100 * i;
+			for (int i = 0; i < numItemsWeightNormal.Length - 2; i++) {
+				numItemsWeightNormal[i] = 100 * i;
 			}
 			luck *= 4.5f;
 		}
 
-		return GetItemDropInternal(item_objs, numNormal, probsNormal, luck);
+		return GetItemDropInternal(item_objs, randomItemWeightNormal, numItemsWeightNormal, luck);
 	}
 	public List<GameObject> GetItemDropByChestSmall(float luckPercent) {
 		List<GameObject> item_objs = new List<GameObject>();
 
-		float[] probs = { 1f, 10.0f, 20.0f, 40.0f, 50.0f, 20.0f };
+		float[] numItemsWeight = { 1f, 10.0f, 20.0f, 40.0f, 50.0f, 20.0f };
 
 		int numRest = 0;
 		// The same split as the camp chest, with a total of 40. With 3 players it becomes 13 per
@@ -188,38 +189,38 @@ public partial class GameManager : MonoBehaviour {
 		int numPerPlayer = 40 / Mathf.Max(1, ActiveMapData._Players.Count);
 		numRest = numRest + 40 - numPerPlayer;
 
-		float[] num = { numRest, numPerPlayer, 0, 0, 3f, 2f, 0, 2f, 5f, 0, 0, 0 };
+		float[] randomItemWeight = { numRest, numPerPlayer, 0, 0, 3f, 2f, 0, 2f, 5f, 0, 0, 0 };
 
-		return GetItemDropInternal(item_objs, num, probs, luckPercent);
+		return GetItemDropInternal(item_objs, randomItemWeight, numItemsWeight, luckPercent);
 	}
 	public List<GameObject> GetItemDropByChestMedium(float luckPercent) {
 		List<GameObject> item_objs = new List<GameObject>();
 
-		float[] probs = { 1f, 10.0f, 20.0f, 40.0f, 50.0f, 20.0f, 10.0f, 1.0f };
+		float[] numItemsWeight = { 1f, 10.0f, 20.0f, 40.0f, 50.0f, 20.0f, 10.0f, 1.0f };
 
 		int numRest = 0;
 		// With a total of 100 and 3 players, the split is 33 per player and a rest of 67.
 		int numPerPlayer = 100 / Mathf.Max(1, ActiveMapData._Players.Count);
 		numRest = numRest + 100 - numPerPlayer;
 
-		float[] num = { numRest, numPerPlayer, 0f, 0f, 2f, 2f, 1.0f, 3.0f, 5f, 0f, 1f, 0f };
+		float[] randomItemWeight = { numRest, numPerPlayer, 0f, 0f, 2f, 2f, 1.0f, 3.0f, 5f, 0f, 1f, 0f };
 
-		return GetItemDropInternal(item_objs, num, probs, luckPercent);
+		return GetItemDropInternal(item_objs, randomItemWeight, numItemsWeight, luckPercent);
 	}
 	public List<GameObject> GetItemDropByChestBig(float luckPercent) {
 		List<GameObject> item_objs = new List<GameObject>();
 
-		// final prob of item out of bound specified in num
-		float[] probs = { 1f, 1f, 1f, 1f, 1f, 1f, 1f, 20f, 50.0f, 20.0f, 20f, 20.0f, 1.0f };
+		// final prob of item out of bound specified in randomItemWeight
+		float[] numItemsWeight = { 1f, 1f, 1f, 1f, 1f, 1f, 1f, 20f, 50.0f, 20.0f, 20f, 20.0f, 1.0f };
 
 		int numRest = 0;
 		// With a total of 180 and 4 players, the split is 45 per player and a rest of 135.
 		int numPerPlayer = 180 / Mathf.Max(1, ActiveMapData._Players.Count);
 		numRest = numRest + 180 - numPerPlayer;
 
-		float[] num = { numRest, numPerPlayer, 0, 0, 2f, 5f, 5f, 10.0f, 15.0f, 1f, 15f, 1.0f };
+		float[] randomItemWeight = { numRest, numPerPlayer, 0, 0, 2f, 5f, 5f, 10.0f, 15.0f, 1f, 15f, 1.0f };
 
-		return GetItemDropInternal(item_objs, num, probs, luckPercent);
+		return GetItemDropInternal(item_objs, randomItemWeight, numItemsWeight, luckPercent);
 	}
 
 
