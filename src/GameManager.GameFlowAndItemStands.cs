@@ -42,7 +42,7 @@ public partial class GameManager : MonoBehaviour
             Vector2 randomXZ = (0.05f * rangeMax) * directionTowardsArmyPos
                 + UnityEngine.Random.insideUnitCircle * 0.1f * rangeMax;
             enemyPosition.x = nearestToPlayersChestSpawnPosition.x + randomXZ.x;
-            enemyPosition.z = nearestToPlayersChestSpawnPosition.z + randomXZ.y; ;
+            enemyPosition.z = nearestToPlayersChestSpawnPosition.z + randomXZ.y;
             enemyPosition.y = nearestToPlayersChestSpawnPosition.y;
             // Raycasts from one unit above so ground at the chest point's own height is still hit.
             enemyPosition.y = GetGroundY(enemyPosition + Vector3.up);
@@ -74,7 +74,7 @@ public partial class GameManager : MonoBehaviour
         // and z is within 3 units of it.
         Vector3 itemPosition = _CameraScript.transform.position;
         itemPosition.x += UnityEngine.Random.Range(-4.5f, 4.5f);
-        itemPosition.x = Mathf.Clamp(itemPosition.x, spawnRefPos.x - 5, spawnRefPos.x + 5); ;
+        itemPosition.x = Mathf.Clamp(itemPosition.x, spawnRefPos.x - 5, spawnRefPos.x + 5);
         itemPosition.z = UnityEngine.Random.Range(spawnRefPos.z - 3, spawnRefPos.z + 3);
         itemPosition.y = 0;
         // Casts from 10 units up so raised ground above the zeroed y is still found.
@@ -89,7 +89,7 @@ public partial class GameManager : MonoBehaviour
             // too, no weapon is created.
             itemPosition = _CameraScript.transform.position;
             itemPosition.x += UnityEngine.Random.Range(-4.5f, 4.5f);
-            itemPosition.x = Mathf.Clamp(itemPosition.x, spawnRefPos.x - 2, spawnRefPos.x + 2); ;
+            itemPosition.x = Mathf.Clamp(itemPosition.x, spawnRefPos.x - 2, spawnRefPos.x + 2);
             itemPosition.z = UnityEngine.Random.Range(spawnRefPos.z - 2, spawnRefPos.z + 2);
             itemPosition.y = 0;
             itemPosition.y = GetGroundY(itemPosition + 10 * Vector3.up);
@@ -581,10 +581,10 @@ public partial class GameManager : MonoBehaviour
 
         // Needs at least two mission rooms. Room 0 loads at once and room 1 loads async behind the
         // loading screen, both added to the current scene.
-        SceneManager.LoadScene(_RoomCatalogue[(int)_MissionRooms[0].Room_RoomCatalogueIdx].SceneID,
+        SceneManager.LoadScene(_RoomCatalogue[_MissionRooms[0].Room_RoomCatalogueIdx].SceneID,
                                 UnityEngine.SceneManagement.LoadSceneMode.Additive);
         LoadingScreen._Instance.Show(
-            SceneManager.LoadSceneAsync(_RoomCatalogue[(int)_MissionRooms[1].Room_RoomCatalogueIdx].SceneID,
+            SceneManager.LoadSceneAsync(_RoomCatalogue[_MissionRooms[1].Room_RoomCatalogueIdx].SceneID,
                                         UnityEngine.SceneManagement.LoadSceneMode.Additive));
     }
 
@@ -971,7 +971,7 @@ public partial class GameManager : MonoBehaviour
 
         // numItemsWeight picks how many rolls happen: index 0 means one roll. Slot nothing still
         // uses a roll but adds no item.
-        int numItems = 1 + RandomChoose(numItemsWeight);;
+        int numItems = 1 + RandomChoose(numItemsWeight);
         for (int i = 1; i <= numItems; i++)
         {
             int itemDecideID = RandomChoose(randomItemWeight);
