@@ -809,7 +809,7 @@ public partial class GameManager : MonoBehaviour
 				// mission_4's last room spawns 10 random elites at 1 s, 5 s, 9 s ... 37 s.
 				for (int i = 0; i < 10; ++i)
 				{
-					Invoke("CreateWorkInProgressSceneEnemy", 4.0f * (float)i + 1.0f);
+					Invoke("CreateWorkInProgressSceneEnemy", 4.0f * i + 1.0f);
 
 				}
 			}
