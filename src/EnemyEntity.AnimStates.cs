@@ -772,7 +772,7 @@ public partial class EnemyEntity : CharacterEntity
                 Vector3 originalVector = _CurrentMovementDirection;
                 for (int i = 10; i <= 50; )
                 {
-                    _CurrentMovementDirection = Quaternion.Euler(0f, (angleSign ? 1f : -1f) * (float)i, 0f) * originalVector;
+                    _CurrentMovementDirection = Quaternion.Euler(0f, (angleSign ? 1f : -1f) * i, 0f) * originalVector;
                     _CurrentMovementDirection.y = deltaY;
 
                     _NextPlannedPos = transform.position + _CurrentMovementDirection;
