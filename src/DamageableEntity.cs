@@ -587,7 +587,7 @@ public partial class DamageableEntity : Entity
 
 				// HP grows geometrically with the mission number. In mission 1 the exponent is 0,
 				// so there is no scaling. In mission 3 it is MissionTypeMultiplier_HP squared.
-				value = HPMultiplier * value * Mathf.Pow(Constants.MissionTypeMultiplier_HP, (float)(GameManager._Instance.GetActiveMissionNum() - 1));
+				value = HPMultiplier * value * Mathf.Pow(Constants.MissionTypeMultiplier_HP, GameManager._Instance.GetActiveMissionNum() - 1);
 
 
 				// In the first mission, once GetHitNumInRowMaxEnemy reaches 3, plain enemies in
@@ -625,7 +625,7 @@ public partial class DamageableEntity : Entity
 			}
 			break;
 		case ePrimaryStatistic.unarmed_damage:
-			value *= Mathf.Pow(Constants.MissionTypeMultiplier_UnarmedBaseDamage, (float)(GameManager._Instance.GetActiveMissionNum() - 1));
+			value *= Mathf.Pow(Constants.MissionTypeMultiplier_UnarmedBaseDamage, GameManager._Instance.GetActiveMissionNum() - 1);
 
 			if (GameManager._Instance.GetActiveMissionNum() == 1 &&
 				GameManager._Instance.GetHitNumInRowMaxEnemy() >= 3 &&
