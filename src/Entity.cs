@@ -259,7 +259,7 @@ public class Entity : MonoBehaviour
         }
         // The anim node is tilted by AnimRotationX, with the sign set by facing. Awake runs before
         // Initialize's optional default flip, which sets it again.
-        this.ModifyAnimNodeRotation((float)((!this.FacingRight) ? -1 : 1) * Constants.AnimRotationX, 0f, 0f);
+        this.ModifyAnimNodeRotation(((!this.FacingRight) ? -1 : 1) * Constants.AnimRotationX, 0f, 0f);
         this._EffectInstances = new List<Entity.EffectInstanceProperty>();
         // Every entity starts as its own team leader.
         this.SetTeamLeaderEntity(this);
@@ -338,14 +338,14 @@ public class Entity : MonoBehaviour
         // Turning 180° about y mirrors depth, so each child's local z is negated to keep the
         // front-to-back layering of parts.
         this.FacingRight = !this.FacingRight;
-        base.transform.rotation = Quaternion.Euler(0f, (float)((!this.FacingRight) ? 180 : 0), 0f);
+        base.transform.rotation = Quaternion.Euler(0f, (!this.FacingRight) ? 180 : 0, 0f);
         Transform[] componentsInChildren = base.GetComponentsInChildren<Transform>(true);
         foreach (Transform transform in componentsInChildren)
         {
             transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, -transform.localPosition.z);
         }
         // The anim node's x tilt changes sign with facing so the lean stays the same on screen.
-        this.ModifyAnimNodeRotation((float)((!this.FacingRight) ? -1 : 1) * Constants.AnimRotationX, 0f, 0f);
+        this.ModifyAnimNodeRotation(((!this.FacingRight) ? -1 : 1) * Constants.AnimRotationX, 0f, 0f);
         base.transform.localPosition = new Vector3(base.transform.localPosition.x, base.transform.localPosition.y, -base.transform.localPosition.z);
     }
 
@@ -498,7 +498,7 @@ public class Entity : MonoBehaviour
             // A detached effect gets its facing from the "right" argument, not from the entity,
             // with an optional camera tilt whose sign follows that direction.
             float x = (!proto.WhenNotAttachedUseRotationXCamera) ? 0f : ((!right) ? (-Constants.AnimRotationX) : Constants.AnimRotationX);
-            float y = (float)((!right) ? 180 : 0);
+            float y = (!right) ? 180 : 0;
             float z = (!proto.WhenNotAttachedUseRotationZTransform) ? 0f : transform.eulerAngles.z;
             rotation = Quaternion.Euler(x, y, z);
         }
@@ -569,18 +569,18 @@ public class Entity : MonoBehaviour
 
     public void PlayEffect(string effectID, bool right, bool useDurationInSec = true)
     {
-        bool flag = false;
+        bool foundLocalProto = false;
         // Local prototypes take precedence; the global table is searched only when no local ID
         // matches. Every matching prototype plays, not just the first.
         foreach (EntityEffectProto entityEffectProto in this._EntityEffectProtos)
         {
             if (entityEffectProto.EffectID == effectID)
             {
-                flag = true;
+                foundLocalProto = true;
                 this.PlayEffectInternal(entityEffectProto, right, useDurationInSec);
             }
         }
-        if (!flag)
+        if (!foundLocalProto)
         {
             foreach (EntityEffectProto entityEffectProto2 in GameManager._Instance._EntityEffectProtos)
             {
@@ -909,8 +909,8 @@ public class Entity : MonoBehaviour
             // 57.29578 converts radians to degrees. Rising 1 over a run of 1 gives 45°, which
             // blocks; rising 1 over 2 gives about 26.6°, which passes. When the run is zero and
             // the ground rises, Atan2 returns 90°, so the move blocks.
-            float num = 57.29578f * Mathf.Atan2(this.GroundPos.y - fromPos.y, Mathf.Abs(this.GroundPos.x - fromPos.x));
-            if (num >= 45f)
+            float slopeAngle = 57.29578f * Mathf.Atan2(this.GroundPos.y - fromPos.y, Mathf.Abs(this.GroundPos.x - fromPos.x));
+            if (slopeAngle >= 45f)
             {
                 return true;
             }
