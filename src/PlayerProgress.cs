@@ -627,55 +627,55 @@ public class PlayerProgress
 		switch (category)
 		{
 			case ItemEntity.eBluePrintCategory.abilities:
-				int num = 0;
+				int numAbilities = 0;
 				for (int i = 0; i < GameManager._Instance._BluePrintCatalogueAbilities.Length; ++i)
 				{
 					if (GameManager._Instance._BluePrintCatalogueAbilities[i].PhaseDefault >= phase)
 					{
-						num++;
+						numAbilities++;
 					}
 				}
-				return num;
+				return numAbilities;
 			case ItemEntity.eBluePrintCategory.weapons:
-				int num2 = 0;
+				int numWeapons = 0;
 				for (int i = 0; i < GameManager._Instance._BluePrintCatalogueWeapons.Length; ++i)
 				{
 					if (GameManager._Instance._BluePrintCatalogueWeapons[i].PhaseDefault >= phase)
 					{
-						num2++;
+						numWeapons++;
 					}
 				}
-				return num2;
+				return numWeapons;
 			case ItemEntity.eBluePrintCategory.clothes:
-				int num3 = 0;
+				int numClothes = 0;
 				for (int i = 0; i < GameManager._Instance._BluePrintCatalogueClothes.Length; ++i)
 				{
 					if (GameManager._Instance._BluePrintCatalogueClothes[i].PhaseDefault >= phase)
 					{
-						num3++;
+						numClothes++;
 					}
 				}
-				return num3;
+				return numClothes;
 			case ItemEntity.eBluePrintCategory.spells:
-				int num4 = 0;
+				int numSpells = 0;
 				for (int i = 0; i < GameManager._Instance._BluePrintCatalogueSpells.Length; ++i)
 				{
 					if (GameManager._Instance._BluePrintCatalogueSpells[i].PhaseDefault >= phase)
 					{
-						num4++;
+						numSpells++;
 					}
 				}
-				return num4;
+				return numSpells;
 			case ItemEntity.eBluePrintCategory.relics:
-				int num5 = 0;
+				int numRelics = 0;
 				for (int i = 0; i < GameManager._Instance._BluePrintCatalogueRelics.Length; ++i)
 				{
 					if (GameManager._Instance._BluePrintCatalogueRelics[i].PhaseDefault >= phase)
 					{
-						num5++;
+						numRelics++;
 					}
 				}
-				return num5;
+				return numRelics;
 			default:
 				return 0;
 		}
