@@ -365,7 +365,7 @@ public class CameraScript : MonoBehaviour
         }
         else
         {
-            float left = 0f;
+            float averageX = 0f;
 
             // ZoomPos, when set, counts as one more point in the average; with two players at x 0
             // and 4 and a zoom at x 8 the target is 12 / 3 = 4.
@@ -373,18 +373,18 @@ public class CameraScript : MonoBehaviour
 
             for (int i = 0; i < playerList.Count; i++)
             {
-                left += playerList[i].transform.position.x;
+                averageX += playerList[i].transform.position.x;
             }
 
             if (ZoomPos != Vector3.zero)
             {
-                left += ZoomPos.x;
+                averageX += ZoomPos.x;
                 divider++;
             }
 
-            left /= divider;
+            averageX /= divider;
 
-            return left;
+            return averageX;
         }
     }
 
@@ -410,34 +410,34 @@ public class CameraScript : MonoBehaviour
         }
         else
         {
-            float left = 0f;
-            float left2 = 0f;
+            float averageY = 0f;
+            float averageZ = 0f;
 
             float divider = playerList.Count;
 
             for (int i = 0; i < playerList.Count; i++)
             {
-                left += playerList[i].transform.position.y;
-                left2 += playerList[i].transform.position.z;
+                averageY += playerList[i].transform.position.y;
+                averageZ += playerList[i].transform.position.z;
             }
 
             if (ZoomPos != Vector3.zero)
             {
-                left += ZoomPos.y;
-                left2 += ZoomPos.z;
+                averageY += ZoomPos.y;
+                averageZ += ZoomPos.z;
                 divider++;
             }
 
-            left /= divider;
-            left2 /= divider;
+            averageY /= divider;
+            averageZ /= divider;
 
-            return left + 1f + Mathf.Abs(left2 - transform.position.z) * Constants.AnimRotationXTan;
+            return averageY + 1f + Mathf.Abs(averageZ - transform.position.z) * Constants.AnimRotationXTan;
         }
     }
 
     private float GetTargetX_follow_boss()
     {
-        float left = 0f;
+        float averageX = 0f;
 
         // If the map has no BossEntity this stays 0 and the division gives NaN, so follow_boss
         // expects at least one boss.
@@ -450,19 +450,19 @@ public class CameraScript : MonoBehaviour
             {
                 divider++;
 
-                left += entity.transform.position.x;
+                averageX += entity.transform.position.x;
             }
         }
 
-        left /= divider;
+        averageX /= divider;
 
-        return left;
+        return averageX;
     }
 
     private float GetTargetY_follow_boss()
     {
-        float left = 0f;
-        float left2 = 0f;
+        float averageY = 0f;
+        float averageZ = 0f;
 
         float divider = 0f;
 
@@ -473,15 +473,15 @@ public class CameraScript : MonoBehaviour
             {
                 divider++;
 
-                left += entity.transform.position.y;
-                left2 += entity.transform.position.z;
+                averageY += entity.transform.position.y;
+                averageZ += entity.transform.position.z;
             }
         }
 
-        left /= divider;
-        left2 /= divider;
+        averageY /= divider;
+        averageZ /= divider;
 
-        return left + 1f + Mathf.Abs(left2 - transform.position.z) * Constants.AnimRotationXTan;
+        return averageY + 1f + Mathf.Abs(averageZ - transform.position.z) * Constants.AnimRotationXTan;
     }
 
     private float GetTargetX_target_position()
