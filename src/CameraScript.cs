@@ -486,9 +486,7 @@ public class CameraScript : MonoBehaviour
 
     private float GetTargetX_target_position()
     {
-        float x = TargetPosition.x;
-
-        return x;
+        return TargetPosition.x;
     }
 
     private float GetTargetY_target_position()
