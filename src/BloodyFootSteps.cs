@@ -30,7 +30,7 @@ public class BloodyFootSteps : MonoBehaviour
 	private void FindCharactersNearby()
 	{
 		Vector3 position = base.transform.position;
-		float num = 0.5f;
+		float maxHeightDiff = 0.5f;
 		for (int i = 0; i < this.PoolOfBloodEntity.GetMapData().GetDamageableEntities().Count; i++)
 		{
 			DamageableEntity damageableEntity = this.PoolOfBloodEntity.GetMapData().GetDamageableEntities()[i];
@@ -44,7 +44,7 @@ public class BloodyFootSteps : MonoBehaviour
 					{
 						if (Mathf.Abs(damageableEntity.transform.position.x - position.x) < 0.5f * this.SizeX)
 						{
-							if (Mathf.Abs(damageableEntity.transform.position.y - position.y) < num)
+							if (Mathf.Abs(damageableEntity.transform.position.y - position.y) < maxHeightDiff)
 							{
 								(damageableEntity as CharacterEntity).StartBloodyFootsteps(this.ColorBlood);
 							}
