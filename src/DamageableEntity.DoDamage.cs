@@ -1007,10 +1007,10 @@ public partial class DamageableEntity : Entity
         }
         GameObject gameObject = GameManager._Instance.CreateGameObject(GameManager._Instance.DamageNumberUIPrefab, pos, Quaternion.identity, GameManager.eParentType.mapdata, base.MapData);
 
-        ItemEntity component = gameObject.GetComponent<ItemEntity>();
-        component.Initialize();
-        component.SetItemInUse(true);
-        component.SetAnimState(ItemEntity.eAnimState.idle);
+        ItemEntity damageNumberItem = gameObject.GetComponent<ItemEntity>();
+        damageNumberItem.Initialize();
+        damageNumberItem.SetItemInUse(true);
+        damageNumberItem.SetAnimState(ItemEntity.eAnimState.idle);
 
         bool throwingRight = (UnityEngine.Random.value < 0.5f) ? false : true;
         // The throw launches upward between 60 and 88 degrees, in a random left or right
@@ -1020,7 +1020,7 @@ public partial class DamageableEntity : Entity
 
         // The y position is shifted by the z offset times the animation tilt tangent, and z is set
         // to the entity's depth, so the number is drawn at the entity's depth.
-        component.gameObject.transform.position = new Vector3(component.gameObject.transform.position.x, component.gameObject.transform.position.y + (component.gameObject.transform.position.z - this.transform.position.z) * Constants.AnimRotationXTan, this.transform.position.z);
+        damageNumberItem.gameObject.transform.position = new Vector3(damageNumberItem.gameObject.transform.position.x, damageNumberItem.gameObject.transform.position.y + (damageNumberItem.gameObject.transform.position.z - this.transform.position.z) * Constants.AnimRotationXTan, this.transform.position.z);
 
         // _ThrowParameters is a shared instance that is reused for each throw. It is cleared first
         // so that no field is left over from an earlier throw.
@@ -1034,7 +1034,7 @@ public partial class DamageableEntity : Entity
         this._ThrowParameters.directionZ = 0f;
         this._ThrowParameters.force = force;
         this._ThrowParameters.randomRotation = false;
-        component.StartThrow(this._ThrowParameters);
+        damageNumberItem.StartThrow(this._ThrowParameters);
 
         DamageNumber damageNumber = gameObject.GetComponent<DamageNumber>();
         damageNumber.SetDamage(number, color);
