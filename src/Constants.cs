@@ -9,15 +9,14 @@ public class Constants {
   public static float _PlayerInteractionDistanceZ = 1.3f * Constants._EntityInteractionDistanceZ;
   public static float AnimRotationX = 40f;
   /// <summary>
-  /// 0.017453292 is pi/180, so the angle is converted from degrees to radians before Mathf.Tan and
-  /// Mathf.Cos; with 40 degrees the tangent is about 0.839 and the cosine about 0.766.
+  /// With 40 degrees the tangent is about 0.839 and the cosine about 0.766.
   /// </summary>
-  public static float AnimRotationXTan = Mathf.Tan(0.017453292f * Constants.AnimRotationX);
+  public static float AnimRotationXTan = Mathf.Tan(Mathf.Deg2Rad * Constants.AnimRotationX);
   /// <summary>
   /// Derived once at type initialisation, so changing AnimRotationX at runtime leaves this and the
   /// tangent at their old values.
   /// </summary>
-  public static float AnimRotationXCos = Mathf.Cos(0.017453292f * Constants.AnimRotationX);
+  public static float AnimRotationXCos = Mathf.Cos(Mathf.Deg2Rad * Constants.AnimRotationX);
   public static float CounterAttackWaitTimeInSec = 2f;
   /// <summary>
   /// Time scale used for the counter-attack window; 0.05 runs the game at one twentieth of normal
