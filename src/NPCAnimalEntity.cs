@@ -40,8 +40,8 @@ public class NPCAnimalEntity : EnemyEntity
 
         if (!Destroyed)
         {
-            // Re-runs every frame while the player stays near, so DestroyEntity and the move
-            // animation restart each frame.
+            // The escape runs once: on the first frame a player is near, DestroyEntity marks the
+            // animal destroyed, so the !Destroyed guard skips this block on later frames.
             PlayerEntity pe = FindPlayerNearby(3.0f);
             if (pe)
                 {
