@@ -22,12 +22,12 @@ public partial class PlayerEntity : CharacterEntity
         // The player id is shifted by one and clamped at zero. An id of -1 and an id of 0 both
         // reach GetPlayerColor as 0 and 1 respectively, and any id below -1 also maps to 0.
         this._PlayerColor = GameManager._Instance.GetPlayerColor(Mathf.Max(0, this._PlayerId + 1));
-        GameObject gameObject = GameManager._Instance.CreateGameObject(GameManager._Instance.PlayerTopPanelUIPrefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.nothing, base.MapData);
-        gameObject.transform.parent = this.PlayerStuff.transform;
-        this.PlayerTopPanel = gameObject.GetComponent<PlayerPanel>();
-        GameObject gameObject2 = GameManager._Instance.CreateGameObject(GameManager._Instance.PlayerStatusPanelUIPrefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.nothing, base.MapData);
-        gameObject2.transform.parent = this.PlayerStuff.transform;
-        this.StatusPanel = gameObject2.GetComponent<PlayerStatusPanel>();
+        GameObject topPanelObject = GameManager._Instance.CreateGameObject(GameManager._Instance.PlayerTopPanelUIPrefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.nothing, base.MapData);
+        topPanelObject.transform.parent = this.PlayerStuff.transform;
+        this.PlayerTopPanel = topPanelObject.GetComponent<PlayerPanel>();
+        GameObject statusPanelObject = GameManager._Instance.CreateGameObject(GameManager._Instance.PlayerStatusPanelUIPrefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.nothing, base.MapData);
+        statusPanelObject.transform.parent = this.PlayerStuff.transform;
+        this.StatusPanel = statusPanelObject.GetComponent<PlayerStatusPanel>();
         this.StatusPanel.SetDefaults(this._PlayerId, this._PlayerStringID, this._PlayerControllerId);
         this.StatusPanel.SetPanelVisible(this.StatusPanelVisible);
         this.StatusPanel.SetItem(PlayerStatusPanel.eStatusPanel.weapon, null, LocalizationManager._Instance.GetLocalizedText("status_unarmed"), Constants.Color_ItemRarity_Common, string.Empty);
@@ -36,17 +36,17 @@ public partial class PlayerEntity : CharacterEntity
         this.Traits = new List<Entity.eTrait>();
         // Random.Range(int, int) excludes its upper bound. The random pick therefore covers
         // indices 1 to Length-1 and never lands on the first enum value.
-        Entity.eTrait eTrait = (Entity.eTrait)values.GetValue(Random.Range(1, values.Length));
+        Entity.eTrait trait = (Entity.eTrait)values.GetValue(Random.Range(1, values.Length));
         // A preset RandomTraitIdx replaces the random pick. Its modulo can land on index 0, which
         // the random pick never reaches. For example, with 6 values a preset of 12 gives index 0.
         if (this.RandomTraitIdx > -1)
         {
-            eTrait = (Entity.eTrait)values.GetValue(this.RandomTraitIdx % values.Length);
+            trait = (Entity.eTrait)values.GetValue(this.RandomTraitIdx % values.Length);
         }
         // Traits is rebuilt here with exactly one entry, so Traits[0] below is always this trait.
         // TraitOriginal keeps a copy of it.
-        this.Traits.Add(eTrait);
-        this.TraitOriginal = eTrait;
+        this.Traits.Add(trait);
+        this.TraitOriginal = trait;
         this.PlayerTopPanel.SetTraitIcon(GameManager._Instance.GetTraitIcon(this.Traits[0]));
         // The five slots are fixed by position: hp, unarmed_damage, critical, recharge, luck. Code
         // that indexes PrimaryStatisticsModifiers by number relies on this order.
@@ -71,20 +71,20 @@ public partial class PlayerEntity : CharacterEntity
         // The UI pieces from here on are tilted by AnimRotationX and placed under PlayerStuff, not
         // under the player. They follow the player only through code that moves them, and they are
         // not destroyed with the player's own transform.
-        GameObject gameObject3 = GameManager._Instance.CreateGameObject(GameManager._Instance.PlayerSpellPanelUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject3.transform.parent = this.PlayerStuff.transform;
-        this.PlayerSpellPanel = gameObject3.GetComponent<PlayerPanel>();
+        GameObject spellPanelObject = GameManager._Instance.CreateGameObject(GameManager._Instance.PlayerSpellPanelUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        spellPanelObject.transform.parent = this.PlayerStuff.transform;
+        this.PlayerSpellPanel = spellPanelObject.GetComponent<PlayerPanel>();
         this.PlayerSpellPanel.SetSpellPanelVisible(false);
         this.PlayerSpellPanel.SetSpellPanelDefault(this._PlayerControllerId);
-        GameObject gameObject4 = GameManager._Instance.CreateGameObject(GameManager._Instance.PlayerPointerUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject4.transform.parent = this.PlayerStuff.transform;
-        this.PlayerPointer = gameObject4.GetComponent<PlayerPointer>();
+        GameObject pointerObject = GameManager._Instance.CreateGameObject(GameManager._Instance.PlayerPointerUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        pointerObject.transform.parent = this.PlayerStuff.transform;
+        this.PlayerPointer = pointerObject.GetComponent<PlayerPointer>();
         this.PlayerPointer.SetColor(this._PlayerColor);
         // PlayerPointerUIMultiPrefabs is indexed directly by _PlayerId. It needs one entry per
         // possible id, and _PlayerId must not be negative here.
-        GameObject gameObject5 = GameManager._Instance.CreateGameObject(GameManager._Instance.PlayerPointerUIMultiPrefabs[this._PlayerId], base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject5.transform.parent = this.PlayerStuff.transform;
-        this.PlayerPointerMulti = gameObject5.GetComponent<PlayerPointer>();
+        GameObject pointerMultiObject = GameManager._Instance.CreateGameObject(GameManager._Instance.PlayerPointerUIMultiPrefabs[this._PlayerId], base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        pointerMultiObject.transform.parent = this.PlayerStuff.transform;
+        this.PlayerPointerMulti = pointerMultiObject.GetComponent<PlayerPointer>();
         this.PlayerPointerMulti.SetColor(this._PlayerColor);
         // Dividing y by AnimRotationXCos makes up for the tilted view, so the on-screen height
         // matches the authored offset. For example, y = 1 with a cosine of 0.8 becomes 1.25. This
@@ -94,12 +94,12 @@ public partial class PlayerEntity : CharacterEntity
         this.PlayerPointerDeltaFacingLeft = new Vector3(-this.PlayerPointerDelta.x, this.PlayerPointerDelta.y, this.PlayerPointerDelta.z);
         // The buff/DOT icons share the pointer's horizontal offset and keep their own y and z.
         this.BuffDOTIconDelta.x = this.PlayerPointerDelta.x;
-        GameObject gameObject6 = GameManager._Instance.CreateGameObject(GameManager._Instance.SpeechBubbleUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject6.transform.parent = this.PlayerStuff.transform;
-        this.SpeechBubble = gameObject6.GetComponent<SpeechBubble>();
-        GameObject gameObject7 = GameManager._Instance.CreateGameObject(GameManager._Instance.ButtonBarUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject7.transform.parent = this.PlayerStuff.transform;
-        this.SpecialAttackButtonBar = gameObject7.GetComponent<ButtonBar>();
+        GameObject speechBubbleObject = GameManager._Instance.CreateGameObject(GameManager._Instance.SpeechBubbleUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        speechBubbleObject.transform.parent = this.PlayerStuff.transform;
+        this.SpeechBubble = speechBubbleObject.GetComponent<SpeechBubble>();
+        GameObject specialAttackButtonBarObject = GameManager._Instance.CreateGameObject(GameManager._Instance.ButtonBarUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        specialAttackButtonBarObject.transform.parent = this.PlayerStuff.transform;
+        this.SpecialAttackButtonBar = specialAttackButtonBarObject.GetComponent<ButtonBar>();
         this.SpecialAttackButtonBar.SetVisible(false);
         // The list is created lazily inside the loop. If there are no special-attack prefabs,
         // SpecialAttackButtonUIs stays null.
@@ -109,22 +109,22 @@ public partial class PlayerEntity : CharacterEntity
             {
                 this.SpecialAttackButtonUIs = new List<Entity>();
             }
-            GameObject gameObject8 = GameManager._Instance.CreateGameObject(GameManager._Instance._SpecialAttackButtonUIPrefabs[j], base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-            gameObject8.transform.parent = this.PlayerStuff.transform;
-            this.SpecialAttackButtonUIs.Add(gameObject8.GetComponent<Entity>());
+            GameObject specialAttackButtonObject = GameManager._Instance.CreateGameObject(GameManager._Instance._SpecialAttackButtonUIPrefabs[j], base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+            specialAttackButtonObject.transform.parent = this.PlayerStuff.transform;
+            this.SpecialAttackButtonUIs.Add(specialAttackButtonObject.GetComponent<Entity>());
             this.SpecialAttackButtonUIs[j].SetVisible(false);
             this.SpecialAttackButtonUIs[j].SetControllerGlyphPlayerControllerID(this._PlayerControllerId);
         }
-        GameObject gameObject9 = GameManager._Instance.CreateGameObject(GameManager._Instance.CPRSignUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject9.transform.parent = this.PlayerStuff.transform;
-        this.CPRSignUI = gameObject9.GetComponent<Entity>();
+        GameObject cprSignObject = GameManager._Instance.CreateGameObject(GameManager._Instance.CPRSignUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        cprSignObject.transform.parent = this.PlayerStuff.transform;
+        this.CPRSignUI = cprSignObject.GetComponent<Entity>();
         this.CPRSignUI.SetVisible(false);
         // The CPR sign's height gets the same tilt correction as the pointer. For example, a
         // CPRSignUIDeltaY of 2 with a cosine of 0.8 becomes 2.5.
         this.CPRSignUIDelta = new Vector3(0f, this.CPRSignUIDeltaY / Constants.AnimRotationXCos, 0f);
-        GameObject gameObject10 = GameManager._Instance.CreateGameObject(GameManager._Instance.ButtonBarUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject10.transform.parent = this.PlayerStuff.transform;
-        this.CPRButtonBar = gameObject10.GetComponent<ButtonBar>();
+        GameObject cprButtonBarObject = GameManager._Instance.CreateGameObject(GameManager._Instance.ButtonBarUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        cprButtonBarObject.transform.parent = this.PlayerStuff.transform;
+        this.CPRButtonBar = cprButtonBarObject.GetComponent<ButtonBar>();
         this.CPRButtonBar.SetVisible(false);
         for (int k = 0; k < GameManager._Instance.CPRButtonUIPrefabs.Length; k++)
         {
@@ -132,9 +132,9 @@ public partial class PlayerEntity : CharacterEntity
             {
                 this.CPRButtonUIs = new List<Entity>();
             }
-            GameObject gameObject11 = GameManager._Instance.CreateGameObject(GameManager._Instance.CPRButtonUIPrefabs[k], base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-            gameObject11.transform.parent = this.PlayerStuff.transform;
-            this.CPRButtonUIs.Add(gameObject11.GetComponent<Entity>());
+            GameObject cprButtonObject = GameManager._Instance.CreateGameObject(GameManager._Instance.CPRButtonUIPrefabs[k], base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+            cprButtonObject.transform.parent = this.PlayerStuff.transform;
+            this.CPRButtonUIs.Add(cprButtonObject.GetComponent<Entity>());
             this.CPRButtonUIs[k].SetVisible(false);
             this.CPRButtonUIs[k].SetControllerGlyphPlayerControllerID(this._PlayerControllerId);
         }
@@ -151,64 +151,64 @@ public partial class PlayerEntity : CharacterEntity
             {
                 this.CPRReadyButtonUIs = new List<Entity>();
             }
-            GameObject gameObject12 = GameManager._Instance.CreateGameObject(GameManager._Instance.CPRReadyButtonUIPrefabs[l], base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-            gameObject12.transform.parent = this.PlayerStuff.transform;
-            this.CPRReadyButtonUIs.Add(gameObject12.GetComponent<Entity>());
+            GameObject cprReadyButtonObject = GameManager._Instance.CreateGameObject(GameManager._Instance.CPRReadyButtonUIPrefabs[l], base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+            cprReadyButtonObject.transform.parent = this.PlayerStuff.transform;
+            this.CPRReadyButtonUIs.Add(cprReadyButtonObject.GetComponent<Entity>());
             this.CPRReadyButtonUIs[l].SetVisible(false);
             this.CPRReadyButtonUIs[l].SetControllerGlyphPlayerControllerID(this._PlayerControllerId);
         }
         // The ready button is chosen at random from those created. Count is excluded as an upper
         // bound, so the index is always valid when the list is not empty.
         this.CPRReadyButtonIdx = Random.Range(0, this.CPRReadyButtonUIs.Count);
-        GameObject gameObject13 = GameManager._Instance.CreateGameObject(GameManager._Instance.CounterAttackButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject13.transform.parent = this.PlayerStuff.transform;
-        this.CounterAttackButtonUI = gameObject13.GetComponent<Entity>();
+        GameObject counterAttackButtonObject = GameManager._Instance.CreateGameObject(GameManager._Instance.CounterAttackButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        counterAttackButtonObject.transform.parent = this.PlayerStuff.transform;
+        this.CounterAttackButtonUI = counterAttackButtonObject.GetComponent<Entity>();
         this.CounterAttackButtonUI.SetVisible(false);
         this.CounterAttackButtonUI.SetControllerGlyphPlayerControllerID(this._PlayerControllerId);
-        GameObject gameObject14 = GameManager._Instance.CreateGameObject(GameManager._Instance.ButtonBarUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject14.transform.parent = this.PlayerStuff.transform;
-        this.NPCTalkButtonBar = gameObject14.GetComponent<ButtonBar>();
+        GameObject npcTalkButtonBarObject = GameManager._Instance.CreateGameObject(GameManager._Instance.ButtonBarUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        npcTalkButtonBarObject.transform.parent = this.PlayerStuff.transform;
+        this.NPCTalkButtonBar = npcTalkButtonBarObject.GetComponent<ButtonBar>();
         this.NPCTalkButtonBar.SetVisible(false);
-        GameObject gameObject15 = GameManager._Instance.CreateGameObject(GameManager._Instance.NPCTalkButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject15.transform.parent = this.PlayerStuff.transform;
-        this.NPCTalkButtonUI = gameObject15.GetComponent<Entity>();
+        GameObject npcTalkButtonObject = GameManager._Instance.CreateGameObject(GameManager._Instance.NPCTalkButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        npcTalkButtonObject.transform.parent = this.PlayerStuff.transform;
+        this.NPCTalkButtonUI = npcTalkButtonObject.GetComponent<Entity>();
         this.NPCTalkButtonUI.SetVisible(false);
         this.NPCTalkButtonUI.SetControllerGlyphPlayerControllerID(this._PlayerControllerId);
-        GameObject gameObject16 = GameManager._Instance.CreateGameObject(GameManager._Instance.ButtonBarUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject16.transform.parent = this.PlayerStuff.transform;
-        this.InventoryPickUpOrBuyButtonBar = gameObject16.GetComponent<ButtonBar>();
+        GameObject pickUpOrBuyButtonBarObject = GameManager._Instance.CreateGameObject(GameManager._Instance.ButtonBarUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        pickUpOrBuyButtonBarObject.transform.parent = this.PlayerStuff.transform;
+        this.InventoryPickUpOrBuyButtonBar = pickUpOrBuyButtonBarObject.GetComponent<ButtonBar>();
         this.InventoryPickUpOrBuyButtonBar.SetVisible(false);
-        GameObject gameObject17 = GameManager._Instance.CreateGameObject(GameManager._Instance.InventoryPickUpButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject17.transform.parent = this.PlayerStuff.transform;
-        this.InventoryPickUpButtonUI = gameObject17.GetComponent<Entity>();
+        GameObject pickUpButtonObject = GameManager._Instance.CreateGameObject(GameManager._Instance.InventoryPickUpButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        pickUpButtonObject.transform.parent = this.PlayerStuff.transform;
+        this.InventoryPickUpButtonUI = pickUpButtonObject.GetComponent<Entity>();
         this.InventoryPickUpButtonUI.SetVisible(false);
         this.InventoryPickUpButtonUI.SetControllerGlyphPlayerControllerID(this._PlayerControllerId);
-        GameObject gameObject18 = GameManager._Instance.CreateGameObject(GameManager._Instance.InventoryNotPickableSignUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject18.transform.parent = this.PlayerStuff.transform;
-        this.InventoryNotPickableSignUI = gameObject18.GetComponent<Entity>();
+        GameObject notPickableSignObject = GameManager._Instance.CreateGameObject(GameManager._Instance.InventoryNotPickableSignUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        notPickableSignObject.transform.parent = this.PlayerStuff.transform;
+        this.InventoryNotPickableSignUI = notPickableSignObject.GetComponent<Entity>();
         this.InventoryNotPickableSignUI.SetVisible(false);
-        GameObject gameObject19 = GameManager._Instance.CreateGameObject(GameManager._Instance.InventoryPickUpBottomPanelUIPrefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.nothing, base.MapData);
-        gameObject19.transform.parent = this.PlayerStuff.transform;
-        this.InventoryPickUpBottomPanel = gameObject19.GetComponent<ItemBottomPanel>();
+        GameObject pickUpBottomPanelObject = GameManager._Instance.CreateGameObject(GameManager._Instance.InventoryPickUpBottomPanelUIPrefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.nothing, base.MapData);
+        pickUpBottomPanelObject.transform.parent = this.PlayerStuff.transform;
+        this.InventoryPickUpBottomPanel = pickUpBottomPanelObject.GetComponent<ItemBottomPanel>();
         this.InventoryPickUpBottomPanel.SetDefaults(this._PlayerId, this._PlayerColor, this._PlayerControllerId);
         this.InventoryPickUpBottomPanel.SetVisible(false);
-        GameObject gameObject20 = GameManager._Instance.CreateGameObject(GameManager._Instance.InventoryBuyButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject20.transform.parent = this.PlayerStuff.transform;
-        this.InventoryBuyButtonUI = gameObject20.GetComponent<Entity>();
+        GameObject buyButtonObject = GameManager._Instance.CreateGameObject(GameManager._Instance.InventoryBuyButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        buyButtonObject.transform.parent = this.PlayerStuff.transform;
+        this.InventoryBuyButtonUI = buyButtonObject.GetComponent<Entity>();
         this.InventoryBuyButtonUI.SetVisible(false);
         this.InventoryBuyButtonUI.SetControllerGlyphPlayerControllerID(this._PlayerControllerId);
-        GameObject gameObject21 = GameManager._Instance.CreateGameObject(GameManager._Instance.InventoryNotBuyableSignUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject21.transform.parent = this.PlayerStuff.transform;
-        this.InventoryNotBuyableSignUI = gameObject21.GetComponent<Entity>();
+        GameObject notBuyableSignObject = GameManager._Instance.CreateGameObject(GameManager._Instance.InventoryNotBuyableSignUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        notBuyableSignObject.transform.parent = this.PlayerStuff.transform;
+        this.InventoryNotBuyableSignUI = notBuyableSignObject.GetComponent<Entity>();
         this.InventoryNotBuyableSignUI.SetVisible(false);
-        GameObject gameObject22 = GameManager._Instance.CreateGameObject(GameManager._Instance.WeaponPickUpButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject22.transform.parent = this.PlayerStuff.transform;
-        this.WeaponPickUpButtonUI = gameObject22.GetComponent<Entity>();
+        GameObject weaponPickUpButtonObject = GameManager._Instance.CreateGameObject(GameManager._Instance.WeaponPickUpButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        weaponPickUpButtonObject.transform.parent = this.PlayerStuff.transform;
+        this.WeaponPickUpButtonUI = weaponPickUpButtonObject.GetComponent<Entity>();
         this.WeaponPickUpButtonUI.SetVisible(false);
         this.WeaponPickUpButtonUI.SetControllerGlyphPlayerControllerID(this._PlayerControllerId);
-        GameObject gameObject23 = GameManager._Instance.CreateGameObject(GameManager._Instance.ExecutionButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
-        gameObject23.transform.parent = this.PlayerStuff.transform;
-        this.ExecutionButtonUI = gameObject23.GetComponent<Entity>();
+        GameObject executionButtonObject = GameManager._Instance.CreateGameObject(GameManager._Instance.ExecutionButtonUIPrefab, base.transform.position, Quaternion.Euler(Constants.AnimRotationX, 0f, 0f), GameManager.eParentType.nothing, base.MapData);
+        executionButtonObject.transform.parent = this.PlayerStuff.transform;
+        this.ExecutionButtonUI = executionButtonObject.GetComponent<Entity>();
         this.ExecutionButtonUI.SetVisible(false);
         this.ExecutionButtonUI.SetControllerGlyphPlayerControllerID(this._PlayerControllerId);
         // Only the four listed character types get a starting item index. Any other type leaves
@@ -250,32 +250,32 @@ public partial class PlayerEntity : CharacterEntity
                     break;
             }
         }
-        // uiprefab stays null for types outside the four cases. CreateGameObject would then
+        // defaultPlayerItemPrefab stays null for types outside the four cases. CreateGameObject would then
         // receive null.
-        GameObject uiprefab = null;
+        GameObject defaultPlayerItemPrefab = null;
         switch (this._PlayerStringID)
         {
             case PlayerEntity.ePlayerStringID.punk_girl:
-                uiprefab = GameManager._Instance._Items_guitar_level_1[this.DefaultPlayerItemIdx].GameObject;
+                defaultPlayerItemPrefab = GameManager._Instance._Items_guitar_level_1[this.DefaultPlayerItemIdx].GameObject;
                 break;
             case PlayerEntity.ePlayerStringID.wheelchaired:
-                uiprefab = GameManager._Instance._Items_wheelchair_level_1[this.DefaultPlayerItemIdx].GameObject;
+                defaultPlayerItemPrefab = GameManager._Instance._Items_wheelchair_level_1[this.DefaultPlayerItemIdx].GameObject;
                 break;
             case PlayerEntity.ePlayerStringID.redneck:
-                uiprefab = GameManager._Instance._Items_belt_level_1[this.DefaultPlayerItemIdx].GameObject;
+                defaultPlayerItemPrefab = GameManager._Instance._Items_belt_level_1[this.DefaultPlayerItemIdx].GameObject;
                 break;
             case PlayerEntity.ePlayerStringID.one_legged:
-                uiprefab = GameManager._Instance._Items_crutch_level_1[this.DefaultPlayerItemIdx].GameObject;
+                defaultPlayerItemPrefab = GameManager._Instance._Items_crutch_level_1[this.DefaultPlayerItemIdx].GameObject;
                 break;
         }
         // Starting items are parented to the map data and registered in its item list before they
         // go into the inventory. The counters in CharacterSelectionUIAlmostDeactivated assume the
         // same index and array were used.
-        GameObject gameObject24 = GameManager._Instance.CreateGameObject(uiprefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.mapdata, base.MapData);
-        ItemEntity component = gameObject24.GetComponent<ItemEntity>();
-        component.Initialize();
-        base.MapData.GetItems().Add(component);
-        this.AddInventoryItem(component);
+        GameObject defaultPlayerItemObject = GameManager._Instance.CreateGameObject(defaultPlayerItemPrefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.mapdata, base.MapData);
+        ItemEntity defaultPlayerItem = defaultPlayerItemObject.GetComponent<ItemEntity>();
+        defaultPlayerItem.Initialize();
+        base.MapData.GetItems().Add(defaultPlayerItem);
+        this.AddInventoryItem(defaultPlayerItem);
         // The cloth index is first chosen from level-1 cloth, including the preset override. Two
         // character types then replace both the index and the array.
         this.DefaultClothIdx = Random.Range(0, GameManager._Instance._Items_cloth_level_1.Length);
@@ -283,7 +283,7 @@ public partial class PlayerEntity : CharacterEntity
         {
             this.DefaultClothIdx = this.RandomDefaultClothIdx % GameManager._Instance._Items_cloth_level_1.Length;
         }
-        GameManager.ClothTypeProperty[] array = GameManager._Instance._Items_cloth_level_1;
+        GameManager.ClothTypeProperty[] clothTable = GameManager._Instance._Items_cloth_level_1;
         switch (this._PlayerStringID)
         {
             case PlayerEntity.ePlayerStringID.punk_girl:
@@ -294,20 +294,20 @@ public partial class PlayerEntity : CharacterEntity
             // level-3 cloth. Both ignore the random and preset index chosen above.
             case PlayerEntity.ePlayerStringID.redneck:
                 this.DefaultClothIdx = 0;
-                array = GameManager._Instance._Items_cloth_level_2;
+                clothTable = GameManager._Instance._Items_cloth_level_2;
                 break;
             case PlayerEntity.ePlayerStringID.one_legged:
                 this.DefaultClothIdx = 0;
-                array = GameManager._Instance._Items_cloth_level_3;
+                clothTable = GameManager._Instance._Items_cloth_level_3;
                 break;
             default:
                 break;
         }
-        GameObject gameObject25 = GameManager._Instance.CreateGameObject(array[this.DefaultClothIdx].GameObject, Vector3.zero, Quaternion.identity, GameManager.eParentType.mapdata, base.MapData);
-        ItemEntity component2 = gameObject25.GetComponent<ItemEntity>();
-        component2.Initialize();
-        base.MapData.GetItems().Add(component2);
-        this.AddInventoryItem(component2);
+        GameObject defaultClothObject = GameManager._Instance.CreateGameObject(clothTable[this.DefaultClothIdx].GameObject, Vector3.zero, Quaternion.identity, GameManager.eParentType.mapdata, base.MapData);
+        ItemEntity defaultCloth = defaultClothObject.GetComponent<ItemEntity>();
+        defaultCloth.Initialize();
+        base.MapData.GetItems().Add(defaultCloth);
+        this.AddInventoryItem(defaultCloth);
         // The starting HP is set to the full modified maximum, after the cloth has been added.
         // This lets any modifiers it carries count.
         this._CurrentHP = this.GetModifiedPrimaryStatistic(Entity.ePrimaryStatistic.hp, this._MaxHP);
@@ -331,22 +331,22 @@ public partial class PlayerEntity : CharacterEntity
         this.PlayerTopPanel.ClearSelectedSpellIcons();
         this.PlayerSpellPanel.ClearSelectedSpellIcons();
         this.StatusPanel.ClearSelectedSpellIcons();
-        GameManager.SpellTypeProperty[] items_spell_level_ = GameManager._Instance._Items_spell_level_1;
+        GameManager.SpellTypeProperty[] level1Spells = GameManager._Instance._Items_spell_level_1;
         // These flags mark spells already chosen in this call, so no spell is given twice.
-        bool[] array = new bool[items_spell_level_.Length];
-        for (int i = 0; i < array.Length; i++)
+        bool[] spellTaken = new bool[level1Spells.Length];
+        for (int i = 0; i < spellTaken.Length; i++)
         {
-            array[i] = false;
+            spellTaken[i] = false;
         }
-        int num = 2;
+        int numDefaultSpells = 2;
         if (this.IsAbilityUnlocked(ItemEntity.eBluePrintType.ability_spiritual_expert) || this.GetTrait(Entity.eTrait.shaman))
         {
-            num = 4;
+            numDefaultSpells = 4;
         }
         this.DefaultSpellIndices = new List<int>();
-        for (int j = 0; j < num; j++)
+        for (int j = 0; j < numDefaultSpells; j++)
         {
-            int num2 = Random.Range(0, items_spell_level_.Length);
+            int spellIdx = Random.Range(0, level1Spells.Length);
             // The first spell is fixed by character type, and only later picks are random. The
             // fixed index needs the spell array to be long enough, at least 7 entries for
             // punk_girl.
@@ -355,16 +355,16 @@ public partial class PlayerEntity : CharacterEntity
                 switch (this._PlayerStringID)
                 {
                     case PlayerEntity.ePlayerStringID.punk_girl:
-                        num2 = 6;
+                        spellIdx = 6;
                         break;
                     case PlayerEntity.ePlayerStringID.wheelchaired:
-                        num2 = 1;
+                        spellIdx = 1;
                         break;
                     case PlayerEntity.ePlayerStringID.redneck:
-                        num2 = 5;
+                        spellIdx = 5;
                         break;
                     case PlayerEntity.ePlayerStringID.one_legged:
-                        num2 = 0;
+                        spellIdx = 0;
                         break;
                     default:
                         break;
@@ -374,23 +374,23 @@ public partial class PlayerEntity : CharacterEntity
             // the end. For example, with 5 spells and 3 taken, a hit on 4 moves to 0. The loop
             // ends only if a free spell remains, so the array needs at least as many spells as
             // picks.
-            while (array[num2])
+            while (spellTaken[spellIdx])
             {
-                num2++;
-                if (num2 >= array.Length)
+                spellIdx++;
+                if (spellIdx >= spellTaken.Length)
                 {
-                    num2 = 0;
+                    spellIdx = 0;
                 }
             }
-            array[num2] = true;
+            spellTaken[spellIdx] = true;
             // DefaultSpellIndices records the final indices after probing. The drop counters use
             // them later.
-            this.DefaultSpellIndices.Add(num2);
-            GameObject gameObject = GameManager._Instance.CreateGameObject(items_spell_level_[num2].GameObject, Vector3.zero, Quaternion.identity, GameManager.eParentType.mapdata, base.MapData);
-            ItemEntity component = gameObject.GetComponent<ItemEntity>();
-            component.Initialize();
-            base.MapData.GetItems().Add(component);
-            this.AddInventoryItem(component);
+            this.DefaultSpellIndices.Add(spellIdx);
+            GameObject spellObject = GameManager._Instance.CreateGameObject(level1Spells[spellIdx].GameObject, Vector3.zero, Quaternion.identity, GameManager.eParentType.mapdata, base.MapData);
+            ItemEntity spellItem = spellObject.GetComponent<ItemEntity>();
+            spellItem.Initialize();
+            base.MapData.GetItems().Add(spellItem);
+            this.AddInventoryItem(spellItem);
         }
     }
 
@@ -473,10 +473,10 @@ public partial class PlayerEntity : CharacterEntity
         }
         // The default active item is created here and not in Initialize, and it is not counted as
         // dropped.
-        GameObject gameObject = GameManager._Instance.CreateGameObject(this.DefaultActiveItemPrefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.mapdata, base.MapData);
-        ItemEntity component = gameObject.GetComponent<ItemEntity>();
-        component.Initialize();
-        base.MapData.GetItems().Add(component);
-        this.AddInventoryItem(component);
+        GameObject activeItemObject = GameManager._Instance.CreateGameObject(this.DefaultActiveItemPrefab, Vector3.zero, Quaternion.identity, GameManager.eParentType.mapdata, base.MapData);
+        ItemEntity activeItem = activeItemObject.GetComponent<ItemEntity>();
+        activeItem.Initialize();
+        base.MapData.GetItems().Add(activeItem);
+        this.AddInventoryItem(activeItem);
     }
 }
