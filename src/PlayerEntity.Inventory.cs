@@ -17,8 +17,8 @@ public partial class PlayerEntity : CharacterEntity
             // Same-name items already held are pulled out and gathered here. Each one found goes
             // to the front, so after the loop the order is [last found, ..., first found, new
             // item].
-            List<ItemEntity> list = new List<ItemEntity>();
-            list.Add(item);
+            List<ItemEntity> sameNameItems = new List<ItemEntity>();
+            sameNameItems.Add(item);
             // Selection is reset to slot 0, so the index check in the loop below can never fire
             // and the picked-up item ends up selected.
             _InventoryItemsUsableIdx = 0;
@@ -27,7 +27,7 @@ public partial class PlayerEntity : CharacterEntity
             {
                 if (_InventoryItemsUsable[i].GetItemName() == item.GetItemName())
                 {
-                    list.Insert(0, _InventoryItemsUsable[i]);
+                    sameNameItems.Insert(0, _InventoryItemsUsable[i]);
                     _InventoryItemsUsable.RemoveAt(i);
                     if (i < _InventoryItemsUsableIdx)
                     {
@@ -43,11 +43,11 @@ public partial class PlayerEntity : CharacterEntity
             // A2 and new N, the list is [A2, A1, N] and the result is [N, A1, A2, ...]. The whole
             // stack moves to the front, with the new item first and the held copies in their old
             // order.
-            foreach (ItemEntity data_item in list)
+            foreach (ItemEntity data_item in sameNameItems)
             {
                 _InventoryItemsUsable.Insert(_InventoryItemsUsableIdx, data_item);
             }
-            list.Clear();
+            sameNameItems.Clear();
             // The UI lists group items by name, so they must be rebuilt after the raw list
             // changes. The top panel and status panel then read the rebuilt lists.
             Update_InventoryItemsUsableUI();
@@ -60,15 +60,15 @@ public partial class PlayerEntity : CharacterEntity
             {
                 _InventoryItemsPassive = new List<ItemEntity>();
             }
-            List<ItemEntity> list2 = new List<ItemEntity>();
-            list2.Add(item);
+            List<ItemEntity> sameNameItems = new List<ItemEntity>();
+            sameNameItems.Add(item);
             _InventoryItemsPassiveIdx = 0;
             int j = 0;
             while (j < _InventoryItemsPassive.Count)
             {
                 if (_InventoryItemsPassive[j].GetItemName() == item.GetItemName())
                 {
-                    list2.Insert(0, _InventoryItemsPassive[j]);
+                    sameNameItems.Insert(0, _InventoryItemsPassive[j]);
                     _InventoryItemsPassive.RemoveAt(j);
                     if (j < _InventoryItemsPassiveIdx)
                     {
@@ -82,18 +82,18 @@ public partial class PlayerEntity : CharacterEntity
             }
             // Unlike usables, a passive with no copy already held is appended at the end. Only a
             // stack being extended is moved to the front.
-            if (list2.Count > 1)
+            if (sameNameItems.Count > 1)
             {
-                foreach (ItemEntity data_item2 in list2)
+                foreach (ItemEntity data_item in sameNameItems)
                 {
-                    _InventoryItemsPassive.Insert(_InventoryItemsPassiveIdx, data_item2);
+                    _InventoryItemsPassive.Insert(_InventoryItemsPassiveIdx, data_item);
                 }
             }
             else
             {
                 _InventoryItemsPassive.Add(item);
             }
-            list2.Clear();
+            sameNameItems.Clear();
             Update_InventoryItemsPassiveUI();
             Update_InventoryItemsUIOnStatusPanel(PlayerStatusPanel.eStatusPanel.passive_items, _InventoryItemsPassiveUI, _InventoryItemsPassiveUIIdx);
             // The usable panels are refreshed as well whenever this passive type is added.
@@ -110,15 +110,15 @@ public partial class PlayerEntity : CharacterEntity
             {
                 _InventoryItemsPet = new List<ItemEntity>();
             }
-            List<ItemEntity> list3 = new List<ItemEntity>();
-            list3.Add(item);
+            List<ItemEntity> sameNameItems = new List<ItemEntity>();
+            sameNameItems.Add(item);
             _InventoryItemsPetIdx = 0;
             int k = 0;
             while (k < _InventoryItemsPet.Count)
             {
                 if (_InventoryItemsPet[k].GetItemName() == item.GetItemName())
                 {
-                    list3.Insert(0, _InventoryItemsPet[k]);
+                    sameNameItems.Insert(0, _InventoryItemsPet[k]);
                     _InventoryItemsPet.RemoveAt(k);
                     if (k < _InventoryItemsPetIdx)
                     {
@@ -132,18 +132,18 @@ public partial class PlayerEntity : CharacterEntity
             }
             // Same rule as passives: a new pet type is appended, and an extra copy regroups its
             // stack at the front.
-            if (list3.Count > 1)
+            if (sameNameItems.Count > 1)
             {
-                foreach (ItemEntity data_item3 in list3)
+                foreach (ItemEntity data_item in sameNameItems)
                 {
-                    _InventoryItemsPet.Insert(_InventoryItemsPetIdx, data_item3);
+                    _InventoryItemsPet.Insert(_InventoryItemsPetIdx, data_item);
                 }
             }
             else
             {
                 _InventoryItemsPet.Add(item);
             }
-            list3.Clear();
+            sameNameItems.Clear();
             Update_InventoryItemsPetUI();
             Update_InventoryItemsUIOnStatusPanel(PlayerStatusPanel.eStatusPanel.pets, _InventoryItemsPetUI, _InventoryItemsPetUIIdx);
             // The pet is created before offsets are assigned, so the loop below covers the new pet
@@ -162,15 +162,15 @@ public partial class PlayerEntity : CharacterEntity
             {
                 _InventoryItemsPendant = new List<ItemEntity>();
             }
-            List<ItemEntity> list4 = new List<ItemEntity>();
-            list4.Add(item);
+            List<ItemEntity> sameNameItems = new List<ItemEntity>();
+            sameNameItems.Add(item);
             _InventoryItemsPendantIdx = 0;
             int m = 0;
             while (m < _InventoryItemsPendant.Count)
             {
                 if (_InventoryItemsPendant[m].GetItemName() == item.GetItemName())
                 {
-                    list4.Insert(0, _InventoryItemsPendant[m]);
+                    sameNameItems.Insert(0, _InventoryItemsPendant[m]);
                     _InventoryItemsPendant.RemoveAt(m);
                     if (m < _InventoryItemsPendantIdx)
                     {
@@ -183,18 +183,18 @@ public partial class PlayerEntity : CharacterEntity
                 }
             }
             // Same append-or-regroup rule as passives and pets.
-            if (list4.Count > 1)
+            if (sameNameItems.Count > 1)
             {
-                foreach (ItemEntity data_item4 in list4)
+                foreach (ItemEntity data_item in sameNameItems)
                 {
-                    _InventoryItemsPendant.Insert(_InventoryItemsPendantIdx, data_item4);
+                    _InventoryItemsPendant.Insert(_InventoryItemsPendantIdx, data_item);
                 }
             }
             else
             {
                 _InventoryItemsPendant.Add(item);
             }
-            list4.Clear();
+            sameNameItems.Clear();
             Update_InventoryItemsPendantUI();
             Update_InventoryItemsUIOnStatusPanel(PlayerStatusPanel.eStatusPanel.pendants, _InventoryItemsPendantUI, _InventoryItemsPendantUIIdx);
         }
@@ -204,15 +204,15 @@ public partial class PlayerEntity : CharacterEntity
             {
                 _InventoryItemsBlueprint = new List<ItemEntity>();
             }
-            List<ItemEntity> list5 = new List<ItemEntity>();
-            list5.Add(item);
+            List<ItemEntity> sameNameItems = new List<ItemEntity>();
+            sameNameItems.Add(item);
             _InventoryItemsBlueprintIdx = 0;
             int n = 0;
             while (n < _InventoryItemsBlueprint.Count)
             {
                 if (_InventoryItemsBlueprint[n].GetItemName() == item.GetItemName())
                 {
-                    list5.Insert(0, _InventoryItemsBlueprint[n]);
+                    sameNameItems.Insert(0, _InventoryItemsBlueprint[n]);
                     _InventoryItemsBlueprint.RemoveAt(n);
                     if (n < _InventoryItemsBlueprintIdx)
                     {
@@ -224,11 +224,11 @@ public partial class PlayerEntity : CharacterEntity
                     n++;
                 }
             }
-            foreach (ItemEntity data_item5 in list5)
+            foreach (ItemEntity data_item in sameNameItems)
             {
-                _InventoryItemsBlueprint.Insert(_InventoryItemsBlueprintIdx, data_item5);
+                _InventoryItemsBlueprint.Insert(_InventoryItemsBlueprintIdx, data_item);
             }
-            list5.Clear();
+            sameNameItems.Clear();
             Update_InventoryItemsBlueprintUI();
             Update_InventoryItemsUIOnStatusPanel(PlayerStatusPanel.eStatusPanel.blueprints, _InventoryItemsBlueprintUI, _InventoryItemsBlueprintUIIdx);
         }
@@ -238,40 +238,40 @@ public partial class PlayerEntity : CharacterEntity
             {
                 _InventoryItemsSpell = new List<ItemEntity>();
             }
-            List<ItemEntity> list6 = new List<ItemEntity>();
-            list6.Add(item);
+            List<ItemEntity> sameNameItems = new List<ItemEntity>();
+            sameNameItems.Add(item);
             _InventoryItemsSpellIdx = 0;
-            int num = 0;
-            while (num < _InventoryItemsSpell.Count)
+            int i = 0;
+            while (i < _InventoryItemsSpell.Count)
             {
-                if (_InventoryItemsSpell[num].GetItemName() == item.GetItemName())
+                if (_InventoryItemsSpell[i].GetItemName() == item.GetItemName())
                 {
-                    list6.Insert(0, _InventoryItemsSpell[num]);
-                    _InventoryItemsSpell.RemoveAt(num);
-                    if (num < _InventoryItemsSpellIdx)
+                    sameNameItems.Insert(0, _InventoryItemsSpell[i]);
+                    _InventoryItemsSpell.RemoveAt(i);
+                    if (i < _InventoryItemsSpellIdx)
                     {
                         _InventoryItemsSpellIdx--;
                     }
                 }
                 else
                 {
-                    num++;
+                    i++;
                 }
             }
-            foreach (ItemEntity data_item6 in list6)
+            foreach (ItemEntity data_item in sameNameItems)
             {
-                _InventoryItemsSpell.Insert(_InventoryItemsSpellIdx, data_item6);
+                _InventoryItemsSpell.Insert(_InventoryItemsSpellIdx, data_item);
             }
-            list6.Clear();
+            sameNameItems.Clear();
             Update_InventoryItemsSpellUI();
             Update_InventoryItemsUIOnStatusPanel(PlayerStatusPanel.eStatusPanel.spells, _InventoryItemsSpellUI, _InventoryItemsSpellUIIdx);
             // The spell takes the first empty selection slot. If every slot is taken, it is held
             // but not selected.
-            for (int num2 = 0; num2 < SpellsSelection.Length; num2++)
+            for (int slot = 0; slot < SpellsSelection.Length; slot++)
             {
-                if (SpellsSelection[num2] == null)
+                if (SpellsSelection[slot] == null)
                 {
-                    AddSpellToSpellsSelection(num2, item);
+                    AddSpellToSpellsSelection(slot, item);
                     break;
                 }
             }
@@ -301,10 +301,10 @@ public partial class PlayerEntity : CharacterEntity
             // gives "Knight". A name starting with '(' is used whole, because the check needs an
             // index greater than 0.
             string name = base.gameObject.name;
-            int num3 = base.gameObject.name.IndexOf('(');
-            if (num3 > 0)
+            int parenIdx = base.gameObject.name.IndexOf('(');
+            if (parenIdx > 0)
             {
-                name = base.gameObject.name.Substring(0, num3);
+                name = base.gameObject.name.Substring(0, parenIdx);
             }
             _InventoryItemDefaultCloth = item;
             _InventoryItemDefaultCloth.ChangeSprites(name, base.gameObject);
@@ -753,17 +753,17 @@ public partial class PlayerEntity : CharacterEntity
         _InventoryItemsUsableUIIdx = -1;
         for (int i = 0; i < _InventoryItemsUsable.Count; i++)
         {
-            bool flag = false;
+            bool alreadyListed = false;
             foreach (ItemUIProperty item in _InventoryItemsUsableUI)
             {
                 if (item.Name == _InventoryItemsUsable[i].GetItemName())
                 {
                     item.Amount++;
-                    flag = true;
+                    alreadyListed = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!alreadyListed)
             {
                 ItemUIProperty itemUIProperty = new ItemUIProperty();
                 itemUIProperty.Name = _InventoryItemsUsable[i].GetItemName();
@@ -799,17 +799,17 @@ public partial class PlayerEntity : CharacterEntity
         _InventoryItemsPassiveUIIdx = -1;
         for (int i = 0; i < _InventoryItemsPassive.Count; i++)
         {
-            bool flag = false;
+            bool alreadyListed = false;
             foreach (ItemUIProperty item in _InventoryItemsPassiveUI)
             {
                 if (item.Name == _InventoryItemsPassive[i].GetItemName())
                 {
                     item.Amount++;
-                    flag = true;
+                    alreadyListed = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!alreadyListed)
             {
                 ItemUIProperty itemUIProperty = new ItemUIProperty();
                 itemUIProperty.Name = _InventoryItemsPassive[i].GetItemName();
@@ -844,17 +844,17 @@ public partial class PlayerEntity : CharacterEntity
         _InventoryItemsPetUIIdx = -1;
         for (int i = 0; i < _InventoryItemsPet.Count; i++)
         {
-            bool flag = false;
+            bool alreadyListed = false;
             foreach (ItemUIProperty item in _InventoryItemsPetUI)
             {
                 if (item.Name == _InventoryItemsPet[i].GetItemName())
                 {
                     item.Amount++;
-                    flag = true;
+                    alreadyListed = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!alreadyListed)
             {
                 ItemUIProperty itemUIProperty = new ItemUIProperty();
                 itemUIProperty.Name = _InventoryItemsPet[i].GetItemName();
