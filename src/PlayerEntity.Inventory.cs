@@ -374,7 +374,7 @@ public partial class PlayerEntity : CharacterEntity
             // Eaten, drunk and used items are put into the right hand so the animation shows them.
             // Their shadow stays under the player.
             itemEntity.transform.parent = GetNodeTransform_right_hand_weapon_z(itemEntity);
-            if ((bool)itemEntity.Shadow)
+            if (itemEntity.Shadow)
             {
                 itemEntity.Shadow.transform.parent = base.transform;
             }
@@ -387,7 +387,7 @@ public partial class PlayerEntity : CharacterEntity
         else if (itemEntity._ItemType == ItemEntity.eItemType.drink)
         {
             itemEntity.transform.parent = GetNodeTransform_right_hand_weapon_z(itemEntity);
-            if ((bool)itemEntity.Shadow)
+            if (itemEntity.Shadow)
             {
                 itemEntity.Shadow.transform.parent = base.transform;
             }
@@ -400,7 +400,7 @@ public partial class PlayerEntity : CharacterEntity
         else if (itemEntity._ItemType == ItemEntity.eItemType.active_inventory_item)
         {
             itemEntity.transform.parent = GetNodeTransform_right_hand_weapon_z(itemEntity);
-            if ((bool)itemEntity.Shadow)
+            if (itemEntity.Shadow)
             {
                 itemEntity.Shadow.transform.parent = base.transform;
             }
@@ -413,7 +413,7 @@ public partial class PlayerEntity : CharacterEntity
         else if (itemEntity._ItemType == ItemEntity.eItemType.active_inventory_item_throw)
         {
             itemEntity.transform.parent = GetNodeTransform_right_hand_weapon_z(itemEntity);
-            if ((bool)itemEntity.Shadow)
+            if (itemEntity.Shadow)
             {
                 itemEntity.Shadow.transform.parent = base.transform;
             }
@@ -425,7 +425,7 @@ public partial class PlayerEntity : CharacterEntity
         else if (itemEntity._ItemType == ItemEntity.eItemType.active_inventory_item_deploy)
         {
             itemEntity.transform.parent = GetNodeTransform_right_hand_weapon_z(itemEntity);
-            if ((bool)itemEntity.Shadow)
+            if (itemEntity.Shadow)
             {
                 itemEntity.Shadow.transform.parent = base.transform;
             }
@@ -441,7 +441,7 @@ public partial class PlayerEntity : CharacterEntity
         {
             // The item is reparented to the map and rescaled before being destroyed.
             itemEntity.transform.parent = MapData.transform;
-            if ((bool)itemEntity.Shadow)
+            if (itemEntity.Shadow)
             {
                 itemEntity.Shadow.transform.parent = MapData.transform;
             }
@@ -462,7 +462,7 @@ public partial class PlayerEntity : CharacterEntity
     {
         item.SetVisible(v: true);
         item.transform.parent = MapData.transform;
-        if ((bool)item.Shadow)
+        if (item.Shadow)
         {
             item.Shadow.transform.parent = MapData.transform;
         }
@@ -637,7 +637,7 @@ public partial class PlayerEntity : CharacterEntity
                 _InventoryItemsUsableIdx = i;
                 ItemEntity itemEntity = _InventoryItemsUsable[_InventoryItemsUsableIdx];
                 itemEntity.transform.parent = MapData.transform;
-                if ((bool)itemEntity.Shadow)
+                if (itemEntity.Shadow)
                 {
                     itemEntity.Shadow.transform.parent = MapData.transform;
                 }
@@ -671,7 +671,7 @@ public partial class PlayerEntity : CharacterEntity
             category = itemEntity.BluePrintCategory;
             type = itemEntity.BluePrintType;
             itemEntity.transform.parent = MapData.transform;
-            if ((bool)itemEntity.Shadow)
+            if (itemEntity.Shadow)
             {
                 itemEntity.Shadow.transform.parent = MapData.transform;
             }
