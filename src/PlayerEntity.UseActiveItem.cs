@@ -163,46 +163,46 @@ public partial class PlayerEntity : CharacterEntity
                 }
             case ItemEntity.eActiveType.steroid_arm:
                 {
-                    DamageableEntity.BuffProperty buffProperty1 = new DamageableEntity.BuffProperty();
-                    buffProperty1.Clear();
-                    buffProperty1.BuffType = DamageableEntity.eBuffType.steroid;
-                    buffProperty1.BuffFullSec = 30f;
-                    buffProperty1.BuffPeriodSec = 0f;
-                    buffProperty1.EntityWhoAddedBuff = this;
-                    buffProperty1.StartTimeFull = Time.time;
-                    buffProperty1.StartTimePeriod = Time.time;
-                    buffProperty1.Singleton = true;
-                    StartBuff(buffProperty1);
+                    DamageableEntity.BuffProperty steroidBuff = new DamageableEntity.BuffProperty();
+                    steroidBuff.Clear();
+                    steroidBuff.BuffType = DamageableEntity.eBuffType.steroid;
+                    steroidBuff.BuffFullSec = 30f;
+                    steroidBuff.BuffPeriodSec = 0f;
+                    steroidBuff.EntityWhoAddedBuff = this;
+                    steroidBuff.StartTimeFull = Time.time;
+                    steroidBuff.StartTimePeriod = Time.time;
+                    steroidBuff.Singleton = true;
+                    StartBuff(steroidBuff);
                     break;
                 }
             case ItemEntity.eActiveType.coffee:
                 {
-                    DamageableEntity.BuffProperty buffProperty2 = new DamageableEntity.BuffProperty();
-                    buffProperty2.Clear();
-                    buffProperty2.BuffType = DamageableEntity.eBuffType.sprint;
-                    buffProperty2.BuffFullSec = 60f;
-                    buffProperty2.BuffPeriodSec = 0f;
-                    buffProperty2.EntityWhoAddedBuff = this;
-                    buffProperty2.StartTimeFull = Time.time;
-                    buffProperty2.StartTimePeriod = Time.time;
-                    buffProperty2.Singleton = true;
+                    DamageableEntity.BuffProperty sprintBuff = new DamageableEntity.BuffProperty();
+                    sprintBuff.Clear();
+                    sprintBuff.BuffType = DamageableEntity.eBuffType.sprint;
+                    sprintBuff.BuffFullSec = 60f;
+                    sprintBuff.BuffPeriodSec = 0f;
+                    sprintBuff.EntityWhoAddedBuff = this;
+                    sprintBuff.StartTimeFull = Time.time;
+                    sprintBuff.StartTimePeriod = Time.time;
+                    sprintBuff.Singleton = true;
                     // Slug is removed before sprint starts, so coffee also clears it.
                     StopBuffByType(DamageableEntity.eBuffType.slug);
-                    StartBuff(buffProperty2);
+                    StartBuff(sprintBuff);
                     break;
                 }
             case ItemEntity.eActiveType.rage_mask:
                 {
-                    DamageableEntity.BuffProperty buffProperty3 = new DamageableEntity.BuffProperty();
-                    buffProperty3.Clear();
-                    buffProperty3.BuffType = DamageableEntity.eBuffType.enraged;
-                    buffProperty3.BuffFullSec = 30f;
-                    buffProperty3.BuffPeriodSec = 0f;
-                    buffProperty3.EntityWhoAddedBuff = this;
-                    buffProperty3.StartTimeFull = Time.time;
-                    buffProperty3.StartTimePeriod = Time.time;
-                    buffProperty3.Singleton = true;
-                    StartBuff(buffProperty3);
+                    DamageableEntity.BuffProperty enragedBuff = new DamageableEntity.BuffProperty();
+                    enragedBuff.Clear();
+                    enragedBuff.BuffType = DamageableEntity.eBuffType.enraged;
+                    enragedBuff.BuffFullSec = 30f;
+                    enragedBuff.BuffPeriodSec = 0f;
+                    enragedBuff.EntityWhoAddedBuff = this;
+                    enragedBuff.StartTimeFull = Time.time;
+                    enragedBuff.StartTimePeriod = Time.time;
+                    enragedBuff.Singleton = true;
+                    StartBuff(enragedBuff);
                     break;
                 }
             case ItemEntity.eActiveType.first_aid_kit:
@@ -216,16 +216,16 @@ public partial class PlayerEntity : CharacterEntity
                 }
             case ItemEntity.eActiveType.shield_generator_pin:
                 {
-                    DamageableEntity.BuffProperty buffProperty4 = new DamageableEntity.BuffProperty();
-                    buffProperty4.Clear();
-                    buffProperty4.BuffType = DamageableEntity.eBuffType.invulnerability;
-                    buffProperty4.BuffFullSec = 20f;
-                    buffProperty4.BuffPeriodSec = 0f;
-                    buffProperty4.EntityWhoAddedBuff = this;
-                    buffProperty4.StartTimeFull = Time.time;
-                    buffProperty4.StartTimePeriod = Time.time;
-                    buffProperty4.Singleton = true;
-                    StartBuff(buffProperty4);
+                    DamageableEntity.BuffProperty invulnerabilityBuff = new DamageableEntity.BuffProperty();
+                    invulnerabilityBuff.Clear();
+                    invulnerabilityBuff.BuffType = DamageableEntity.eBuffType.invulnerability;
+                    invulnerabilityBuff.BuffFullSec = 20f;
+                    invulnerabilityBuff.BuffPeriodSec = 0f;
+                    invulnerabilityBuff.EntityWhoAddedBuff = this;
+                    invulnerabilityBuff.StartTimeFull = Time.time;
+                    invulnerabilityBuff.StartTimePeriod = Time.time;
+                    invulnerabilityBuff.Singleton = true;
+                    StartBuff(invulnerabilityBuff);
                     break;
                 }
             case ItemEntity.eActiveType.life_steal_pin:
@@ -234,82 +234,82 @@ public partial class PlayerEntity : CharacterEntity
                     // refreshed before the three 10 s buffs start.
                     _CurrentHP = 0.8f * _CurrentHP;
                     RefreshMaxHPAndStatisticsPanel();
-                    DamageableEntity.BuffProperty buffProperty5 = new DamageableEntity.BuffProperty();
-                    buffProperty5.Clear();
-                    buffProperty5.BuffType = DamageableEntity.eBuffType.flow;
-                    buffProperty5.BuffFullSec = 10f;
-                    buffProperty5.BuffPeriodSec = 0f;
-                    buffProperty5.EntityWhoAddedBuff = this;
-                    buffProperty5.StartTimeFull = Time.time;
-                    buffProperty5.StartTimePeriod = Time.time;
-                    buffProperty5.Singleton = true;
-                    StartBuff(buffProperty5);
-                    DamageableEntity.BuffProperty buffProperty6 = new DamageableEntity.BuffProperty();
-                    buffProperty6.Clear();
-                    buffProperty6.BuffType = DamageableEntity.eBuffType.electric_aura;
-                    buffProperty6.BuffFullSec = 10f;
+                    DamageableEntity.BuffProperty flowBuff = new DamageableEntity.BuffProperty();
+                    flowBuff.Clear();
+                    flowBuff.BuffType = DamageableEntity.eBuffType.flow;
+                    flowBuff.BuffFullSec = 10f;
+                    flowBuff.BuffPeriodSec = 0f;
+                    flowBuff.EntityWhoAddedBuff = this;
+                    flowBuff.StartTimeFull = Time.time;
+                    flowBuff.StartTimePeriod = Time.time;
+                    flowBuff.Singleton = true;
+                    StartBuff(flowBuff);
+                    DamageableEntity.BuffProperty electricAuraBuff = new DamageableEntity.BuffProperty();
+                    electricAuraBuff.Clear();
+                    electricAuraBuff.BuffType = DamageableEntity.eBuffType.electric_aura;
+                    electricAuraBuff.BuffFullSec = 10f;
                     // Only the electric aura has a period, ticking every 0.5 s over its 10 s. The
                     // other buffs use 0 for no periodic tick.
-                    buffProperty6.BuffPeriodSec = 0.5f;
-                    buffProperty6.EntityWhoAddedBuff = this;
-                    buffProperty6.StartTimeFull = Time.time;
-                    buffProperty6.StartTimePeriod = Time.time;
-                    buffProperty6.Singleton = true;
-                    StartBuff(buffProperty6);
-                    DamageableEntity.BuffProperty buffProperty7 = new DamageableEntity.BuffProperty();
-                    buffProperty7.Clear();
-                    buffProperty7.BuffType = DamageableEntity.eBuffType.vengeance;
-                    buffProperty7.BuffFullSec = 10f;
-                    buffProperty7.BuffPeriodSec = 0f;
-                    buffProperty7.EntityWhoAddedBuff = this;
-                    buffProperty7.StartTimeFull = Time.time;
-                    buffProperty7.StartTimePeriod = Time.time;
-                    buffProperty7.Singleton = true;
-                    StartBuff(buffProperty7);
+                    electricAuraBuff.BuffPeriodSec = 0.5f;
+                    electricAuraBuff.EntityWhoAddedBuff = this;
+                    electricAuraBuff.StartTimeFull = Time.time;
+                    electricAuraBuff.StartTimePeriod = Time.time;
+                    electricAuraBuff.Singleton = true;
+                    StartBuff(electricAuraBuff);
+                    DamageableEntity.BuffProperty vengeanceBuff = new DamageableEntity.BuffProperty();
+                    vengeanceBuff.Clear();
+                    vengeanceBuff.BuffType = DamageableEntity.eBuffType.vengeance;
+                    vengeanceBuff.BuffFullSec = 10f;
+                    vengeanceBuff.BuffPeriodSec = 0f;
+                    vengeanceBuff.EntityWhoAddedBuff = this;
+                    vengeanceBuff.StartTimeFull = Time.time;
+                    vengeanceBuff.StartTimePeriod = Time.time;
+                    vengeanceBuff.Singleton = true;
+                    StartBuff(vengeanceBuff);
                     break;
                 }
             case ItemEntity.eActiveType.badge_rain_medal:
                 {
-                    GameObject gameObject1 = GameManager._Instance.CreateGameObject(InventoryItemInHandEntity.SpecObjectPrefab, new Vector3(
+                    GameObject badgeRainObject = GameManager._Instance.CreateGameObject(InventoryItemInHandEntity.SpecObjectPrefab, new Vector3(
                         base.transform.position.x + 0f * ((!GetFacingRight()) ? -1f : 1f), GroundPos.y, base.transform.position.z), Quaternion.identity, GameManager.eParentType.mapdata, this.MapData);
-                    SpecialEntity specialEntity1 = gameObject1.GetComponent<SpecialEntity>();
-                    specialEntity1.SetTeamLeaderEntity(this);
-                    specialEntity1.Initialize();
+                    SpecialEntity badgeRain = badgeRainObject.GetComponent<SpecialEntity>();
+                    badgeRain.SetTeamLeaderEntity(this);
+                    badgeRain.Initialize();
                     break;
                 }
             case ItemEntity.eActiveType.snowglobe:
                 {
-                    GameObject gameObject2 = GameManager._Instance.CreateGameObject(InventoryItemInHandEntity.SpecObjectPrefab, new Vector3(
+                    GameObject snowglobeObject = GameManager._Instance.CreateGameObject(InventoryItemInHandEntity.SpecObjectPrefab, new Vector3(
                         base.transform.position.x + 0f * ((!GetFacingRight()) ? -1f : 1f), GroundPos.y, base.transform.position.z), Quaternion.identity, GameManager.eParentType.mapdata, this.MapData);
-                    SpecialEntity specialEntity2 = gameObject2.GetComponent<SpecialEntity>();
-                    specialEntity2.SetTeamLeaderEntity(this);
-                    specialEntity2.Initialize();
+                    SpecialEntity snowglobe = snowglobeObject.GetComponent<SpecialEntity>();
+                    snowglobe.SetTeamLeaderEntity(this);
+                    snowglobe.Initialize();
                     break;
                 }
             case ItemEntity.eActiveType.challenge:
                 {
-                    GameManager.eEnemyType eEnemyType = GameManager.eEnemyType.invalid;
+                    GameManager.eEnemyType eliteType = GameManager.eEnemyType.invalid;
                     // Random.Range with int bounds excludes the upper bound, so 0..2 picks one of
                     // the three elites with equal chance. The invalid default is never kept.
                     switch (Random.Range(0, 3))
                     {
                         case 0:
                             {
-                                eEnemyType = GameManager.eEnemyType.elite_army_tracked_robot;
+                                eliteType = GameManager.eEnemyType.elite_army_tracked_robot;
                                 break;
                             }
                         case 1:
                             {
-                                eEnemyType = GameManager.eEnemyType.elite_infected_bladearm;
+                                eliteType = GameManager.eEnemyType.elite_infected_bladearm;
                                 break;
                             }
                         case 2:
                             {
-                                eEnemyType = GameManager.eEnemyType.elite_infected_woodcutter;
+                                eliteType = GameManager.eEnemyType.elite_infected_woodcutter;
                                 break;
                             }
                     }
-                    DamageableEntity damageableEntity = GameManager._Instance.CreateEnemy(GameManager._Instance.GetEnemyPrefab(eEnemyType), this.MapData);
+                    DamageableEntity damageableEntity = GameManager._Instance.CreateEnemy(GameManager._Instance.GetEnemyPrefab(eliteType), this.MapData);
                     // The challenge enemy gives an extra reward on death, and the doors close
                     // after it spawns.
                     damageableEntity.NeedExtraRewardWhenDie = true;
@@ -341,47 +341,47 @@ public partial class PlayerEntity : CharacterEntity
     /// </summary>
     private void Use_inventory_item_skull()
     {
-        Vector3 vector3_1 = base.transform.position;
+        Vector3 spawnPos = base.transform.position;
         
         for (int index = 20; index >= 0; --index)
         {
-            Vector2 vector2 = Random.insideUnitCircle * 0.1f * (float)index;
+            Vector2 scatter = Random.insideUnitCircle * 0.1f * (float)index;
             // The offset is taken from the player's position on every try, so each try samples
             // around the player. If no try passes, the last point is still
             // used.
-            vector3_1.x = base.transform.position.x + vector2.x;
-            vector3_1.z = base.transform.position.z + vector2.y;
+            spawnPos.x = base.transform.position.x + scatter.x;
+            spawnPos.z = base.transform.position.z + scatter.y;
             // Ground height is found from 1 unit above the candidate, searching 40 units. The
             // result is lifted by the standard creation height.
-            vector3_1.y = GameManager._Instance.GetGroundY(vector3_1 + Vector3.up, 40f) + Constants.EntityCreateYFromGround;
-            if (!this.MapData.IsBlock(vector3_1, true) && this.MapData.GetSmashableDamageAutomaticallyEntity(vector3_1) == (Object)null)
+            spawnPos.y = GameManager._Instance.GetGroundY(spawnPos + Vector3.up, 40f) + Constants.EntityCreateYFromGround;
+            if (!this.MapData.IsBlock(spawnPos, true) && this.MapData.GetSmashableDamageAutomaticallyEntity(spawnPos) == (Object)null)
             {
                 break;
             }
         }
 
-        GameObject gameObject = GameManager._Instance.CreateGameObject(InventoryItemObjectPrefab_skull, vector3_1, Quaternion.identity, GameManager.eParentType.mapdata, this.MapData);
-        EnemyEntity component = gameObject.GetComponent<EnemyEntity>();
-        component.SetTeamLeaderEntity(this);
-        component.Initialize();
+        GameObject skullObject = GameManager._Instance.CreateGameObject(InventoryItemObjectPrefab_skull, spawnPos, Quaternion.identity, GameManager.eParentType.mapdata, this.MapData);
+        EnemyEntity summonedAlly = skullObject.GetComponent<EnemyEntity>();
+        summonedAlly.SetTeamLeaderEntity(this);
+        summonedAlly.Initialize();
         // The ally leaves after 60 s, give or take up to 3 s, so a group of summons does not all
         // leave on the same frame.
-        component.AllyLeavingTime = Time.time + Random.Range(-3f, 3f) + 60f;
+        summonedAlly.AllyLeavingTime = Time.time + Random.Range(-3f, 3f) + 60f;
 
         // The ally is turned to face the same way as the player.
-        if (component.GetFacingRight() != GetFacingRight())
-            component.Flip();
+        if (summonedAlly.GetFacingRight() != GetFacingRight())
+            summonedAlly.Flip();
     }
 
     private void Use_inventory_item_meteor(Vector3 itemPos)
     {
-        GameObject gameObject = GameManager._Instance.CreateGameObject(InventoryItemObjectPrefab_meteor_shower, itemPos, Quaternion.identity, GameManager.eParentType.mapdata, this.MapData);
-        SpecialEntity component = gameObject.GetComponent<SpecialEntity>();
-        component.SetTeamLeaderEntity(this);
-        component.Initialize();
+        GameObject meteorObject = GameManager._Instance.CreateGameObject(InventoryItemObjectPrefab_meteor_shower, itemPos, Quaternion.identity, GameManager.eParentType.mapdata, this.MapData);
+        SpecialEntity meteor = meteorObject.GetComponent<SpecialEntity>();
+        meteor.SetTeamLeaderEntity(this);
+        meteor.Initialize();
         
-        if (component.GetFacingRight() != InventoryItemFacingRight_meteor_shower)
-            component.Flip();
+        if (meteor.GetFacingRight() != InventoryItemFacingRight_meteor_shower)
+            meteor.Flip();
     }
 
     private void Use_inventory_item_meteor_far()
