@@ -345,7 +345,7 @@ public partial class PlayerEntity : CharacterEntity
         
         for (int index = 20; index >= 0; --index)
         {
-            Vector2 scatter = Random.insideUnitCircle * 0.1f * (float)index;
+            Vector2 scatter = Random.insideUnitCircle * 0.1f * index;
             // The offset is taken from the player's position on every try, so each try samples
             // around the player. If no try passes, the last point is still
             // used.
@@ -354,7 +354,7 @@ public partial class PlayerEntity : CharacterEntity
             // Ground height is found from 1 unit above the candidate, searching 40 units. The
             // result is lifted by the standard creation height.
             spawnPos.y = GameManager._Instance.GetGroundY(spawnPos + Vector3.up, 40f) + Constants.EntityCreateYFromGround;
-            if (!this.MapData.IsBlock(spawnPos, true) && this.MapData.GetSmashableDamageAutomaticallyEntity(spawnPos) == (Object)null)
+            if (!this.MapData.IsBlock(spawnPos, true) && this.MapData.GetSmashableDamageAutomaticallyEntity(spawnPos) == null)
             {
                 break;
             }
