@@ -635,30 +635,30 @@ public partial class PlayerEntity : CharacterEntity
             float rnd = UnityEngine.Random.value;
             if (rnd < 0.14f)
             {
-                DamageableEntity.BuffProperty buffProperty = new DamageableEntity.BuffProperty();
-                buffProperty.Clear();
-                buffProperty.BuffType = DamageableEntity.eBuffType.invulnerability;
-                buffProperty.BuffFullSec = 2.0f;
-                buffProperty.BuffPeriodSec = 0.0f;
-                buffProperty.EntityWhoAddedBuff = this;
-                buffProperty.StartTimeFull = UnityEngine.Time.time;
-                buffProperty.StartTimePeriod = UnityEngine.Time.time;
-                buffProperty.Singleton = true;
+                DamageableEntity.BuffProperty invulnerabilityBuff = new DamageableEntity.BuffProperty();
+                invulnerabilityBuff.Clear();
+                invulnerabilityBuff.BuffType = DamageableEntity.eBuffType.invulnerability;
+                invulnerabilityBuff.BuffFullSec = 2.0f;
+                invulnerabilityBuff.BuffPeriodSec = 0.0f;
+                invulnerabilityBuff.EntityWhoAddedBuff = this;
+                invulnerabilityBuff.StartTimeFull = UnityEngine.Time.time;
+                invulnerabilityBuff.StartTimePeriod = UnityEngine.Time.time;
+                invulnerabilityBuff.Singleton = true;
 
-                StartBuff(buffProperty);
+                StartBuff(invulnerabilityBuff);
                 
-                DamageableEntity.BuffProperty buffProperty2 = new DamageableEntity.BuffProperty();
-                buffProperty2.Clear();
-                buffProperty2.BuffType = DamageableEntity.eBuffType.uglyface;
-                buffProperty2.BuffFullSec = 5.0f;
-                buffProperty2.BuffPeriodSec = 2.0f;
-                buffProperty2.EntityWhoAddedBuff = this;
-                buffProperty2.StartTimeFull = UnityEngine.Time.time;
-                buffProperty2.StartTimePeriod = UnityEngine.Time.time;
-                buffProperty2.Singleton = true;
+                DamageableEntity.BuffProperty uglyfaceBuff = new DamageableEntity.BuffProperty();
+                uglyfaceBuff.Clear();
+                uglyfaceBuff.BuffType = DamageableEntity.eBuffType.uglyface;
+                uglyfaceBuff.BuffFullSec = 5.0f;
+                uglyfaceBuff.BuffPeriodSec = 2.0f;
+                uglyfaceBuff.EntityWhoAddedBuff = this;
+                uglyfaceBuff.StartTimeFull = UnityEngine.Time.time;
+                uglyfaceBuff.StartTimePeriod = UnityEngine.Time.time;
+                uglyfaceBuff.Singleton = true;
 
                 StopBuffByType(DamageableEntity.eBuffType.shithead);
-                StartBuff(buffProperty2);
+                StartBuff(uglyfaceBuff);
             }
         }
 
@@ -958,28 +958,28 @@ public partial class PlayerEntity : CharacterEntity
             return false;
         }
 
-        PlayerEntity pe1 = null;
-        PlayerEntity pe2 = null;
+        PlayerEntity leftmostPlayer = null;
+        PlayerEntity rightmostPlayer = null;
         // With one player, that player is both ends and is blocked both ways.
         for (int i = 0; i < MapData._Players.Count; ++i)
         {
             PlayerEntity pe = (PlayerEntity)MapData._Players[i];
-            if (pe1 == null || pe.transform.position.x < pe1.transform.position.x)
+            if (leftmostPlayer == null || pe.transform.position.x < leftmostPlayer.transform.position.x)
             {
-                pe1 = pe;
+                leftmostPlayer = pe;
             }
-            if (pe2 == null || pe.transform.position.x > pe2.transform.position.x)
+            if (rightmostPlayer == null || pe.transform.position.x > rightmostPlayer.transform.position.x)
             {
-                pe2 = pe;
+                rightmostPlayer = pe;
             }
         }
 
-        if (this == pe1 && toPos.x < fromPos.x)
+        if (this == leftmostPlayer && toPos.x < fromPos.x)
         {
             return true;
         }
 
-        if (this == pe2 && toPos.x > fromPos.x)
+        if (this == rightmostPlayer && toPos.x > fromPos.x)
         {
             return true;
         }
