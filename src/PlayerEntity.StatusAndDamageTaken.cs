@@ -963,7 +963,7 @@ public partial class PlayerEntity : CharacterEntity
         // With one player, that player is both ends and is blocked both ways.
         for (int i = 0; i < MapData._Players.Count; ++i)
         {
-            PlayerEntity pe = (PlayerEntity)MapData._Players[i];
+            PlayerEntity pe = MapData._Players[i];
             if (leftmostPlayer == null || pe.transform.position.x < leftmostPlayer.transform.position.x)
             {
                 leftmostPlayer = pe;
