@@ -185,27 +185,27 @@ public partial class PlayerEntity : CharacterEntity
 
 	protected PlayerEntity FindCPRNeededPlayerNearby(float range)		//distance measured in the xz plane.
 	{
-		PlayerEntity entity = null;
+		PlayerEntity closest = null;
 		float minSqrMagnitude = float.PositiveInfinity;
-		foreach (PlayerEntity playerEntityXX in this.MapData._Players)
+		foreach (PlayerEntity candidate in this.MapData._Players)
 		{
-			if (!playerEntityXX.CPRNeeded)
+			if (!candidate.CPRNeeded)
 				continue;
 
-			if (playerEntityXX.CPRInProgress)
+			if (candidate.CPRInProgress)
 				continue;
 
 			// Teammates more than half a unit above or below are ignored, so only ones on the same
 			// floor level count.
-			if (Mathf.Abs(playerEntityXX.transform.position.y - this.transform.position.y) > .5f)
+			if (Mathf.Abs(candidate.transform.position.y - this.transform.position.y) > .5f)
 				continue;
 
-			DiffVector2.x = playerEntityXX.transform.position.x - this.transform.position.x;
-			DiffVector2.y = playerEntityXX.transform.position.z - this.transform.position.z;
+			DiffVector2.x = candidate.transform.position.x - this.transform.position.x;
+			DiffVector2.y = candidate.transform.position.z - this.transform.position.z;
 			float sqrMagnitude = DiffVector2.sqrMagnitude;
 			if (sqrMagnitude < minSqrMagnitude)
 			{
-				entity = playerEntityXX;
+				closest = candidate;
 				minSqrMagnitude = sqrMagnitude;
 			}
 		}
@@ -213,9 +213,9 @@ public partial class PlayerEntity : CharacterEntity
 		// infinite and the result is null. For example, a range of 2 accepts a squared distance up
 		// to 4.
 		if (minSqrMagnitude > range * range)        //that means no resurrection needed within range.
-			entity = null;
+			closest = null;
 
-		return entity;
+		return closest;
 	}
 	bool CheckCPRPlayerInput(int buttonIdx)		//return true if the requested button is pressed
 	{
@@ -331,7 +331,7 @@ public partial class PlayerEntity : CharacterEntity
 		{
 			List<PetEntity> petEntityList = GetPetEntities();
 			// One food item is removed per pet.
-			foreach (PetEntity petEntityXX in petEntityList)
+			foreach (PetEntity pet in petEntityList)
 			{
 				RemoveAFoodItem();
 			}
