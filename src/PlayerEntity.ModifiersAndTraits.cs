@@ -562,18 +562,18 @@ public partial class PlayerEntity : CharacterEntity
 
 	public override int			GetPassiveItemNum(ItemEntity.ePassiveType id)
 	{
-		int		num		= 0;
+		int		count		= 0;
 
 		if( _InventoryItemsPassive != null )
 		{
 			for( int i = 0; i < _InventoryItemsPassive.Count; i++ )
 			{
 				// Duplicate passive items each count, so two of the same type give 2.
-				if( _InventoryItemsPassive[i].PassiveType == id )	num++;
+				if( _InventoryItemsPassive[i].PassiveType == id )	count++;
 			}
 		}
 		
-		return num;
+		return count;
 	}
 	
 	/// <summary>
