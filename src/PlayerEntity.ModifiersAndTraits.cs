@@ -502,7 +502,7 @@ public partial class PlayerEntity : CharacterEntity
 			// Even odds: either the first primary modifier gains 5 and max HP and the panel are
 			// refreshed, or half the badge money is lost. The cast truncates, so 7 badges lose 3.
 			if( Random.value < 0.5f )	{	PrimaryStatisticsModifiers[0].Value += 5f; RefreshMaxHPAndStatisticsPanel(); }
-			else						{	DecreaseBadgeMondey( (int)(0.5f * (float)_BadgeMoney) ); }
+			else						{	DecreaseBadgeMondey( (int)(0.5f * _BadgeMoney) ); }
 			break;
 		// Current HP drops to 80%, for example 50 becomes 40.
 		case Entity.eTrait.good_genes:	_CurrentHP = 0.8f * _CurrentHP; RefreshMaxHPAndStatisticsPanel(); break;
