@@ -94,7 +94,7 @@ public partial class PlayerEntity : CharacterEntity
         // scatter (i = 20), down to the chest spawn point itself (i = 0). If none is free, the
         // last try, the bare spawn point, is used anyway.
         for (int i = 20; i >= 0; i--) {
-            Vector2 vGetNearestChestSpawnPositionTry = (0.05f * (float)i) * vDistanceToPlayer + Random.insideUnitCircle * 0.1f * (float)i;
+            Vector2 vGetNearestChestSpawnPositionTry = (0.05f * i) * vDistanceToPlayer + Random.insideUnitCircle * 0.1f * i;
             SpellPosition.x = vNearestChestSpawnPosition.x + vGetNearestChestSpawnPositionTry.x;
             SpellPosition.z = vNearestChestSpawnPosition.z + vGetNearestChestSpawnPositionTry.y;
             SpellPosition.y = vNearestChestSpawnPosition.y;
@@ -226,7 +226,7 @@ public partial class PlayerEntity : CharacterEntity
             vDistanceToPlayer *= 2f;
         }
         for (int i = 20; i >= 0; i--) {
-            Vector2 vGetNearestChestSpawnPositionTry = (0.05f * (float)i) * vDistanceToPlayer + Random.insideUnitCircle * 0.1f * (float)i;
+            Vector2 vGetNearestChestSpawnPositionTry = (0.05f * i) * vDistanceToPlayer + Random.insideUnitCircle * 0.1f * i;
             SpellPosition_skeleton.x = vDestination.x + vGetNearestChestSpawnPositionTry.x;
             SpellPosition_skeleton.z = vDestination.z + vGetNearestChestSpawnPositionTry.y;
             SpellPosition_skeleton.y = vDestination.y;
