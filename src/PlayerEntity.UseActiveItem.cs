@@ -347,8 +347,7 @@ public partial class PlayerEntity : CharacterEntity
         {
             Vector2 scatter = Random.insideUnitCircle * 0.1f * index;
             // The offset is taken from the player's position on every try, so each try samples
-            // around the player. If no try passes, the last point is still
-            // used.
+            // around the player. If no try passes, the last point is still used.
             spawnPos.x = base.transform.position.x + scatter.x;
             spawnPos.z = base.transform.position.z + scatter.y;
             // Ground height is found from 1 unit above the candidate, searching 40 units. The
