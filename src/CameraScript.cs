@@ -694,10 +694,10 @@ public class CameraScript : MonoBehaviour
         }
 
         _CameraAnimationPriority = priority;
-        ZoomPos = zoomPos;
         SetOrthographicSize(GameManager._Instance.GetActiveMapData().GetCameraOrthographicSize(), Mathf.Min(0.1f, Time.smoothDeltaTime));
         _Animator.Play(animationID, 0, 0);
         SetAnimState(eAnimState.animate);
+        ZoomPos = zoomPos;
     }
 
     //----------------------------------------------------------------

@@ -84,6 +84,13 @@ public class HudTests
         player.DoDamage(hit, false);
         Host.Run(2);
         Assert.Equal("knocked", State(GameManager._Instance._CameraScript));
+
+        // An execution's zoom asked for while the knocked animation still plays draws the camera in.
+        Camera camera = GameManager._Instance._CameraScript.GetComponent<Camera>();
+        float size = camera.orthographicSize;
+        GameManager._Instance.DoCameraAnimation(player, CameraScript.eCameraAnimationPriority.execution, "execute_melee1h_e1", player.transform.position);
+        Host.Run(10);
+        Assert.True(camera.orthographicSize < size - 0.5f);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
